@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace CalreRel.Core.Controls
+{
+    public class ExtendedButton : Button
+    {
+
+    }
+}

@@ -1,0 +1,33 @@
+using CalreRel.Core.ViewModels.Main;
+using MvvmCross.Forms.Presenters.Attributes;
+using MvvmCross.Forms.Views;
+using Xamarin.Forms.Xaml;
+
+namespace CalreRel.Core.Pages.Main
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [MvxMasterDetailPagePresentation(MasterDetailPosition.Root, WrapInNavigationPage = false, NoHistory = true)]
+    public partial class MainPage : MvxMasterDetailPage<MainViewModel>
+    {
+        private bool _firstTime;
+
+        public MainPage()
+        {
+            _firstTime = true;
+            InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            // OnAppearing runs every time this page comes back into view, so the flag keeps the
+            // menu and home view from being shown again.
+            if (_firstTime)
+            {
+                ViewModel.ShowLeftMenuViewModelCommand.Execute();
+                ViewModel.ShowHomeViewModelCommand.Execute();
+                _firstTime = false;
+            }
+            base.OnAppearing();
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using CalreRel.Core.Models.Other;
+using CalreRel.Core.Models.SmartBook;
+using CalreRel.Core.Models.Exam;
+using MvvmCross.ViewModels;
+
+namespace CalreRel.Core.Services.Interfaces
+{
+    /// <summary>
+    /// Smart book questions and saved pen strokes.
+    /// </summary>
+    public interface ISmartBookService
+    {
+        Task<MvxObservableCollection<SmartBookQuestion>> GetBookQuestions(int bookId);
+        Task<MvxObservableCollection<SbQuestion>> GetAllBookQuestions(int bookId);
+        /// <summary>
+        /// Synchronous; q optionally narrows strokes to one question.
+        /// </summary>
+        List<SavedStrokes> GetPageStrokes(int page, bool isTestMode, bool isNoteMode, int? q = null);
+        void ClearAllOfflineBooks();
+        /// <summary>
+        /// Checks local storage only.
+        /// </summary>
+        bool IsBookDownloaded(int bookId);
+    }
+}

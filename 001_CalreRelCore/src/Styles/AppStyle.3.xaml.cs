@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace CalreRel.Core.Styles
+{
+    public partial class AppStyle : ResourceDictionary
+    {
+    }
+}

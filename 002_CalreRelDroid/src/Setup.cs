@@ -1,0 +1,23 @@
+using Android.Content;
+using CalreRel.Core;
+using CalreRel.Core.Services.Interfaces;
+using CalreRel.Droid.Services;
+using MvvmCross;
+using MvvmCross.Forms.Platforms.Android.Core;
+
+namespace CalreRel.Droid
+{
+    /// <summary>
+    /// Registered after the base setup; each factory runs on first resolve and that one instance is
+    /// reused.
+    /// </summary>
+    public class Setup : MvxFormsAndroidSetup<MvxApp, FormsApp>
+    {
+        protected override void InitializeFirstChance()
+        {
+            base.InitializeFirstChance();
+            Mvx.IoCProvider.RegisterSingleton<ILocalizeService>(() => new LocalizeService());
+            Mvx.IoCProvider.RegisterSingleton<IFileService>(() => new FileService());
+        }
+    }
+}

@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 using System.Threading.Tasks;
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using CalreRel.Core.Models.Common;
 
 namespace CalreRel.Core.Helpers

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 
 namespace CalreRel.Core.Helpers
 {

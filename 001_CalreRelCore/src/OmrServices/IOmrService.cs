@@ -1,5 +1,5 @@
 using CalreRel.Core.Models.MobilOptik;
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using ZXing.Common;
 using static CalreRel.Core.Models.MobilOptik.OpticalFormModel;
 

@@ -5,9 +5,9 @@ using CalreRel.Core.Models.Exam;
 using CalreRel.Core.Models.MobilOptik;
 using CalreRel.Core.Models.OnlineExam;
 using CalreRel.Core.Models.Options;
-using DevOmr.Core;
-using DevOmr.Core.detector;
-using DevOmr.Core.Models;
+using CalreRel.Core;
+using ZXing.Common;
+using CalreRel.Core.Models;
 using ZXing.Common;
 using MatrixUtil = System.Math;
 
@@ -277,7 +277,7 @@ namespace CalreRel.Core.OmrServices
             // origin, turning a landscape photo into the upright sheet.
             if (imageHeight>imageWidth)
             {
-                return DevOmr.Core.detector.PerspectiveTransform.quadrilateralToQuadrilateral(
+                return ZXing.Common.PerspectiveTransform.quadrilateralToQuadrilateral(
                     0.0F, 0.0F,imageWidth, 0.0F, imageWidth, imageHeight, 0.0F,imageHeight, topLeft.X, topLeft.Y, topRight.X,
                     topRight.Y,
                     bottomRight.X, bottomRight.Y, bottomLeft.X, bottomLeft.Y);

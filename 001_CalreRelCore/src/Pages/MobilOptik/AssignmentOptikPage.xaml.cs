@@ -3,7 +3,7 @@ using MvvmCross.Binding.BindingContext;
 using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
 using System.Collections.Generic;
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using CalreRel.Core.ViewModels.MobilOptik;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;

@@ -1,4 +1,4 @@
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;

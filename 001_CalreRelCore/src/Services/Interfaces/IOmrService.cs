@@ -1,5 +1,5 @@
 using CalreRel.Core.Models.MobilOptik;
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using ZXing.Common;
 
 namespace CalreRel.Core.Services.Interfaces

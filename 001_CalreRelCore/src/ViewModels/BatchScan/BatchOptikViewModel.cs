@@ -1,8 +1,8 @@
 using Acr.UserDialogs;
 using System;
 using CalreRel.Core.Services.Interfaces;
-using DevOmr.Core;
-using DevOmr.Core.Models;
+using CalreRel.Core;
+using CalreRel.Core.Models;
 using MvvmCross.Navigation;
 using System.Windows.Input;
 using Xamarin.Forms;

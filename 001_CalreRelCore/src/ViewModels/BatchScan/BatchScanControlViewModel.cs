@@ -11,7 +11,7 @@ using CalreRel.Core.Models.OnlineExam;
 using CalreRel.Core.Models.Options;
 using CalreRel.Core.Services.Interfaces;
 using CalreRel.Core.ViewModels.OnlineExam;
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using MvvmHelpers;

@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using DevOmr.Core.Resources;
+using CalreRel.Core.Resources;
 using CalreRel.Core.AppContext;
 using CalreRel.Core.Messenger;
 using CalreRel.Core.Models.Events;

@@ -191,7 +191,7 @@ namespace CalreRel.Core.ViewModels.Exam
                 {
                     // This screen closes after the scanning screen's navigation task finishes; the
                     // returned OmrResult is not read here.
-                    await _navigationService.Navigate<ViewModels.MobilOptik.MobilOptikViewModel, object, DevOmr.Core.Models.OmrResult>(new object()).ContinueWith(res => _navigationService.Close(this));
+                    await _navigationService.Navigate<ViewModels.MobilOptik.MobilOptikViewModel, object, CalreRel.Core.Models.OmrResult>(new object()).ContinueWith(res => _navigationService.Close(this));
                 });
             }
         }

@@ -26,7 +26,7 @@ using CalreRel.Core.ViewModels.OnlineRegister.Register;
 using CalreRel.Core.ViewModels.Scanner;
 using CalreRel.Core.ViewModels.SmartBook;
 using CalreRel.Core.ViewModels.UserStatistics;
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

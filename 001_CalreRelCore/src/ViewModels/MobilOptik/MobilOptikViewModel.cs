@@ -7,8 +7,8 @@ using CalreRel.Core.Models.Test;
 using CalreRel.Core.Services.Interfaces;
 using CalreRel.Core.ViewModels.OnlineExam;
 using CalreRel.Core.ViewModels.Test;
-using DevOmr.Core;
-using DevOmr.Core.Models;
+using CalreRel.Core;
+using CalreRel.Core.Models;
 using MvvmCross.Navigation;
 using Xamarin.Forms;
 

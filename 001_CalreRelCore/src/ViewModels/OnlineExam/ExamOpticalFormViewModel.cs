@@ -1,5 +1,5 @@
 using Acr.UserDialogs;
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using CalreRel.Core.AppContext;
 using CalreRel.Core.Controls;
 using CalreRel.Core.Enums;

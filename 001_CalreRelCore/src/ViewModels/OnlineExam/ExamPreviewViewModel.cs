@@ -12,7 +12,6 @@ using CalreRel.Core.Services.Interfaces;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using System.Windows.Input;
-using DevApp.Core.Analytics.Help;
 using CalreRel.Core.ExternalApiService.Params;
 using CalreRel.Core.Handler;
 using CalreRel.Core.Models.Books;

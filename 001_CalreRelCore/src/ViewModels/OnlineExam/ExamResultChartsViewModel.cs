@@ -6,7 +6,7 @@ using System.Windows.Input;
 using Acr.UserDialogs;
 using CalreRel.Core.Models.Exam;
 using CalreRel.Core.Models.OnlineExam;
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using DLToolkit.Forms.Controls;
 using Microcharts;
 using MvvmCross.Navigation;

@@ -7,7 +7,7 @@ using CalreRel.Core.Models.OnlineExam;
 using CalreRel.Core.Models.Solution;
 using CalreRel.Core.Services.Interfaces;
 using CalreRel.Core.ViewModels.Solution;
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using DLToolkit.Forms.Controls;
 using MvvmCross.Navigation;
 using Xamarin.Essentials;

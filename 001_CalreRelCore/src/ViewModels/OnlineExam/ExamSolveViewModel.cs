@@ -16,7 +16,7 @@ using CalreRel.Core.Models.Options;
 using CalreRel.Core.Services.Interfaces;
 using CalreRel.Core.ViewModels.ExamReports;
 using CalreRel.Core.ViewModels.MobilOptik;
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using MvvmHelpers;

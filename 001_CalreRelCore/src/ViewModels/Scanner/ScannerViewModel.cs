@@ -8,7 +8,7 @@ using CalreRel.Core.ViewModels.News;
 using CalreRel.Core.ViewModels.Books;
 using CalreRel.Core.ViewModels.Test;
 using CalreRel.Core.ViewModels.VideoLessons;
-using DevOmr.Core;
+using CalreRel.Core;
 using MvvmCross;
 using MvvmCross.Base;
 using MvvmCross.Navigation;

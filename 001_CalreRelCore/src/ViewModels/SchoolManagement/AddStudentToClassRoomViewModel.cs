@@ -1,4 +1,4 @@
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using CalreRel.Core.Messenger;
 using CalreRel.Core.Models.SchoolManagement;
 using CalreRel.Core.Services;

@@ -10,7 +10,6 @@ using Xamarin.Forms;
 using System.Collections.ObjectModel;
 using MvvmHelpers;
 using CalreRel.Core.Utilities;
-using DevOmr.Core.Contracts.SchoolManagement;
 
 namespace CalreRel.Core.ViewModels.SchoolManagement
 {

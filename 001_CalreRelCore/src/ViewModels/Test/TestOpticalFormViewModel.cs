@@ -10,7 +10,7 @@ using CalreRel.Core.Models.UserResult;
 using CalreRel.Core.Services.Interfaces;
 using CalreRel.Core.ViewModels.MobilOptik;
 using CalreRel.Core.ViewModels.Test;
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using MvvmCross.Navigation;
 using Xamarin.Forms;
 

@@ -15,7 +15,7 @@ using CalreRel.Core.Models.Test;
 using CalreRel.Core.Models.UserResult;
 using CalreRel.Core.Services.Interfaces;
 using CalreRel.Core.ViewModels.MobilOptik;
-using DevOmr.Core.Models;
+using CalreRel.Core.Models;
 using MvvmCross.Navigation;
 using Xamarin.Forms;
 

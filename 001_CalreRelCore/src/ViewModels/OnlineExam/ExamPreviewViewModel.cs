@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using CalreRel.Core.Constants;
+using static CalreRel.Core.Constants;
 using CalreRel.Core.Models.BatchScan.Params;
 using CalreRel.Core.Models.ExamReport.Params;
 using CalreRel.Core.Models.OnlineExam;

@@ -8,7 +8,7 @@ using Acr.UserDialogs;
 using CalreRel.Core.AppContext;
 using CalreRel.Core.Controls;
 using CalreRel.Core.Enums;
-using CalreRel.Core.Logs;
+using static CalreRel.Core.Logs;
 using CalreRel.Core.Localization;
 using CalreRel.Core.Models.ExamReport.Params;
 using CalreRel.Core.Models.OnlineExam;

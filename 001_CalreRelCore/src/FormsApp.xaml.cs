@@ -8,7 +8,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using CalreRel.Core.AppContext;
 using Xamarin.Essentials;
-using CalreRel.Core.Managers;
 using CalreRel.Core.Enums;
 
 namespace CalreRel.Core

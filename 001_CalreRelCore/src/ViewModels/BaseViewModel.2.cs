@@ -2,6 +2,8 @@ using CalreRel.Core.Resources;
 using System.Globalization;
 using CalreRel.Core.Services.Interfaces;
 using MvvmCross;
+using MvvmCross.Navigation;
+using CalreRel.Core.AppContext;
 using MvvmCross.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -10,6 +12,19 @@ namespace CalreRel.Core.ViewModels
 {
     public abstract partial class BaseViewModel : MvxViewModel
     {
+        private readonly CultureInfo _cultureInfo;
+
+        // Set by the constructors of the view models (and WorkContext) that take these services.
+        protected IMvxNavigationService _navigationService;
+        protected IWorkContext _workContext;
+
+        // OneSignal tag names: e-mail and title as values, one "True" tag per class, branch and role.
+        protected const string OneSignalUserEmailTag = "user_email";
+        protected const string OneSignalUserTitleTag = "user_title";
+        protected const string OneSignalClassTag = "class_";
+        protected const string OneSignalBranchTag = "branch_";
+        protected const string OneSignalRoleTag = "role_";
+
         protected BaseViewModel()
         {
             // The culture is read once per instance, so a language change reaches only view models

@@ -1,6 +1,5 @@
 using System;
 using CalreRel.Core.Messenger;
-using CalreRel.Core.Models.Clothes;
 using CalreRel.Core.Services.Interfaces;
 using CalreRel.Core.ViewModels;
 using LiteDB;

@@ -1,4 +1,3 @@
-using CalreRel.Resx.Shared;
 using MvvmCross.Forms.Presenters.Attributes;
 using System;
 using CalreRel.Core.ViewModels.CalculateScore;

@@ -4,7 +4,6 @@ using MvvmCross.Forms.Views;
 using CalreRel.Core.ViewModels.OnlineExam;
 using MvvmCross.Forms.Presenters.Attributes;
 using Xamarin.Forms.Xaml;
-using CalreRel.Core.Style;
 
 namespace CalreRel.Core.Pages.OnlineExam
 {

@@ -1,6 +1,4 @@
-using CalreRel.Core.Models.School;
 using CalreRel.Core.Models.SchoolManagement;
-using CalreRel.Core.Models.User;
 using CalreRel.Core.Rest.Interfaces;
 using CalreRel.Core.Services.Interfaces;
 using System;

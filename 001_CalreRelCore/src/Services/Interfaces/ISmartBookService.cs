@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using CalreRel.Core.Models.Other;
 using CalreRel.Core.Models.SmartBook;
 using CalreRel.Core.Models.Exam;
 using MvvmCross.ViewModels;

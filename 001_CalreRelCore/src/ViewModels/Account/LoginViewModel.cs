@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using CalreRel.Core.AppContext;
 using CalreRel.Core.Enums;
 using CalreRel.Core.Models.Account;
-using CalreRel.Core.ResourceStrings.Interface;
 using CalreRel.Core.Services.Interfaces;
 using MvvmCross;
 using MvvmCross.Base;

@@ -11,7 +11,6 @@ using MvvmCross.ViewModels;
 using Xamarin.Forms;
 using Acr.UserDialogs;
 using CalreRel.Core.Models.Common;
-using CalreRel.Core.Resx;
 using CalreRel.Core.Services.Interfaces;
 
 namespace CalreRel.Core.ViewModels.Account

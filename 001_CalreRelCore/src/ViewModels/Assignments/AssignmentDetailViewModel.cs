@@ -8,7 +8,6 @@ using CalreRel.Core.Helpers;
 using CalreRel.Core.Models.ActivationCode;
 using CalreRel.Core.Models.Assignments;
 using CalreRel.Core.Models.Assignments.Params;
-using CalreRel.Core.Models.Test.Params;
 using CalreRel.Core.Services;
 using CalreRel.Core.Services.Interfaces;
 using CalreRel.Core.ViewModels.MobilOptik;

@@ -9,7 +9,6 @@ using System.Linq;
 using MvvmCross.ViewModels;
 using CalreRel.Core.Services.Interfaces;
 using CalreRel.Core.Models.BatchScan;
-using CalreRel.Core.Models.Students;
 using CalreRel.Core.Models.BatchScan.Params;
 using CalreRel.Core.ViewModels.SchoolManagement;
 using CalreRel.Core.Models.MobilOptik.Params;

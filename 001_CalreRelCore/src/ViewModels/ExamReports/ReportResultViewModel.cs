@@ -10,7 +10,6 @@ using CalreRel.Core.Models.ExamReport.Params;
 using CalreRel.Core.Models.OnlineExam;
 using CalreRel.Core.Models.Solution;
 using CalreRel.Core.ViewModels.Solution;
-using CalreRel.Core.ViewModels.TopBars;
 using CalreRel.Core.Services.Interfaces;
 using MvvmCross.Navigation;
 using MvvmHelpers;

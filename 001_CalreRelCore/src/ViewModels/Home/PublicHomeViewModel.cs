@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using Acr.UserDialogs;
 using CalreRel.Core.AppContext;
-using CalreRel.Core.Entities;
 using CalreRel.Core.ViewModels.Account;
 using CalreRel.Core.ViewModels.Solution;
 using MvvmCross.Navigation;

@@ -26,7 +26,6 @@ using CalreRel.Core.ViewModels.UserStatistics ;
 using CalreRel.Core.ViewModels.VideoLessons ;
 using CalreRel.Core.ViewModels.SmartBook ;
 using CalreRel.Core.ViewModels.OnlineExam ;
-using CalreRel.Core.AppContext.SmartBook ;
 
 namespace CalreRel.Core.ViewModels.Main
 {

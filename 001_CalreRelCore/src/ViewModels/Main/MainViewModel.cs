@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using Xamarin.Forms;
 using CalreRel.Core.AppContext;
-using CalreRel.Core.ViewModels.FirstLogin;
 using CalreRel.Core.ViewModels.Home;
 using MvvmCross;
 using MvvmCross.Navigation;

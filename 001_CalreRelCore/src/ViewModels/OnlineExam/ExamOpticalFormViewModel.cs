@@ -8,9 +8,7 @@ using CalreRel.Core.Extensions;
 
 using CalreRel.Core.Models.Common;
 
-using CalreRel.Core.Models.ExamReport.ExamPreferences;
 using CalreRel.Core.Models.ExamReport.Params;
-using CalreRel.Core.Models.Exams;
 
 using CalreRel.Core.Models.Options;
 using CalreRel.Core.Models.OnlineExam;
@@ -20,7 +18,6 @@ using CalreRel.Core.Services;
 using CalreRel.Core.Services.Interfaces;
 using CalreRel.Core.ViewModels.ExamReports;
 using CalreRel.Core.ViewModels.MobilOptik;
-using CalreRel.Core.ViewModels.OpticalForm;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 

@@ -12,8 +12,6 @@ using CalreRel.Core.Services.Interfaces;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using System.Windows.Input;
-using CalreRel.Core.ExternalApiService.Params;
-using CalreRel.Core.Handler;
 using CalreRel.Core.Models.Books;
 using CalreRel.Core.Models.Exam;
 using CalreRel.Core.Services;

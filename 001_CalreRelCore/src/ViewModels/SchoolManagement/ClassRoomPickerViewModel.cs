@@ -9,7 +9,6 @@ using MvvmCross.Navigation;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;
 using MvvmHelpers;
-using CalreRel.Core.Utilities;
 
 namespace CalreRel.Core.ViewModels.SchoolManagement
 {

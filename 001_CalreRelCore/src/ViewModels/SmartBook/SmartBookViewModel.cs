@@ -15,7 +15,6 @@ using System.IO;
 using FFImageLoading;
 using FFImageLoading.Cache;
 using CalreRel.Core.ViewModels.Exam;
-using CalreRel.Core.ViewModels.Status;
 using CalreRel.Core.Models.Exam;
 using CalreRel.Core.Models.Test;
 using CalreRel.Core.Helpers;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Acr.UserDialogs;
 using CalreRel.Core.Extensions;
 using CalreRel.Core.Messenger;
-using CalreRel.Core.Models.Base;
 using CalreRel.Core.Models.Exam;
 using CalreRel.Core.Models.Solution;
 using CalreRel.Core.Models.Test;

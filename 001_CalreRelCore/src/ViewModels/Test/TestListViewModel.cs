@@ -8,7 +8,6 @@ using CalreRel.Core.Models.Test;
 using CalreRel.Core.Models.UserResult;
 using CalreRel.Core.Services.Implementations;
 using CalreRel.Core.Services.Interfaces;
-using CalreRel.Core.Utilities;
 using CalreRel.Core.ViewModels.Solution;
 using CalreRel.Core.AppContext;
 using CalreRel.Core.Enums;
@@ -22,7 +21,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 
 using Acr.UserDialogs;
-using CalreRel.Core.Models.Book;
 using CalreRel.Core.Models.Books;
 using CalreRel.Core.Models.Solution;
 using Xamarin.Essentials;

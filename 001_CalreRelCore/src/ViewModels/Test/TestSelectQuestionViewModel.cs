@@ -1,4 +1,3 @@
-using CalreRel.Core.Interfaces;
 using CalreRel.Core.Models.Exam;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;

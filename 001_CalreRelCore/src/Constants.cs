@@ -38,5 +38,8 @@ namespace CalreRel.Core
         public const string AppleCallbackUri = "com.example.learningapp.signin://";
 
         public const bool IsStandardApp = false;
+
+        // The home page's QR and optical-form buttons stay in its body, not in the toolbar.
+        public const bool ShowOptikQrOnToolBar = false;
     }
 }

@@ -48,5 +48,13 @@ namespace CalreRel.Core
         /// </summary>
         public static IMvxLog Instance { get;} = Mvx.IoCProvider.Resolve<IMvxLogProvider>().GetLogFor("CalreRel");
     }
-   
+
+    /// <summary>
+    /// ex.Log(): the same report as Logs.Log(ex), from where the exception was caught.
+    /// </summary>
+    public static class ExceptionLogExtensions
+    {
+        public static void Log(this Exception exception, [CallerFilePath] string callerFile = "", [CallerMemberName] string callerMetod = "", [CallerLineNumber] int callerLineNumber = 0) =>
+            Logs.Log(exception, null, callerFile, callerMetod, callerLineNumber);
+    }
 }

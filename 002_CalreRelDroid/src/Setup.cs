@@ -18,6 +18,9 @@ namespace CalreRel.Droid
             base.InitializeFirstChance();
             Mvx.IoCProvider.RegisterSingleton<ILocalizeService>(() => new LocalizeService());
             Mvx.IoCProvider.RegisterSingleton<IFileService>(() => new FileService());
+            Mvx.IoCProvider.RegisterSingleton<CalreRel.Core.Services.IDownloadManager>(() => new DownloadManager());
+            // The shared pages resolve the status bar through Xamarin.Forms' DependencyService.
+            Xamarin.Forms.DependencyService.Register<CalreRel.Core.VideoLibrary.IStatusBar, StatusBar>();
         }
     }
 }

@@ -56,6 +56,10 @@ namespace Xamarin.Essentials
 
         public static void Set(string key, int value) => Write(key, value);
 
+        public static bool Get(string key, bool defaultValue) => Read(key, defaultValue);
+
+        public static void Set(string key, bool value) => Write(key, value);
+
         public static void Remove(string key)
         {
             lock (Gate)

@@ -6,6 +6,7 @@ using CalreRel.Core.VideoLibrary;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using VideoStatus = CalreRel.Core.Enums.VideoStatus;
 
 namespace CalreRel.Core.Controls
 {

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using CalreRel.Core.Models.Events;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace CalreRel.Core.Converters
 {
@@ -33,19 +32,5 @@ namespace CalreRel.Core.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => !(value is bool b && b);
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => !(value is bool b && b);
-    }
-
-    /// <summary>
-    /// A tab's background: the accent colour when selected, else transparent. Used as a markup
-    /// extension.
-    /// </summary>
-    public class BoolToSelectedColorConverter : IValueConverter, IMarkupExtension
-    {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) =>
-            value is bool b && b ? AppColors.PrimaryColor : Color.Transparent;
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
-
-        public object ProvideValue(IServiceProvider serviceProvider) => this;
     }
 }

@@ -8,6 +8,7 @@ namespace CalreRel.Core.Enums
         Start = 0,
         Stop = 1,
         Pause = 2,
-        Working = 3
+        Working = 3,
+        NotStart = 4
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xamarin.Forms;
 
-namespace CalreRel.Core.FormsVideoLibrary
+namespace CalreRel.Core.VideoLibrary
 {
 	/// <summary>
 	/// Lets XAML set a video source from a plain string. VideoSourceConverter decides which source

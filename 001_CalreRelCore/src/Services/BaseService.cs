@@ -8,12 +8,12 @@ namespace CalreRel.Core.Services
 {
     public class BaseService
     {
-        public async Task<bool> ConnectionProblem(Exception ex, bool showMessage = true)
+        public async Task<bool> ConnectionProblem(Exception ex, bool showConnectionOfflineMessage = true)
         {
             var connectionMessage = IsOnline ? "Sunucu bağlantısı kurulamıyor." : "İnternet bağlantısı yok.";
             if (Settings.UseOffline && !IsOnline)
             {
-                if (showMessage)
+                if (showConnectionOfflineMessage)
                 {
                     UserDialogs.Instance.Toast("Çevrimdışı verilerle çalışılıyor!");
                 }

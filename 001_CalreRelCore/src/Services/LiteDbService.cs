@@ -10,6 +10,8 @@ namespace CalreRel.Core.Services
 {
     public partial class LiteDbService<T>
     {
+        private readonly ILiteCollection<T> _collection;
+
         public LiteDbService()
         {
             var db = new LiteDatabase(Path.Combine(FileSystem.AppDataDirectory, "com.fenlavia.moya.db"));
@@ -41,7 +43,7 @@ namespace CalreRel.Core.Services
         {
             try
             {
-                _collection.Delete(i => i.Equals(item));
+                _collection.DeleteMany(i => i.Equals(item));
             }
             catch (Exception exception)
             {
@@ -97,7 +99,7 @@ namespace CalreRel.Core.Services
 
         public bool DeleteAll()
         {
-            var count = _collection.Delete(Query.All());
+            var count = _collection.DeleteAll();
             return count > 0;
         }
     }

@@ -5,6 +5,9 @@ namespace CalreRel.Core.ViewModels
 {
     public abstract class BaseViewModelResult<TResult> : BaseViewModel, IMvxViewModelResult<TResult>
     {
+        private TaskCompletionSource<object> closeCompletionSource;
+
+
         TaskCompletionSource<object> _closeCompletionSource;
         public TaskCompletionSource<object> CloseCompletionSource
         {

@@ -6,6 +6,8 @@ using System;
 using Xamarin.Forms.Platform.Android;
 using EntryRenderer = Xamarin.Forms.Platform.Android.EntryRenderer;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CalreRel.Core.Components.CustomEntry), typeof(CalreRel.Droid.CustomRenderers.CustomEntryRenderer))]
+
 namespace CalreRel.Droid.CustomRenderers
 {
     public class CustomEntryRenderer : EntryRenderer

@@ -9,6 +9,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using View = Android.Views.View;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CalreRel.Core.Controls.CustomWebView), typeof(CalreRel.Droid.CustomRenderers.CustomWebViewRenderer))]
+
 namespace CalreRel.Droid.CustomRenderers
 {
     /// <summary>

@@ -5,6 +5,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ExtendedButton = CalreRel.Core.Controls.ExtendedButton;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CalreRel.Core.Controls.ExtendedButton), typeof(CalreRel.Droid.CustomRenderers.ExtendedButtonRenderer))]
+
 namespace CalreRel.Droid.CustomRenderers
 {
     public class ExtendedButtonRenderer : ButtonRenderer

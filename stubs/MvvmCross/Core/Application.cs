@@ -57,11 +57,9 @@ namespace MvvmCross.ViewModels
     {
         protected MvxAppStart(IMvxApplication application, IMvxNavigationService navigationService)
         {
-            Application = application;
             NavigationService = navigationService;
         }
 
-        protected IMvxApplication Application { get; }
         protected IMvxNavigationService NavigationService { get; }
 
         public void Start(object hint = null)

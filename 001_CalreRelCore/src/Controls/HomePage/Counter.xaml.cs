@@ -9,6 +9,8 @@ namespace CalreRel.Core.Controls.HomePage
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Counter
     {
+        private Countdown _countDown;
+
         public Counter()
         {
             InitializeComponent();

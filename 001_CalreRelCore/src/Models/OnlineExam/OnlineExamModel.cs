@@ -263,6 +263,8 @@ namespace CalreRel.Core.Models.OnlineExam
         /// This is null when Sections is null, and it throws if any section's Lessons is null. It
         /// builds a new list on every read.
         /// </summary>
+        public List<ExamSection> Sections { get; set; }
+
         public List<SectionLesson> Lessons => this.Sections?.SelectMany(x=>x.Lessons).ToList();
         
         /// <summary>

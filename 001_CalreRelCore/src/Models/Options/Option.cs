@@ -33,6 +33,8 @@ namespace CalreRel.Core.Models.Options
         /// <summary>
         /// Text associated with the <see cref="Option" />
         /// </summary>
+        public OptionGroup OptionGroup { get; set; }
+
         public string OptionText
         {
             get { return _optionText; }

@@ -28,6 +28,8 @@ namespace CalreRel.Core.Models.Options
         /// The first selected option is returned. SelectOption keeps at most one selected, except
         /// in the onlySelect path.
         /// </summary>
+        public List<Option> Options { get; set; }
+
         public Option SelectedOption => this.Options.FirstOrDefault(c => c.IsSelected);
 
         public Option CorrectOption => this.Options.FirstOrDefault(c => c.IsCorrect);

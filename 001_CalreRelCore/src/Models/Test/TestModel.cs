@@ -1,3 +1,4 @@
+using CalreRel.Core.Enums;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -502,7 +503,7 @@ namespace CalreRel.Core.Models.Test
                 {
                     if (Timer != null)
                     {
-                        if (Timer.TimerStatus == TimerStatus.Start)
+                        if (Timer.TimerStatus == TimerStatusEnum.Start)
                         {
                             return "Teste Başla";
                         }

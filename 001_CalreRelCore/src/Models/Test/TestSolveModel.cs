@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using CalreRel.Core.AppContext;
 using CalreRel.Core.Models.Exam;
@@ -24,6 +25,8 @@ namespace CalreRel.Core.Models.Test
         public int? StartPageNumber { get; set; }
 
         public int? EndPageNumber { get; set; }
+
+        public List<QuestionModel> Questions { get; set; }
 
         public int QuestionCount => Questions.Count;
 

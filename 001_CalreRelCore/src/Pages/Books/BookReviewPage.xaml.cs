@@ -9,6 +9,9 @@ namespace CalreRel.Core.Pages.Books
     [MvxMasterDetailPagePresentation(position: MasterDetailPosition.Detail, Position = MasterDetailPosition.Detail, WrapInNavigationPage = true, NoHistory = false)]
     public partial class BookReviewPage : MvvmCross.Forms.Views.MvxContentPage<BookReviewViewModel>
     {
+        private bool _firstTime;
+
+
         public BookReviewPage()
         {
             _firstTime = true;

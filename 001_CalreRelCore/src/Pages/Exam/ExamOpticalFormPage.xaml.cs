@@ -10,6 +10,9 @@ namespace CalreRel.Core.Pages.Exam
     [MvxContentPagePresentation(WrapInNavigationPage = true, NoHistory = false)]
     public partial class ExamOpoticalFormPage : MvxContentPage<ViewModels.Exam.ExamOpticalFormViewModel>
     {
+        private bool _firstTime;
+
+
         public ExamOpoticalFormPage()
         {
             _firstTime = true;

@@ -13,6 +13,9 @@ namespace CalreRel.Core.Pages.Exam
     [MvxContentPagePresentation(WrapInNavigationPage = true, NoHistory = false)]
     public partial class ExamResultPage : MvxTabbedPage<ExamResultViewModel>
     {
+        private bool _firstTime;
+
+
         public ExamResultPage()
         {
             _firstTime = true;

@@ -23,8 +23,8 @@ namespace CalreRel.Core.Pages.Main
             // menu and home view from being shown again.
             if (_firstTime)
             {
-                ViewModel.ShowLeftMenuViewModelCommand.Execute();
-                ViewModel.ShowHomeViewModelCommand.Execute();
+                ViewModel.ShowLeftMenuViewModelCommand.Execute(null);
+                ViewModel.ShowHomeViewModelCommand.Execute(null);
                 _firstTime = false;
             }
             base.OnAppearing();

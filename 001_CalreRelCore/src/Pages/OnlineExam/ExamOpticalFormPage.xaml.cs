@@ -8,6 +8,8 @@ namespace CalreRel.Core.Pages.OnlineExam {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     [MvxContentPagePresentation(WrapInNavigationPage = true, NoHistory = false)]
     public partial class ExamOpticalFormPage : MvxContentPage<ExamOpticalFormViewModel> {
+        private bool _firstTime;
+
         public ExamOpticalFormPage() {
             _firstTime = true;
             InitializeComponent();

@@ -19,6 +19,11 @@ namespace CalreRel.Core.Pages.SmartBook
 	[MvxModalPresentation(NoHistory = false)]
 	public partial class SmartBookPage : MvxContentPage<ViewModels.SmartBook.SmartBookViewModel>
 	{
+	    private LiteDbService<DbStrokes> _dbStorokes;
+	    private bool bitmapChanged;
+	    private SKCanvas canvas;
+
+
 		private bool _firstTime = true;
 		private static Color selectedColor => Color.CornflowerBlue;
 

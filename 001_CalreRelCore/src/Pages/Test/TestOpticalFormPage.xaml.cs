@@ -10,6 +10,8 @@ namespace CalreRel.Core.Pages.Test
     [MvxContentPagePresentation(WrapInNavigationPage = true, NoHistory = false)]
     public partial class TestOpticalFormPage : MvxContentPage<TestOpticalFormViewModel>
     {
+        private bool _firstTime;
+
         public TestOpticalFormPage()
         {
             _firstTime = true;

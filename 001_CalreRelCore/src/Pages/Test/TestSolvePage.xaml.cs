@@ -15,6 +15,10 @@ namespace CalreRel.Core.Pages.Test
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TestSolvePage : MvxContentPage<TestSolveViewModel>
     {
+        private SKCanvas canvas;
+        private List<SavedStrokes> completedPaths;
+
+
         private static Color selectedColor => Color.CornflowerBlue;
         private static Color unSelectedColor => Color.White;
         private bool _firstTime;

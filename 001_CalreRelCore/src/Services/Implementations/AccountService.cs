@@ -215,12 +215,12 @@ namespace CalreRel.Core.Services.Implementations
 
         public async Task<ObservableCollection<SelectListItem>> GetUserGroups()
         {
-            return await _restClient.MakeApiCall<ObservableCollection<SelectListItem>>(_getUserGroupsUri);
+            return await _restClient.MakeApiCall<ObservableCollection<SelectListItem>>(_getUserGroupsUri, HttpMethod.Get);
         }
 
         public async Task<ObservableCollection<SelectListItem>> GetClassGroupsId()
         {
-            return await _restClient.MakeApiCall<ObservableCollection<SelectListItem>>(_getUserGroupsIdUri);
+            return await _restClient.MakeApiCall<ObservableCollection<SelectListItem>>(_getUserGroupsIdUri, HttpMethod.Get);
         }
 
         public async Task<ObservableCollection<SelectListItem>> GetBranchGroupsId()
@@ -230,7 +230,7 @@ namespace CalreRel.Core.Services.Implementations
 
         public async Task<ObservableCollection<ClassGroupModel>> GetMainUserGroupsSelectList()
         {
-            return await _restClient.MakeApiCall<ObservableCollection<ClassGroupModel>>(_getMainUserGroupsSelectListUri);
+            return await _restClient.MakeApiCall<ObservableCollection<ClassGroupModel>>(_getMainUserGroupsSelectListUri, HttpMethod.Get);
         }
 
         public Task SaveOneSignalPlayerAsync(OneSignalPlayerModel oneSignalPlayerModel)

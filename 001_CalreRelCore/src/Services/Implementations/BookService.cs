@@ -20,6 +20,9 @@ namespace CalreRel.Core.Services.Implementations
 {
     public class BookService : BaseService, IBookService
     {
+        private LiteDbService<BookModel> _bookDb;
+
+
         private readonly IRestClient _restClient;
 
         /// <summary>

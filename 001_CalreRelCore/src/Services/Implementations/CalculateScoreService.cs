@@ -19,6 +19,9 @@ namespace CalreRel.Core.Services.Implementations
     /// </summary>
     public class CalculateScoreService : BaseService, ICalculateScoreService
     {
+        private LiteDbService<CalculateScoreModel> _db;
+
+
         private static readonly string _baseUri = $"{Constants.BaseUrl}/CalculateScore";
 
         public CalculateScoreService()

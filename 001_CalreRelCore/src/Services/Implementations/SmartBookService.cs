@@ -23,6 +23,9 @@ namespace CalreRel.Core.Services.Implementations
     /// </summary>
     public class SmartBookService : BaseService, ISmartBookService
     {
+        private LiteDbService<SmartBookModel> _smartBookModelDb;
+
+
         static readonly string _baseSmartbookUri = Constants.BaseUrl + $"/smartbook/smartbook/";
 
         readonly LiteDbService<SmartBookQuestion> _smartBookQuestionDb;

@@ -3,6 +3,7 @@ using CalreRel.Core.Models.Common;
 using CalreRel.Core.Models.ExamReport;
 using CalreRel.Core.Models.UserResult;
 using CalreRel.Core.Services.Interfaces;
+using Flurl;
 using Flurl.Http;
 using System;
 using System.Collections.Generic;

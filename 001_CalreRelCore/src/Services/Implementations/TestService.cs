@@ -4,6 +4,7 @@ using CalreRel.Core.Models.UserResult;
 using CalreRel.Core.Rest.Interfaces;
 using CalreRel.Core.Services.Interfaces;
 using Acr.UserDialogs;
+using Flurl;
 using Flurl.Http;
 using System;
 using System.Net.Http;

@@ -18,6 +18,9 @@ namespace CalreRel.Core.Services.Implementations
     /// </summary>
     public class UserEventService : BaseService, IUserEventService
     {
+        private LiteDbService<UserEvent> _userEventDb;
+
+
         readonly string _userEventsApiUri;
 
         public UserEventService()

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using CalreRel.Core.Models.Assignments;
+using CalreRel.Core.Models.Books;
 
 namespace CalreRel.Core.Services.Interfaces
 {
@@ -27,5 +28,6 @@ namespace CalreRel.Core.Services.Interfaces
         /// Like GetAssignmentResult, but narrowed to a single test of the assignment.
         /// </summary>
         Task<AssignmentResultModel> GetAssignmentTestResult(int assignmentId, int testId, int studentId);
+        Task<List<AssignmentApiModel>> GetUserAssignments(AssignmentFilter filter);
     }
 }

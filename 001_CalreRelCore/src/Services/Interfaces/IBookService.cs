@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CalreRel.Core.Models.Books;
 using CalreRel.Core.Models.Common;
 using CalreRel.Core.Models.Solution;
 using System.Collections.ObjectModel;
@@ -37,5 +38,12 @@ namespace CalreRel.Core.Services.Interfaces
         void ClearAllOfflineBooks();
         void ClearOfflineBook(int bookId);
         bool IsBookDownloaded(int bookId);
+        Task<SolutionModel> GetQSolution(int questionId);
+        Task<BookActivityModel> GetBookActivityAsync(int activityId);
+        Task<BookModel> GetBookAsync(int bookId);
+        Task<BookModel> GetBookAsync(string uniqueId);
+        Task<PagedResult<BookModel>> GetBooksAsync(AppBookFilter filter);
+        Task<List<BookModel>> GetUserFavoriteBooks();
+        Task<List<SolutionModel>> GetTestSolutionsAsync(int testId, int? bookLetType = null);
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
+using CalreRel.Core.Models.CalculateScore;
 using CalreRel.Core.Models.UserResult;
 
 namespace CalreRel.Core.Services.Interfaces
@@ -9,5 +11,6 @@ namespace CalreRel.Core.Services.Interfaces
     public interface ICalculateScoreService
     {
         Task<ResultStatus> SaveCalculatedScore(UserExamResult userScore);
+        Task<List<CalculateScoreModel>> GetCalculateScoreModels(int classId);
     }
 }

@@ -16,5 +16,6 @@ namespace CalreRel.Core.Services.Interfaces
         Task<UserTestResultModel> SaveTestResult(UserTestResultModel examResult);
         Task<TestSolveModel> GetTestSolveModel(int testId);
         Task<string> GetQuestionImage(int questionId);
+        Task<TestModel> GetTestAsync(int testId);
     }
 }

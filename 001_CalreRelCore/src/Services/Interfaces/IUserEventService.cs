@@ -1,5 +1,8 @@
+using System;
 using System.Threading.Tasks;
 using System.Net.Http;
+using CalreRel.Core.Models.Events;
+using MvvmCross.ViewModels;
 
 namespace CalreRel.Core.Services.Interfaces
 {
@@ -9,5 +12,9 @@ namespace CalreRel.Core.Services.Interfaces
     public interface IUserEventService
     {
         Task<HttpResponseMessage> DeleteEvent(int eventId);
+        Task<MvxObservableCollection<UserEvent>> GetEventsOfSpecialDate(DateTime startDate, DateTime endDate);
+        Task<string> SaveEventToApi(UserEvent userEvent);
+        Task<MvxObservableCollection<UserEvent>> GetUserLastEvents();
+        Task<string> UpdateUserEvent(UserEvent userEvent);
     }
 }

@@ -17,6 +17,12 @@ namespace CalreRel.Core.ViewModels.Account
     /// </summary>
     public class ChangePasswordViewModel : BaseViewModel
     {
+        private IAccountService _accountService;
+        private string _confirmPassword;
+        private string _oldPassword;
+        private string _password;
+
+
         #region Constructor
         public ChangePasswordViewModel(IMvxNavigationService navigationService, IAccountService accountService)
         {

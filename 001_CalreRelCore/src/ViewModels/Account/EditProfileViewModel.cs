@@ -21,6 +21,14 @@ namespace CalreRel.Core.ViewModels.Account
     /// </summary>
     public class EditProfileViewModel : BaseViewModel<CurrentUser, bool>
     {
+        private IAccountService _accountService;
+        private string _email;
+        private string _firstName;
+        private string _lastName;
+        private SelectListItem _selectedUserGroup;
+        private ObservableCollection<SelectListItem> _userGroups;
+
+
         #region Constructor
         public EditProfileViewModel(IMvxNavigationService navigationService,
             IAccountService accountService,

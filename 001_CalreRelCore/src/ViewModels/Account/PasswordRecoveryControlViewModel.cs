@@ -15,6 +15,11 @@ namespace CalreRel.Core.ViewModels.Account
     /// </summary>
     public class PasswordRecoveryControlViewModel : BaseViewModel<PasswordResetModel>
     {
+        private IAccountService _accountService;
+        private string _code;
+        private string _email;
+
+
         public PasswordRecoveryControlViewModel(IMvxNavigationService navigationService,
             IAccountService accountService)
         {

@@ -16,6 +16,10 @@ namespace CalreRel.Core.ViewModels.Account
     /// </summary>
     public class PasswordRecoveryRequestViewModel : BaseViewModel
     {
+        private IAccountService _accountService;
+        private string _email;
+
+
         private MvxNotifyTask _passwordRecoverRequestTask;
 
         public PasswordRecoveryRequestViewModel(IMvxNavigationService navigationService,

@@ -13,6 +13,9 @@ namespace CalreRel.Core.ViewModels.Account
 {
     public class ProfileViewModel : BaseViewModel
     {
+        private IAccountService _accountService;
+
+
         public ProfileViewModel(IMvxNavigationService navigationService
                                                        , IWorkContext workContext
                                                        , IAccountService accountService

@@ -292,7 +292,7 @@ namespace CalreRel.Core.ViewModels.Account
                 // text goes into the localized alert.
                 if (!string.IsNullOrEmpty(result.access_token))
                 {
-                    _workContext.SaveCurrentUser(result, rememberLogin: true);
+                    _workContext.SaveCurrentUser(result, true);
                     // Users with no user groups are sent to choose a class instead of to the main
                     // page.
                     if (_workContext.CurrentUser.UserGroups != null && _workContext.CurrentUser.UserGroups.Any())

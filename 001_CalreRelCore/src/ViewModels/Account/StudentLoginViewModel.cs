@@ -19,6 +19,17 @@ namespace CalreRel.Core.ViewModels.Account
 {
     public partial class StudentLoginViewModel : BaseViewModel<LoginModel>
     {
+        private IAccountService _accountService;
+        private string _email;
+        private MvxNotifyTask _loadInitialDataTask;
+        private string _password;
+        private bool _rememberMe;
+        private SelectListItem _selectedSchool;
+        private string _studentNumber;
+        private bool _tab1Visible;
+        private bool _tab2Visible;
+
+
         public StudentLoginViewModel(IMvxNavigationService navigationService, IAccountService accountService, IWorkContext workContext)
         {
             _navigationService = navigationService;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using CalreRel.Core.AppContext;
 using CalreRel.Core.Enums;
-using CalreRel.Core.Extensions;
 using CalreRel.Core.Helpers;
 using CalreRel.Core.Models.ActivationCode;
 using CalreRel.Core.Models.Assignments;
@@ -317,7 +316,7 @@ namespace CalreRel.Core.ViewModels.Assignments
         {
             // ReportLink is appended to the base address unchanged. HasReport only checks that it
             // is non-empty.
-            await Browser.OpenAsync($"https://reports.example/{Assignment.ReportLink}");
+            await Xamarin.Essentials.Browser.OpenAsync($"https://reports.example/{Assignment.ReportLink}");
         });
 
         private bool _showSolveButton;

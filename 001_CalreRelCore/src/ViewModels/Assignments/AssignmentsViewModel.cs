@@ -16,6 +16,9 @@ namespace CalreRel.Core.ViewModels.Assignments
 {
     public class AssignmentsViewModel : BaseViewModel
     {
+        private IAssignmentService _assignmentService;
+
+
         public AssignmentsViewModel(IMvxNavigationService navigationService, IAssignmentService assignmentService, IWorkContext workContext)
         {
             _navigationService = navigationService;

@@ -14,6 +14,9 @@ namespace CalreRel.Core.ViewModels.BatchScan
 {
     public class BatchScanClassRoomsViewModel : BaseViewModel<BatchScanClassRoomsParam>
     {
+        private ISchoolManageService _schoolManageService;
+
+
         public BatchScanClassRoomsViewModel(IMvxNavigationService navigationService
            , ISchoolManageService schoolManageService)
         {

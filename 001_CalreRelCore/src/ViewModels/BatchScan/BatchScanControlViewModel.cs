@@ -21,6 +21,8 @@ namespace CalreRel.Core.ViewModels.BatchScan
 {
     public class BatchScanControlViewModel : BaseViewModel<BatchScanControlParam>
     {
+
+
         private readonly IBatchScanService _batchScanService;
 
         /// <summary>

@@ -21,6 +21,11 @@ namespace CalreRel.Core.ViewModels.BatchScan
 {
     public class BatchScanExamResultViewModel : BaseViewModel<BatchScanExamResultParam>
     {
+        private IBatchScanService _batchScanService;
+        private IBookService _bookService;
+        private IExamService _examService;
+
+
         public BatchScanExamResultViewModel(IMvxNavigationService navigationService, IExamService examService, IBookService bookService, IBatchScanService batchScanService)
         {
             _navigationService = navigationService;

@@ -9,6 +9,12 @@ namespace CalreRel.Core.ViewModels.Books
 {
     public partial class BookActivitiesViewModel : MvxViewModel<Tuple<BookActivityModel, int?>>
     {
+        private BookActivityModel _activity;
+        private int? _activityId;
+        private readonly IBookService _bookService;
+        private HtmlWebViewSource _htmlWebViewSource;
+        private MvxNotifyTask _loadInitialDataTask;
+
         public BookActivitiesViewModel(IBookService bookService)
         {
             _bookService = bookService;

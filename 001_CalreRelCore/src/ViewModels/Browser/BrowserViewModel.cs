@@ -10,6 +10,13 @@ namespace CalreRel.Core.ViewModels.Browser
 {
     public partial class BrowserViewModel : BaseViewModel<BrowserModel>
     {
+        private BrowserModel _browserModel;
+        private Func<bool> _canGoBack;
+        private Action _goBack;
+        private bool _goBackIsActive;
+        private Action _refresh;
+        private string _uri;
+
         public BrowserViewModel(IMvxNavigationService navigationService)
         {
             _navigationService = navigationService;

@@ -20,6 +20,14 @@ namespace CalreRel.Core.ViewModels.CalculateScore
 {
     public partial class CalculateScoreViewModel : MvxViewModel
     {
+        private ObservableCollection<CalculateScoreModel> _calculateScoreModels;
+        private ICalculateScoreService _calculateScoreService;
+        private int _itemCount;
+        private ObservableCollection<TryingExamLessonModel> _lessonsBySection;
+        private CalculateScoreModel _selectedScoreModel;
+        private ObservableCollection<TryingExamSectionModel> _tryingExamSections;
+
+
         public CalculateScoreViewModel(IMvxNavigationService navigationService, ICalculateScoreService calculateScoreService)
         {
             _navigationService = navigationService;

@@ -9,6 +9,8 @@ using CalreRel.Core.Models.UserResult;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using Xamarin.Forms;
+using TryingExamLessonModel = CalreRel.Core.Models.CalculateScore.TryingExamLessonModel;
+using TryingExamSectionModel = CalreRel.Core.Models.CalculateScore.TryingExamSectionModel;
 
 namespace CalreRel.Core.ViewModels.CalculateScore
 {

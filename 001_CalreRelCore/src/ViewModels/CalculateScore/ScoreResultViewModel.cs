@@ -14,6 +14,11 @@ namespace CalreRel.Core.ViewModels.CalculateScore
 {
     public partial class ScoreResultViewModel : MvxViewModel<UserExamResult, string>
     {
+        private readonly ICalculateScoreService _calculateScoreService;
+        private ObservableCollection<UserLessonStatistic> _userLessonStatistics;
+        private UserExamResult _userResult;
+        private ObservableCollection<UserScoreModel> _userScoreList;
+
         public ScoreResultViewModel(ICalculateScoreService calculateScoreService)
         {
             _calculateScoreService = calculateScoreService;

@@ -17,6 +17,16 @@ namespace CalreRel.Core.ViewModels.Events
 {
     public partial class EventsViewModel : MvxViewModel<DateTime>
     {
+        private IMvxNavigationService _navigationService;
+
+        private ObservableCollection<Grouping<DateTime,UserEventAppModel>> _eventsByDay;
+        private bool _isBusy;
+        private DateTime _nextWeekDate;
+        private DateTime _previousWeekDate;
+        private DateTime _selectedDate;
+        private IUserEventService _userEventService;
+
+
         public EventsViewModel(IMvxNavigationService navigationService, IUserEventService userEventService)
         {
             _navigationService = navigationService;

@@ -14,6 +14,9 @@ namespace CalreRel.Core.ViewModels.Exam
     /// </summary>
     public class ExamOpticalFormViewModel : BaseViewModel<TryingExamModel>
     {
+        private TryingExamModel _exam;
+
+
         public ExamOpticalFormViewModel(IMvxNavigationService navigationService)
         {
             // Replaced by the completed text once the exam is submitted.

@@ -10,6 +10,9 @@ namespace CalreRel.Core.ViewModels.ExamReports
 {
     public partial class ExamReportDetailViewModel : BaseViewModel<GeneralExamReportModel>
     {
+        private GeneralExamReportModel _generalExamReportModel;
+
+
         public ExamReportDetailViewModel(IMvxNavigationService navigationService)
         {
             _navigationService = navigationService;

@@ -10,6 +10,10 @@ namespace CalreRel.Core.ViewModels.ExamReports
 {
     public partial class ExamReportsViewModel : BaseViewModel
     {
+        private IStatisticsService _statisticsService;
+        private StudentGeneralReportModel _studentGeneralReportModel;
+
+
        
         public ExamReportsViewModel(IMvxNavigationService navigationService, IStatisticsService statisticsService)
         {

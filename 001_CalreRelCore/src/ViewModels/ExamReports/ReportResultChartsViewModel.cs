@@ -18,6 +18,10 @@ namespace CalreRel.Core.ViewModels.ExamReports
 {
     public partial class ReportResultChartsViewModel : BaseViewModel<List<UserExamTestResult>>
     {
+        private List<UserExamTestResult> _param;
+        private FlowObservableCollection<TryingExamResultModel> _resultCharts;
+
+
         public ReportResultChartsViewModel(IMvxNavigationService navigationService)
         {
             _navigationService = navigationService;

@@ -15,6 +15,13 @@ namespace CalreRel.Core.ViewModels.ExamReports
 {
     public partial class ReportResultDetailViewModel : BaseViewModel<ReportResultDetailParam>
     {
+        private IBookService _bookService;
+        private string _examName;
+        private ObservableCollection<Grouping<UserExamTestResult,QuestionStatsModel>> _groupedQuestions;
+        private bool _isExternalExam;
+        private bool _isSolutionAccessible;
+
+
         public ReportResultDetailViewModel(IMvxNavigationService navigationService, IBookService bookService)
         {
             _navigationService = navigationService;

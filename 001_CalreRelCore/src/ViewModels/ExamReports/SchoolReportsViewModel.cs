@@ -14,6 +14,11 @@ namespace CalreRel.Core.ViewModels.ExamReports
 {
     public partial class SchoolReportsViewModel : BaseViewModel
     {
+        private ClassRoomModel _classRoom;
+        private bool _includeUserReport;
+        private SelectExamModel _selectedExam;
+
+
         public SchoolReportsViewModel(IMvxNavigationService navigationService, IWorkContext workContext)
         {
             _navigationService = navigationService;
@@ -110,7 +115,7 @@ namespace CalreRel.Core.ViewModels.ExamReports
             
             // With no class chosen, classRoomId is sent empty. The booleans are written as "True"
             // or "False" by bool.ToString.
-            await Browser.OpenAsync(
+            await Xamarin.Essentials.Browser.OpenAsync(
                 $"{"https://portal.example"}/MepStatistics/ExportReportPdf/GetSchoolReport?"
                 + $"tryingExamId={SelectedExam.TryingExamId}"
                 + $"&includeUserReport={IncludeUserReport}"

@@ -17,6 +17,13 @@ namespace CalreRel.Core.ViewModels.ExamReports
 {
     public partial class ScoreChartsViewModel : BaseViewModel<List<LineChartModel>>
     {
+        private SKColor _average;
+        private SKColor _belowTheAverage;
+        private SKColor _betterThanAverage;
+        private MvxObservableCollection<UserScoreChartModel> _userScoreChartModels;
+        private List<LineChartModel> scoreChartModels;
+
+
         public ScoreChartsViewModel(IMvxNavigationService navigationService)
         {
             // These colours mark points above, near and below the chart's average.

@@ -41,6 +41,10 @@ namespace CalreRel.Core.ViewModels.Home
 {
     public class HomeViewModel : BaseViewModel
     {
+        // Row heights of the score and event lists on the home page (HomePage.xaml).
+        private const int ScoreRowHeight = 70;
+        private const int EventRowHeight = 55;
+
         private readonly IWorkContext _workContext;
         private readonly IHomePageService _homePageService;
         private readonly IExamService _tryingExamService;
@@ -315,7 +319,7 @@ namespace CalreRel.Core.ViewModels.Home
                 return;
             }
 
-            await Browser.OpenAsync(url);
+            await Xamarin.Essentials.Browser.OpenAsync(url);
         });
 
         #endregion Commands

@@ -11,6 +11,9 @@ namespace CalreRel.Core.ViewModels.Home
 {
     public class PublicHomeViewModel : BaseViewModel
     {
+        private IMainService _mainService;
+
+
         public PublicHomeViewModel(IMvxNavigationService navigationService, IWorkContext workContext, IMainService mainService)
         {
             _navigationService = navigationService;

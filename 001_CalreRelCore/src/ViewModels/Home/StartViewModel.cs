@@ -10,6 +10,8 @@ namespace CalreRel.Core.ViewModels.Home
 {
     public class StartViewModel : BaseViewModel
     {
+
+
         private LoginViewModel _loginViewModel;
         private SolutionListViewModel _solutionListViewModel;
         private MvxNotifyTask _loadInitialDataTask;

@@ -31,6 +31,8 @@ namespace CalreRel.Core.ViewModels.Main
 {
     public class LeftMenuViewModel : BaseViewModel
     {
+
+
         public LeftMenuViewModel (IMvxNavigationService navigationService, IWorkContext workContext)
         {
             _navigationService = navigationService ;

@@ -14,6 +14,8 @@ namespace CalreRel.Core.ViewModels.Main
 {
     public class MainViewModel : BaseViewModel<bool>
     {
+
+
         public MainViewModel(IMvxNavigationService navigationService, IWorkContext workContext)
         {
             this._navigationService = navigationService;

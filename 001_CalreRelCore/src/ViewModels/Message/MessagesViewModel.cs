@@ -19,6 +19,20 @@ namespace CalreRel.Core.ViewModels.Message
     /// </summary>
 	public partial class MessagesViewModel : BaseViewModel<int>
 	{
+	    private int _conversationId;
+	    private bool _fileSelected;
+	    private string _filterString;
+	    private bool _isNotFound;
+	    private bool _isRefreshing;
+	    private MessageModel _message;
+	    private string _messageContent;
+	    private ObservableCollection<MessageModel> _messages;
+	    private IMessageService _messageService;
+	    private FileResult _selectedFile;
+
+
+        public delegate void ScrollToBottomDelegate(MessageModel message);
+
         public event ScrollToBottomDelegate ScrollToBottomEvent; //scroll olayını tanımlıyoruz.
 
         //Servisleri aldığımiz constructor metodu
@@ -323,7 +337,7 @@ namespace CalreRel.Core.ViewModels.Message
 
         public async Task PreviewFile(string attachment)
         {
-            await Browser.OpenAsync("https://portal.example/" + attachment);
+            await Xamarin.Essentials.Browser.OpenAsync("https://portal.example/" + attachment);
         }
         #endregion
 

@@ -20,6 +20,8 @@ namespace CalreRel.Core.ViewModels.MobilOptik
     /// </summary>
     public class MobilOptikViewModel : BaseViewModel<object, OmrResult>
     {
+
+
         #region Definitions
 
         public delegate void SquareDetectedDelegate(Square square);

@@ -13,6 +13,14 @@ namespace CalreRel.Core.ViewModels.Notification
 {
     public partial class NotificationListViewModel : BaseViewModel
     {
+        private string _filterString;
+        private bool _isNotFound;
+        private bool _isRefreshing;
+        private NotificationModel _notification;
+        private ObservableCollection<NotificationModel> _notifications;
+        private INotificationService _notificationService;
+
+
         public NotificationListViewModel(INotificationService notificationService)
         {
             _notificationService = notificationService;

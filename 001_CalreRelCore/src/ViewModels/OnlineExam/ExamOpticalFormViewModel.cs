@@ -4,7 +4,6 @@ using CalreRel.Core.AppContext;
 using CalreRel.Core.Controls;
 using CalreRel.Core.Enums;
 
-using CalreRel.Core.Extensions;
 
 using CalreRel.Core.Models.Common;
 
@@ -261,7 +260,7 @@ public class ExamOpticalFormViewModel : BaseViewModel<OnlineExamModel>
                                     // end, for example at 15:00 for an exam ending at 14:00.
                                     if (Exam.IsHaveSpecialDate && Exam.ExamEndDate is not null && Exam.ExamEndDate > DateTime.Now)
                                     {
-                                        await _notificationService.SendNotification($"{Exam.Name} tamamlandı. Hemen giriş yap, sınav analizini ve sıralamanı gör.", sendTime: Exam.ExamEndDate.Value.AddHours(1));
+                                        await _notificationService.SendNotification($"{Exam.Name} tamamlandı. Hemen giriş yap, sınav analizini ve sıralamanı gör.", sendDate: Exam.ExamEndDate.Value.AddHours(1));
                                     }
                                     // The exam is marked completed before any navigation, so
                                     // listeners of the message see the new state.

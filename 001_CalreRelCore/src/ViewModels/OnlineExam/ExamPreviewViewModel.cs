@@ -508,7 +508,7 @@ namespace CalreRel.Core.ViewModels.OnlineExam
                                 // becomes "Deneme 1.pdf".
                                 path = await _downloadManager.DownloadFileAsync(Exam.DownloadUrlApp,
                                     Exam.Name + Path.GetExtension(Exam.DownloadUrlApp), progress: progress,
-                                    cancellationToken: cancellationTokenSource.Token);
+                                    token: cancellationTokenSource.Token);
                             }
                             catch (OperationCanceledException) { }
                             finally

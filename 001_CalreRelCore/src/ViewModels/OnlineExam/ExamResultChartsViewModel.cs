@@ -19,6 +19,10 @@ namespace CalreRel.Core.ViewModels.OnlineExam
 {
     public partial class ExamResultChartsViewModel : BaseViewModel<List<PreviewExamResultLessonModel>>
     {
+        private List<PreviewExamResultLessonModel> _param;
+        private FlowObservableCollection<TryingExamResultModel> _resultCharts;
+
+
         /// <summary>
         /// Partial class: the fields _navigationService, _param and _resultCharts used here are
         /// declared in the other part.

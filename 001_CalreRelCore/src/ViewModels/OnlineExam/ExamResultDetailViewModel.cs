@@ -1,3 +1,4 @@
+using MvvmHelpers;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
@@ -17,6 +18,10 @@ namespace CalreRel.Core.ViewModels.OnlineExam
 {
     public partial class ExamResultDetailViewModel : BaseViewModel<ObservableCollection<MvvmHelpers.Grouping<PreviewExamResultLessonModel, UserAnswerModel>>>
     {
+        private IBookService _bookService;
+        private ObservableCollection<Grouping<PreviewExamResultLessonModel,UserAnswerModel>> _groupedQuestions;
+
+
         public ExamResultDetailViewModel(IMvxNavigationService navigationService, IBookService bookService)
         {
             _navigationService = navigationService;

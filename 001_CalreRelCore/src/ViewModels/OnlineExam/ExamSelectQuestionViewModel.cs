@@ -2,12 +2,18 @@ namespace CalreRel.Core.ViewModels.OnlineExam {
     using CalreRel.Core.Models.OnlineExam;
     using MvvmCross.Navigation;
     using MvvmCross.ViewModels;
-    using System;
+    using MvvmHelpers;
+using System;
     using System.Collections.ObjectModel;
     using System.Windows.Input;
     using Xamarin.Forms;
 
     public partial class ExamSelectQuestionViewModel : BaseViewModel<Tuple<ObservableCollection<MvvmHelpers.Grouping<ExamSection, ExamQuestion>>, ExamQuestion, string>, ExamQuestion> {
+        private string _exam;
+        private ObservableCollection<Grouping<ExamSection,ExamQuestion>> _groupedQuestions;
+        private ExamQuestion _question;
+
+
 
         /// <summary>
         /// Partial class; _navigationService, _exam, _question and _groupedQuestions are not

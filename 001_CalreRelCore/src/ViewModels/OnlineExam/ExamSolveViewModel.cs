@@ -9,7 +9,6 @@ using CalreRel.Core.AppContext;
 using CalreRel.Core.Controls;
 using CalreRel.Core.Enums;
 using static CalreRel.Core.Logs;
-using CalreRel.Core.Localization;
 using CalreRel.Core.Models.ExamReport.Params;
 using CalreRel.Core.Models.OnlineExam;
 using CalreRel.Core.Models.Options;
@@ -27,6 +26,17 @@ namespace CalreRel.Core.ViewModels.OnlineExam
 {
     public partial class ExamSolveViewModel : BaseViewModel<Models.OnlineExam.OnlineExamModel>
     {
+        private ExamQuestion _currentQuestion;
+        private OnlineExamModel _exam;
+        private IExamService _examService;
+        private ObservableCollection<Grouping<ExamSection,ExamQuestion>> _groupedQuestions;
+        private INotificationService _notificationService;
+        private bool _questionHasNoImage;
+        private ImageSource _questionImageSource;
+        private TimerControl _timer;
+        private UserAnswers _userAnswers;
+
+
         public ExamSolveViewModel(IMvxNavigationService navigationService,
                                   IExamService examService,
                                   IWorkContext workContext,

@@ -3,6 +3,7 @@ using CalreRel.Core.Models.OnlineExam;
 using CalreRel.Core.Services.Interfaces;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
+using MvvmHelpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -15,6 +16,14 @@ namespace CalreRel.Core.ViewModels.OnlineExam
 {
     public partial class ExamsViewModel : BaseViewModel
     {
+        private List<OnlineExamModel> _allExamList;
+        private string _filterString;
+        private ObservableCollection<Grouping<string,OnlineExamModel>> _groupedExams;
+        private bool _isNotFound;
+        private bool _isRefreshing;
+        private IExamService _tryingExamService;
+
+
         public ExamsViewModel(IMvxNavigationService navigationService,
             IExamService tryingExamService)
         {

@@ -8,6 +8,10 @@ namespace CalreRel.Core.ViewModels.OnlineExam
 {
     public partial class OptikFormViewModel : BaseViewModel<Tuple<ExamSection, string>>
     {
+        private string _exam;
+        private ExamSection _section;
+
+
         public OptikFormViewModel(IMvxNavigationService navigationService)
         {
             _navigationService = navigationService;

@@ -16,6 +16,19 @@ namespace CalreRel.Core.ViewModels.Packages
 {
     public partial class PackageDetailViewModel : BaseViewModel<int>
     {
+        private bool _bookIsNotFound;
+        private ObservableCollection<PackageContentModel> _books;
+        private bool _isRefreshing;
+        private bool _onlineExamNotFound;
+        private ObservableCollection<PackageContentModel> _onlineExams;
+        private PackagesApiModel _package;
+        private PackageContentModel _packageContent;
+        private int _packageId;
+        private IPackagesService _packagesService;
+        private bool _videoLessonisNotFound;
+        private ObservableCollection<PackageContentModel> _videoLessons;
+
+
         public PackageDetailViewModel(IMvxNavigationService navigationService, IPackagesService packagesService)
         {
             _navigationService = navigationService;

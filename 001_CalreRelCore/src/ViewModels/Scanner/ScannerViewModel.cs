@@ -25,6 +25,15 @@ namespace CalreRel.Core.ViewModels.Scanner
 {
     public partial class ScannerViewModel : BaseViewModel<object, Result>
     {
+        private string _flashIcon;
+        private bool _isAnalyzing;
+        private bool _isFlashOn;
+        private bool _isScanning;
+        private Result _result;
+
+        private IMainService _mainService;
+
+
         public ScannerViewModel(IMvxNavigationService navigationService, IMainService mainService)
         {
             _navigationService = navigationService;
@@ -306,7 +315,7 @@ namespace CalreRel.Core.ViewModels.Scanner
                                 if (deserializeData != null)
                                 {
                                     using (UserDialogs.Instance.Loading("Yükleniyor"))
-                                        await Browser.OpenAsync(deserializeData.Uri, BrowserLaunchMode.SystemPreferred)
+                                        await Xamarin.Essentials.Browser.OpenAsync(deserializeData.Uri, BrowserLaunchMode.SystemPreferred)
                                             .ContinueWith(res =>
                                             {
                                                 return _navigationService.Close(this);

@@ -20,6 +20,9 @@ namespace CalreRel.Core.ViewModels.SchoolManagement
     /// </summary>
     public class AddStudentToClassRoomViewModel : BaseViewModel<int>
     {
+        private ISchoolManageService _schoolManageService;
+
+
         public AddStudentToClassRoomViewModel(IMvxNavigationService navigationService, IWorkContext workContext, ISchoolManageService schoolManageService)
         {
             _navigationService = navigationService;

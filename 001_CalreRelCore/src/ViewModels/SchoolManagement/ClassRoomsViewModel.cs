@@ -14,6 +14,13 @@ namespace CalreRel.Core.ViewModels.SchoolManagement
 {
     public partial class ClassRoomsViewModel : BaseViewModel
     {
+        private ClassRoomModel _classRoom;
+        private ObservableCollection<Grouping<string,ClassRoomModel>> _groupedClassRooms;
+        private bool _isNotFound;
+        private bool _isRefreshing;
+        private ISchoolManageService _schoolManageService;
+
+
         public ClassRoomsViewModel(IMvxNavigationService navigationService, ISchoolManageService schoolManageService)
         {
             _navigationService = navigationService;

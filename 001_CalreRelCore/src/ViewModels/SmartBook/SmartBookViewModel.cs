@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.IO;
 using FFImageLoading;
 using FFImageLoading.Cache;
-using CalreRel.Core.ViewModels.Exam;
 using CalreRel.Core.Models.Exam;
 using CalreRel.Core.Models.Test;
 using CalreRel.Core.Helpers;

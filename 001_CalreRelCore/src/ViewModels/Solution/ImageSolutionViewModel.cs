@@ -14,6 +14,9 @@ namespace CalreRel.Core.ViewModels.Solution
 	/// </summary>
 	public class ImageSolutionViewModel : BaseViewModel<Tuple<int, SolutionModel>>
 	{
+	    private IBookService _bookService;
+
+
 		#region Constructor
 
 		public ImageSolutionViewModel(

@@ -19,6 +19,9 @@ namespace CalreRel.Core.ViewModels.Solution
 	/// </summary>
 	public class QuestionPickerViewModel : BaseViewModel<SolutionTestModel>
 	{
+	    private IBookService _bookService;
+
+
 		#region Constructor
 
 		public QuestionPickerViewModel(
@@ -132,7 +135,7 @@ namespace CalreRel.Core.ViewModels.Solution
 			{
 				// ShowVideoUrl is passed as is; the launch options hide the title and ask for an
 				// adjacent window.
-				await Browser.OpenAsync(selectedQuestion.ShowVideoUrl, new BrowserLaunchOptions
+				await Xamarin.Essentials.Browser.OpenAsync(selectedQuestion.ShowVideoUrl, new BrowserLaunchOptions
 				{
 					LaunchMode = BrowserLaunchMode.SystemPreferred,
 					TitleMode = BrowserTitleMode.Hide,

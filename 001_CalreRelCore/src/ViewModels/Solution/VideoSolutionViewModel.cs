@@ -11,6 +11,9 @@ namespace CalreRel.Core.ViewModels.Solution
 {
     public class VideoSolutionViewModel : BaseViewModel<Tuple<int, SolutionModel>>
     {
+        private IBookService _bookService;
+
+
         public VideoSolutionViewModel(IBookService bookService,
             IMvxNavigationService navigationService)
         {

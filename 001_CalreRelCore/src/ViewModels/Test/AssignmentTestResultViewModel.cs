@@ -22,6 +22,9 @@ namespace CalreRel.Core.ViewModels.Test
     /// </summary>
     public class AssignmentTestResultViewModel : BaseViewModel<TestModel>
     {
+        private IAssignmentService _assignmentService;
+
+
         private TestModel _test;
 
         public AssignmentTestResultViewModel(IMvxNavigationService navigationService,

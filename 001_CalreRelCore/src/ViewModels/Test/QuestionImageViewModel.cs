@@ -12,6 +12,10 @@ namespace CalreRel.Core.ViewModels.Test
     /// </summary>
     public class QuestionImageViewModel : BaseViewModel<int>
     {
+        private string _questionImage;
+        private ITestService _testService;
+
+
         private int _questionId;
 
         public QuestionImageViewModel(IMvxNavigationService navigationService,

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Acr.UserDialogs;
-using CalreRel.Core.Extensions;
 using CalreRel.Core.Messenger;
 using CalreRel.Core.Models.Exam;
 using CalreRel.Core.Models.Solution;

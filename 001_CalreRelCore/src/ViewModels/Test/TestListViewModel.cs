@@ -1,7 +1,6 @@
 using CalreRel.Core.AppContext;
 using CalreRel.Core.Enums;
 using CalreRel.Core.Helpers;
-using CalreRel.Core.Localization;
 using CalreRel.Core.Messenger;
 using CalreRel.Core.Models.Common;
 using CalreRel.Core.Models.Test;
@@ -27,7 +26,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Device = Xamarin.Forms.Device;
-using IPlatformInformation = CalreRel.Core.Services.Interfaces.IPlatformInformation;
 using TestModel = CalreRel.Core.Models.Test.TestModel;
 
 namespace CalreRel.Core.ViewModels.Test

@@ -18,6 +18,10 @@ namespace CalreRel.Core.ViewModels.Test
 {
     public class TestResultViewModel : BaseViewModel<Tuple<TestModel, UserTestResultModel>>
     {
+        private IBookService _bookService;
+        private ITestService _testService;
+
+
         public TestResultViewModel(IMvxNavigationService navigationService, IBookService bookService,
             ITestService testService)
         {
@@ -195,7 +199,7 @@ namespace CalreRel.Core.ViewModels.Test
         {
             // Depends on Prepare having set Result. The report opens through the
             // Xamarin.Essentials browser.
-            get { return new Command(async () => { await Browser.OpenAsync(Result.ResultReportUrl); }); }
+            get { return new Command(async () => { await Xamarin.Essentials.Browser.OpenAsync(Result.ResultReportUrl); }); }
         }
     }
 }

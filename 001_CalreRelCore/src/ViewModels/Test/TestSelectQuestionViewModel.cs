@@ -14,6 +14,8 @@ namespace CalreRel.Core.ViewModels.Test
     /// </summary>
     public class TestSelectQuestionViewModel : BaseViewModel<System.Tuple<ObservableCollection<QuestionModel>, QuestionModel, string>, QuestionModel>
     {
+
+
         public TestSelectQuestionViewModel(IMvxNavigationService navigationService)
         {
             _navigationService = navigationService;

@@ -18,6 +18,20 @@ namespace CalreRel.Core.ViewModels.UserStatistics
 {
     public partial class UserResultsViewModel : BaseViewModel<UserResultsParam>
     {
+        private ObservableCollection<SelectListItem> _classes;
+        private bool _initCompleted;
+        private bool _isNotFound;
+        private bool _isRefreshing;
+        private ObservableCollection<SelectListItem> _lessons;
+        private UserResultsParam _param;
+        private SelectListItem _selectedClass;
+        private SelectListItem _selectedLesson;
+        private IStatisticsService _statisticsService;
+        private ITestService _testService;
+        private UserTestResultModel _userTestResult;
+        private List<UserTestResultModel> _userTestResults;
+
+
         public UserResultsViewModel(
             IMvxNavigationService navigationService,
             IStatisticsService statisticsService,

@@ -19,6 +19,20 @@ namespace CalreRel.Core.ViewModels.UserStatistics
 {
     public partial class UserStatisticsViewModel : BaseViewModel
     {
+        private readonly SKColor _average = SKColor.Parse("#F8C238");
+        private readonly SKColor _belowTheAverage = SKColor.Parse("#F94113");
+        private readonly SKColor _betterThanAverage = SKColor.Parse("#3F6E1B");
+        private MvxObservableCollection<ExamCategoryModel> _scoreExamCategories;
+        private ExamCategoryModel _selectedNetExamCategory;
+        private ExamCategoryModel _selectedScoreExamCategory;
+        private readonly IExamService _tryingExamService;
+        private MvxObservableCollection<UserExamResult> _userExamResults;
+        private MvxObservableCollection<UserNetChartModel> _userNetChartModel;
+        private MvxObservableCollection<UserNetChartModel> _userNetCharts;
+        private MvxObservableCollection<ExamCategoryModel> _userNetExamCategories;
+        private MvxObservableCollection<UserScoreChartModel> _userScoreChartModels;
+        private MvxObservableCollection<UserScoreChartModel> _userScoreCharts;
+
         public UserStatisticsViewModel(IMvxNavigationService navigationService, IExamService tryingExamService,
             IWorkContext workContext)
         {

@@ -15,6 +15,14 @@ namespace CalreRel.Core.ViewModels.VideoLessons
 {
     public partial class VideoLessonListViewModel : BaseViewModel
     {
+        private IActivationCodeService _activationCodeService;
+        private bool _isNotFound;
+        private bool _isRefreshing;
+        private IVideLessonService _videLessonService;
+        private VideoLessonModel _videoLesson;
+        private ObservableCollection<VideoLessonModel> _videoLessons;
+
+
         public VideoLessonListViewModel(IMvxNavigationService navigationService,IVideLessonService videLessonService, IActivationCodeService activationCodeService)
         {
             _navigationService = navigationService;

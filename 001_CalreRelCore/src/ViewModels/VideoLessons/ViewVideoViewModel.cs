@@ -11,6 +11,15 @@ namespace CalreRel.Core.ViewModels.VideoLessons
 {
     public partial class ViewVideoViewModel : BaseViewModel<Tuple<int,int>>
     {
+        private bool _isNotFound;
+        private bool _isRefreshing;
+        private string _secretViewLink;
+        private int _videLessonId;
+        private IVideLessonService _videLessonService;
+        private VideoLessonItemModel _video;
+        private int _videoId;
+
+
         public ViewVideoViewModel(IVideLessonService videLessonService, IMvxNavigationService navigationService, IWorkContext workContext)
         {
             _videLessonService = videLessonService;

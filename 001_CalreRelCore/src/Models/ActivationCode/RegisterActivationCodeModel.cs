@@ -1,0 +1,7 @@
+namespace CalreRel.Core.Models.ActivationCode
+{
+    public class RegisterActivationCodeModel
+    {
+        public string Code { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace CalreRel.Core.Models.Assignments.Params
+{
+    public class AssignmentResultParam
+    {
+        public int AssignmentId { get; set; }
+        public int StudentId { get; set; }
+        public int TestId { get; set; }
+    }
+}

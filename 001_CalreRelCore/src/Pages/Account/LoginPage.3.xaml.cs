@@ -31,5 +31,21 @@ namespace CalreRel.Core.Pages.Account
         {
             ViewModel.LoginCommand.Execute(null);
         }
+
+        private void ShowPass(object sender, System.EventArgs e)
+        {
+            // The show and hide buttons overlap in the same bounds, so exactly one must stay
+            // visible.
+            passwordEntry.IsPassword = false;
+            showPass.IsVisible = false;
+            hidePass.IsVisible = true;
+        }
+
+        void HidePass(object sender, System.EventArgs e)
+        {
+            passwordEntry.IsPassword = true;
+            showPass.IsVisible = true;
+            hidePass.IsVisible = false;
+        }
     }
 }

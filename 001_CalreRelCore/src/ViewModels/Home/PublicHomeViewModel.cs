@@ -19,6 +19,8 @@ namespace CalreRel.Core.ViewModels.Home
             _navigationService = navigationService;
             _workContext = workContext;
             _mainService = mainService;
+            // The settings sync at start ends with "settingsupdated"; the shortcut follows it.
+            Xamarin.Forms.MessagingCenter.Subscribe<Messenger.BoolMessage>(this, "settingsupdated", sender => RaisePropertyChanged(() => ShowSolutionsEveryone));
         }
         /// <summary>
         /// This is read from Settings on each access and raises no change notification, so a later

@@ -4,5 +4,6 @@ namespace CalreRel.Core.Models.Messaging
     public class ConversationModel
     {
         public int Id { get; set; }
+        public string Title { get; set; }
     }
 }

@@ -1,0 +1,189 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using CalreRel.Server;
+using SkiaSharp;
+using Xunit;
+using ZXing;
+using ZXing.QrCode;
+
+namespace CalreRel.Tests.Jobs
+{
+    public class HomeTests
+    {
+        const string Ali = "ali.demir@calrerel.test", AliPassword = "ogrenci1";
+
+        /// <summary>A PNG photo of a QR code holding <paramref name="text"/>, written with ZXing's writer.</summary>
+        public static string QrPhoto(AppOnPhone app, string text)
+        {
+            var pixels = new BarcodeWriterPixelData { Format = BarcodeFormat.QR_CODE, Options = new QrCodeEncodingOptions { Width = 300, Height = 300, Margin = 2 } }.Write(text);
+            using var bitmap = new SKBitmap(new SKImageInfo(pixels.Width, pixels.Height, SKColorType.Bgra8888, SKAlphaType.Premul));
+            System.Runtime.InteropServices.Marshal.Copy(pixels.Pixels, 0, bitmap.GetPixels(), pixels.Pixels.Length);
+            string path = Path.Combine(app.DataDir, "qr-" + Guid.NewGuid().ToString("N") + ".png");
+            using (var file = File.Create(path)) bitmap.Encode(file, SKEncodedImageFormat.Png, 100);
+            return path;
+        }
+
+        [Fact]
+        public async Task HomeShowsTheServedSectionsAndDeletesAScore()   // J13
+        {
+            await using var app = await AppOnPhone.Start();
+            app.State.UserEvents.Add(new UserEvent { Id = 9, UserId = 4, Name = "Fen deneyi", StartDate = DateTime.Today.AddHours(23) });
+
+            var home = await app.SignIn(Ali, AliPassword);
+
+            Assert.Contains("button: QR Kod Okut", home);
+            Assert.Contains("Deneme sınavı sonuçları açıklandı", home);
+            Assert.Contains("LGS Deneme 2 | LGS:436", home);
+            Assert.Contains("row: Fen deneyi", home);
+            Assert.Contains("row: LGS Matematik Soru Bankası", home);
+
+            await app.Do("tap 24");   // "Sil" on the second (older) result
+            var screen = await app.Do("1");
+            Assert.Contains("Sınav sonucu silindi.", screen);
+            Assert.DoesNotContain("LGS Deneme 1", screen);
+            Assert.Single(app.State.UserExamResults, r => r.UserId == 4);
+        }
+
+        [Fact]
+        public async Task NewsListOpensTheDetail()   // J14
+        {
+            await using var app = await AppOnPhone.Start();
+            await app.SignIn(Ali, AliPassword);
+
+            var list = await app.Do("tap \"Tümünü Gör\"");
+            Assert.Contains("Kütüphane saatleri değişti", list);
+
+            var detail = await app.Do("tap \"Kütüphane saatleri değişti\"");
+            Assert.Contains("hafta sonu da 10.00-16.00", detail);
+        }
+
+        [Fact]
+        public async Task QrPhotoOpensTheCodesContentAndAnUnknownCodeIsRefused()   // J22
+        {
+            await using var app = await AppOnPhone.Start();
+            await app.SignIn(Ali, AliPassword);
+
+            await app.Do("tap \"QR Kod Okut\"");
+            await app.Do("tap \"Kamera\"");
+            var unknown = await app.Do(QrPhoto(app, "CR-YOK-99"));
+            Assert.Contains("Kod ile ilişkili herhangi bir içerik bulunamadı.", unknown);
+
+            await app.Do("tap \"Kamera\"");
+            var news = await app.Do(QrPhoto(app, "CR-HABER-1"));
+            Assert.Contains("8. sınıflar deneme sınavının sonuçları yayımlandı.", news);
+            Assert.DoesNotContain("button: Kamera", news);
+        }
+
+        [Fact]
+        public async Task NotificationsAreReadDeletedAndCleared()   // J29, reached by a push without payload (J40)
+        {
+            await using var app = await AppOnPhone.Start();
+            await app.SignIn(Ali, AliPassword);
+
+            var list = await app.Do("push open {\"title\":\"Bildirim\",\"body\":\"Yeni bildiriminiz var\"}");
+            Assert.Contains("Yeni bildiriminiz var", list);
+            Assert.Contains("Ödev hatırlatma", list);
+
+            var opened = await app.Do("tap \"Ödev hatırlatma\"");
+            Assert.Contains("Matematik ödevinin son günü yarın.", opened);
+            Assert.True(app.State.Notifications.Single(n => n.Id == 1).IsRead);
+
+            await app.Do("tap \"Tümü Okundu\"");
+            Assert.All(app.State.Notifications.Where(n => n.UserId == 4), n => Assert.True(n.IsRead));
+
+            await app.Do("tap \"Tüm Bildirimleri Sil\"");
+            var cleared = await app.Do("1");
+            Assert.DoesNotContain(app.State.Notifications, n => n.UserId == 4);
+            Assert.DoesNotContain("Ödev hatırlatma", cleared);
+            Assert.Contains(app.State.Notifications, n => n.UserId == 5);
+        }
+
+        [Fact]
+        public async Task MessagesAreSentWithAFileAndAConversationIsLeft()   // J30, reached by a push (J40)
+        {
+            await using var app = await AppOnPhone.Start();
+            await app.SignIn(Ali, AliPassword);
+
+            var conversations = await app.Do("push {\"title\":\"Mesaj\",\"body\":\"Yeni mesaj\",\"data\":{\"Messages\":\"\"}}");
+            Assert.Contains("Matematik - 8. Sınıf", conversations);
+
+            var thread = await app.Do("tap \"Matematik - 8. Sınıf\"");
+            Assert.Contains("Yarınki derse pergel getirin.", thread);
+
+            await app.Do("type \"Mesaj\" Pergelim hazır.");
+            string file = Path.Combine(app.DataDir, "odev.pdf");
+            File.WriteAllText(file, "%PDF-1.4");
+            await app.Do("tap 7");   // the attach button
+            await app.Do(file);
+            var sent = await app.Do("tap 9");   // send (the file name line came in above)
+            var stored = app.State.ConversationMessages.Last();
+            Assert.Equal(("Pergelim hazır.", 4), (stored.Content, stored.SenderId));
+            Assert.EndsWith("/odev.pdf", stored.Attachment);
+            Assert.Contains("Pergelim hazır.", sent);
+
+            await app.Do("tap \"Sohbetten Ayrıl\"");
+            await app.Do("1");
+            Assert.DoesNotContain(4, app.State.Conversations.Single(c => c.Id == 1).UserIds);
+        }
+
+        [Fact]
+        public async Task PushOpensTheScreenOfItsKeyAndShowsItsBody()   // J40
+        {
+            await using var app = await AppOnPhone.Start();
+            await app.SignIn(Ali, AliPassword);
+
+            var screen = await app.Do("push open {\"title\":\"Haber\",\"body\":\"Yeni bir haber yayımlandı\",\"data\":{\"News\":\"1\"}}");
+
+            Assert.Contains("Yeni bir haber yayımlandı", screen);
+            Assert.Contains("Kütüphane saatleri değişti", screen);
+        }
+
+        [Fact]
+        public async Task SettingsFromTheServerHideTheQrButtonOnRefresh()   // J41
+        {
+            await using var app = await AppOnPhone.Start();
+            Assert.Contains("button: QR Kod Okut", await app.SignIn(Ali, AliPassword));
+
+            app.State.AppSettings["ShowQrCodeOnHome"] = false;
+            var screen = await app.Do("tap \"pull to refresh\"");
+
+            Assert.DoesNotContain("QR Kod Okut", screen);
+            Assert.Contains("button: Mobil Optik", screen);
+        }
+
+        [Fact]
+        public async Task OfflineTheHomeShowsWhatWasLoadedOnline()   // J43
+        {
+            await using var app = await AppOnPhone.Start();
+            await app.SignIn(Ali, AliPassword);
+            app.State.News.Clear();
+
+            await app.Do("offline");
+            var asked = await app.Do("tap \"pull to refresh\"");
+            Assert.Contains("İnternet bağlantısı yok.", asked);
+            var screen = await app.Do("2");   // Çevrimdışı Devam Et
+
+            Assert.Contains("Deneme sınavı sonuçları açıklandı", screen);
+            Assert.Contains("LGS Deneme 2", screen);
+        }
+
+        [Fact]
+        public async Task ErrorsAreLoggedOnlineAndDroppedOffline()   // J45
+        {
+            await using var app = await AppOnPhone.Start();
+            await app.SignIn(Ali, AliPassword);
+            app.State.AccessTokens.Clear();   // the server no longer knows the session
+
+            await app.Do("tap \"pull to refresh\"");
+            Assert.Contains(app.State.ErrorLogs, l => l.Message.Contains("401") && l.Message.Contains("Telefon : CalreRel"));
+
+            int logged = app.State.ErrorLogs.Count;
+            await app.Do("2");
+            await app.Do("offline");
+            await app.Do("tap \"pull to refresh\"");
+            Assert.Equal(logged, app.State.ErrorLogs.Count);
+        }
+    }
+}

@@ -38,6 +38,8 @@ namespace CalreRel.Device
             Constants.KVKKPage = Move(s_kvkk);
             Constants.ExplicitConsentPage = Move(s_consent);
             Constants.BaseUrl = api;
+            // The other hosts the code names, as the server stand-in serves them.
+            FFImageLoading.ImageService.MapUrl = url => url != null && url.StartsWith("https://content.example", StringComparison.Ordinal) ? web + "/content" + url.Substring(23) : url;
         }
 
         static string FirstSet(params string[] values)

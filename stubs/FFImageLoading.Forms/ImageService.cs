@@ -88,6 +88,9 @@ namespace FFImageLoading
         public static string GetCachePath(string url) => Path.Combine(CacheFolder,
             Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(url ?? ""))).ToLowerInvariant());
 
+        /// <summary>Phone hook: where a URL is fetched from (the phone points the app's other hosts at its server); the cache stays keyed by the URL.</summary>
+        public static Func<string, string> MapUrl { get; set; } = url => url;
+
         public TaskParameter LoadUrl(string url, TimeSpan? cacheDuration = null) =>
             new TaskParameter(this, url, cacheDuration);
 
@@ -106,7 +109,7 @@ namespace FFImageLoading
             var maxAge = duration ?? TimeSpan.FromDays(30);
             if (File.Exists(path) && File.GetLastWriteTimeUtc(path) + maxAge > DateTime.UtcNow)
                 return await File.ReadAllBytesAsync(path);
-            byte[] bytes = Uri.TryCreate(url, UriKind.Absolute, out var uri) && (uri.Scheme == "http" || uri.Scheme == "https")
+            byte[] bytes = Uri.TryCreate(MapUrl(url), UriKind.Absolute, out var uri) && (uri.Scheme == "http" || uri.Scheme == "https")
                 ? await Http.GetByteArrayAsync(uri)
                 : await File.ReadAllBytesAsync(uri?.IsFile == true ? uri.LocalPath : url);
             if (store)

@@ -34,9 +34,13 @@ namespace CalreRel.Tests
 
         public State State => (State)Server.Services.GetService(typeof(State));
 
+        // One port for the whole run: some services build their addresses from BaseUrl once per process.
+        static string s_url;
+
         public static async Task<AppOnPhone> Start()
         {
-            var server = ServerHost.Start("http://127.0.0.1:0");
+            var server = ServerHost.Start(s_url ?? "http://127.0.0.1:0");
+            s_url = server.Urls.First();
             var dataDir = Path.Combine(Path.GetTempPath(), "calrerel-test-" + Guid.NewGuid().ToString("N"));
             var phone = await Phone.Start(server.Urls.First() + "/api", dataDir);
             return new AppOnPhone(server, phone, dataDir);

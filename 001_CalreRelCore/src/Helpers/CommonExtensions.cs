@@ -238,7 +238,7 @@ namespace CalreRel.Core.Helpers
 
             return null;
         }
-        public static List<DbStrokes> GetStrokes(SmartBookViewModel vm)
+        public static List<DbStrokes> GetStrokes(this SmartBookViewModel vm)
         {
             var page = vm.SelectedPage.PageId;
             var isTestMode = vm.IsTestMode;

@@ -33,6 +33,7 @@ namespace CalreRel.Core.Pages.SmartBook
 		private readonly Stack<Models.Exam.SavedStrokes> deletedPaths = new Stack<Models.Exam.SavedStrokes>();
 		private List<Models.Exam.SavedStrokes> savedPaths = new List<Models.Exam.SavedStrokes>();
 		private float _strokeWidth = 4;
+		private ToolModes ToolMode { get; set; }
 
 		private float StrokeWidth
 		{

@@ -167,12 +167,12 @@ namespace CalreRel.Server
                 if (s.UserOf(c) is null) return Results.Unauthorized();
                 string id = await Req.Arg(c, "videoId");
                 var videos = s.VideoLessons.SelectMany(v => v.VideoLessonContentModels).SelectMany(x => x["VideoLessonItemModels"].AsArray()).ToList();
-                int i = videos.FindIndex(x => x["VideoId"]?.ToString() == id);
+                int i = videos.FindIndex(x => x["Id"]?.ToString() == id);   // the app asks by the item's Id
                 if (i < 0) return Results.NotFound(new { Message = "Video bulunamadı." });
                 var video = videos[i].DeepClone().AsObject();
                 video["IsCanWatch"] = JsonNode.Parse(System.Text.Json.JsonSerializer.Serialize(Result(true, new[] { "" }), Json.Options));
-                video["PreviousVideoId"] = i > 0 ? videos[i - 1]["VideoId"]?.DeepClone() : null;
-                video["NextVideoId"] = i + 1 < videos.Count ? videos[i + 1]["VideoId"]?.DeepClone() : null;
+                video["PreviousVideoId"] = i > 0 ? videos[i - 1]["Id"]?.DeepClone() : null;
+                video["NextVideoId"] = i + 1 < videos.Count ? videos[i + 1]["Id"]?.DeepClone() : null;
                 return Data(video);
             });
         }

@@ -1,20 +1,31 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Input;
+using CalreRel.Core.Models.Books;
+using CalreRel.Core.ViewModels.Books;
 using CalreRel.Core.ViewModels.Main;
+using MvvmCross;
+using MvvmCross.Navigation;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace CalreRel.Tests.Jobs
 {
+    /// <summary>Books and content: catalogue, reading, activities, browser, activation codes, packages, video lessons, smart books.</summary>
     public class BooksTests
     {
-        readonly ITestOutputHelper _out;
-        public BooksTests(ITestOutputHelper output) { _out = output; }
+        static async Task<AppOnPhone> Student()
+        {
+            var app = await AppOnPhone.Start();
+            await app.SignIn("ali.demir@calrerel.test", "ogrenci1");
+            return app;
+        }
 
         /// <summary>A side-menu entry that LeftMenuPage.xaml does not bind: its menu command, run as the menu would.</summary>
-        static async Task<string> MenuEntry(AppOnPhone app, Func<LeftMenuViewModel, System.Windows.Input.ICommand> entry)
+        static async Task<string> MenuEntry(AppOnPhone app, Func<LeftMenuViewModel, ICommand> entry)
         {
             await app.Phone.OnMain(() =>
             {
@@ -25,26 +36,144 @@ namespace CalreRel.Tests.Jobs
             return await app.Do("show");
         }
 
-        async Task<string> Do(AppOnPhone app, string cmd) { var s = await app.Do(cmd); _out.WriteLine("> " + cmd + "\n" + s); return s; }
+        static async Task<string> Books(AppOnPhone app)
+        {
+            await app.Do("menu");
+            return await app.Do("tap Kitaplar");
+        }
 
         [Fact]
-        public async Task Explore()
+        public async Task CatalogueIsGroupedSearchedAndOpensABookToBuyAndShare()
         {
-            var j = "{\"Id\":2,\"VideoId\":12,\"Title\":\"EBOB ve EKOK\",\"Duration\":845,\"Code\":\"vd12\",\"IsCanWatch\":{\"Results\":[{\"Status\":1,\"Description\":\"\",\"RedirectUrl\":null}],\"ExtraData\":null,\"IsSuccess\":true,\"Status\":1,\"Description\":\"\",\"RedirectUrl\":null},\"PreviousVideoId\":11,\"NextVideoId\":13}";
-            try { Newtonsoft.Json.JsonConvert.DeserializeObject<CalreRel.Core.Models.VideoLessons.VideoLessonItemModel>(j); _out.WriteLine("deser ok"); } catch (Exception e) { _out.WriteLine(e.ToString()); }
-            await using var app = await AppOnPhone.Start();
-            await app.SignIn("ali.demir@calrerel.test", "ogrenci1");
-            _out.WriteLine(await MenuEntry(app, m => m.ShowActivationCodesCommand));
-            await Do(app, "tap 5");
-            await Do(app, "tap 4");
-            await Do(app, "show");
-            _out.WriteLine(await MenuEntry(app, m => m.ShowVideoLessonsCommand));
-            await Do(app, "tap \"LGS Matematik Video\"");
-            await Do(app, "tap \"EBOB\"");
-            _out.WriteLine(await MenuEntry(app, m => m.ShowSmartBooksViewModelCommand));
-            await Do(app, "tap \"Akıllı Kitap LGS\"");
-            await Do(app, "tap Sonraki");
-            await Do(app, "tap 4");
+            await using var app = await Student();
+
+            var list = await Books(app);
+            Assert.Contains("header: 8. Sınıf", list);
+            Assert.Contains("header: 6. Sınıf", list);
+            Assert.Contains("row: 6. Sınıf Fen Bilimleri Soru Bankası", list);
+
+            var found = await app.Do("type \"Kitabınızı Arayın\" türkçe");
+            Assert.Contains("row: LGS Türkçe Konu Anlatımlı", found);
+            Assert.DoesNotContain("Fen Bilimleri", found);
+
+            await app.Do("type \"Kitabınızı Arayın\" matematik");
+            var detail = await app.Do("tap \"LGS Matematik Soru Bankası\"");
+            Assert.Contains("row: Asal Çarpanlara Ayırma | 2", detail);
+            Assert.Contains("row: Üslü İfadeler | 6", detail);
+
+            Assert.Contains("opened: share: LGS Matematik Soru Bankası: " + app.State.ServerUrl + "/shop/lgs-matematik-soru-bankasi", await app.Do("tap 1"));
+
+            // J39: the shop opens in the in-app browser, which shares its address.
+            var shop = await app.Do("tap \"Kitabı Satın Al\"");
+            Assert.Contains("web: " + app.State.ServerUrl + "/shop/lgs-matematik-soru-bankasi", shop);
+            Assert.Contains("opened: share:", await app.Do("tap 4"));
         }
+
+        [Fact]
+        public async Task ABookIsReadPageByPageOrAsAFlipBook()
+        {
+            await using var app = await Student();
+            await Books(app);
+            await app.Do("tap \"LGS Matematik Soru Bankası\"");
+
+            var review = await app.Do("tap \"Kitabı İncele\"");
+            Assert.Contains("picker [Sayfa]: 1", review);
+            Assert.Contains("1. ile 3. sayfaları", review);
+            Assert.Contains("picker [Sayfa]: 2", await app.Do("tap \"\U000F0B2B\""));
+            Assert.Contains("picker [Sayfa]: 3", await app.Do("tap \"\U000F0B2B\""));
+            Assert.Contains("picker [Sayfa]: 2", await app.Do("tap \"\U000F0B29\""));
+
+            await app.Do("back");
+            await app.Do("back");
+            await app.Do("tap \"LGS Türkçe Konu Anlatımlı\"");
+            Assert.Contains("web: " + app.State.ServerUrl + "/digital/flipbook/2", await app.Do("tap \"Kitabı İncele\""));
+        }
+
+        [Fact]
+        public async Task ABookActivityShowsTheServedActivityPage()
+        {
+            await using var app = await Student();
+
+            // The QR scanner (no page in this build) opens it so; here with the activity's id.
+            await app.Phone.OnMain(() => Mvx.IoCProvider.Resolve<IMvxNavigationService>()
+                .Navigate<BookActivitiesViewModel, Tuple<BookActivityModel, int?>>(Tuple.Create((BookActivityModel)null, (int?)1)));
+            var screen = await app.Do("show");
+
+            Assert.Contains("== Kesir Modelleri Etkinliği ==", screen);
+            Assert.Contains("web: " + app.State.ServerUrl + "/digital/activities/1", screen);
+        }
+
+        [Fact]
+        public async Task ActivationCodesAreListedANewCodeIsRefusedAndAPackageOpens()
+        {
+            await using var app = await Student();
+
+            var list = await MenuEntry(app, m => m.ShowActivationCodesCommand);
+            Assert.Contains("482913 | Süresiz | LGS Matematik Soru Bankası", list);
+            Assert.Contains("119204 | 30.06.2023", list);
+
+            await app.Do("tap \"Kod Ekle\"");
+            Assert.Contains("Aktivasyon kodu geçersiz", await app.Do("111222"));
+            Assert.Equal(3, app.State.UserActivations.Count(a => a.UserId == 4));
+
+            Assert.Contains("Aktivasyon kodunuzun kullanım süresi dolmuş.", await app.Do("tap 5"));
+
+            // J35: a package code opens the package's contents.
+            var package = await app.Do("tap 4");
+            Assert.Contains("row: LGS Türkçe Konu Anlatımlı 8. Sınıf - Türkçe", package);
+            Assert.Contains("tab: Video Dersler", package);
+        }
+
+        [Fact]
+        public async Task VideoLessonsOpenTheirContentsAndTheVideoPage()
+        {
+            await using var app = await Student();
+
+            var list = await MenuEntry(app, m => m.ShowVideoLessonsCommand);
+            Assert.Contains("row: 6. Sınıf Fen Video Dersleri", list);
+            var contents = await app.Do("tap \"LGS Matematik Video Dersleri\"");
+            Assert.Contains("header: Üslü İfadeler", contents);
+            Assert.Contains("row: EBOB ve EKOK", contents);
+
+            var video = await app.Do("tap \"EBOB ve EKOK\"");
+            Assert.Contains("== EBOB ve EKOK ==", video);
+            Assert.Contains("web: https://lessons.example/VideoLessons/VideoLessonView/PreviewVideo?id=1&code=vd12&key=0a000000-0000-4000-8000-000000000004", video);
+        }
+
+        [Fact]
+        public async Task ASmartBookSavesPenStrokesKeepsLastPageAndFavouriteAndShowsAnswers()
+        {
+            await using var app = await Student();
+            await MenuEntry(app, m => m.ShowSmartBooksViewModelCommand);
+
+            Assert.Contains("label: Sayfa 1", await app.Do("tap \"Akıllı Kitap LGS Matematik\""));
+            await app.Do("tap Sonraki");
+            await app.Do("tap Kalem");
+            await app.Phone.OnMain(() =>
+            {
+                var canvas = Find<SKCanvasView>(app.Phone.CurrentPage);
+                canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Pressed, new SKPoint(10, 10), true));
+                canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Moved, new SKPoint(80, 90), true));
+                canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Released, new SKPoint(80, 90), false));
+            });
+            Assert.Contains("Çizimleriniz Kaydedildi", await app.Do("tap Kaydet"));
+
+            Assert.Contains("Kitap favorilere eklendi.", await app.Do("tap Favori"));
+            Assert.Contains(app.State.FavoriteBooks, f => f.UserId == 4 && f.BookId == 101);
+
+            // Test mode: the page's first question, its answer and solution.
+            var test = await app.Do("tap \"\U000F0756\"");
+            Assert.Contains("button: Cevap", test);
+            Assert.Contains("Doğru Cevap : B", await app.Do("tap Cevap"));
+            Assert.Contains("button: \U000F06D1", await app.Do("tap \"\U000F06D0\""));
+
+            await app.Do("tap Kapat");
+            var again = await app.Do("tap \"Akıllı Kitap LGS Matematik\"");
+            Assert.Contains("label: Sayfa 2", again);
+        }
+
+        static T Find<T>(Element root) where T : Element =>
+            root is T t ? t : root.LogicalChildren.Select(Find<T>).FirstOrDefault(x => x != null)
+                ?? (root is ContentPage p && p.Content != null ? Find<T>(p.Content) : null);
     }
 }

@@ -28,8 +28,6 @@ namespace CalreRel.Server
         public List<Conversation> Conversations { get; set; } = new();
         public List<ConversationMessage> ConversationMessages { get; set; } = new();
         public List<QrCode> QrCodes { get; set; } = new();
-        /// <summary>BookModel objects, each with the "UserId" whose favourite it is.</summary>
-        public List<JsonObject> FavoriteBooks { get; set; } = new();
         public List<UserExamResult> UserExamResults { get; set; } = new();
         public List<UserEvent> UserEvents { get; set; } = new();
 
@@ -148,10 +146,6 @@ namespace CalreRel.Server
                 string code = (await Req.Arg(c, "qrCode"))?.Trim();
                 return Data(s.QrCodes.FirstOrDefault(x => string.Equals(x.Code, code, StringComparison.OrdinalIgnoreCase)) ?? new QrCode { Code = code, QrCodeType = -1 });
             });
-
-            // E51
-            app.MapGet("/api/book/GetUserFavoriteBooks", (HttpContext c, State s) =>
-                s.UserOf(c) is not { } u ? Results.Unauthorized() : Data(s.FavoriteBooks.Where(b => (int?)b["UserId"] == u.Id)));
 
             // E72 (?recordCount=) and E70 (?guid= and the same as JSON): the user's own results.
             app.MapGet("/api/UserResult/GetUserTryingExamResults", async (HttpContext c, State s) =>

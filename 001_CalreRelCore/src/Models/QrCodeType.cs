@@ -1,8 +1,8 @@
 namespace CalreRel.Core
 {
     /// <summary>
-    /// What a QR code or an optical form's code stands for. SINAV, KITAPCIK and OD are the answer
-    /// sheet layouts the OMR reader knows (test, booklet exam, exam by section).
+    /// What a QR code or an optical form's code stands for. SINAV, KITAPCIK and OD are the OMR
+    /// reader's names of the answer sheet layouts it knows: a test, a practice exam and a book exam.
     /// </summary>
     public enum QrCodeType
     {
@@ -36,10 +36,10 @@ namespace CalreRel.Core
         Branch,
         Subject,
         Sinav,
-        SINAV,
-        KITAPCIK,
-        OD,
-        Activity,
+        SINAV = Test,
+        KITAPCIK = TryingExam,
+        OD = BookExam,
+        Activity = 33,
         News,
         Browser,
         VideoLesson,

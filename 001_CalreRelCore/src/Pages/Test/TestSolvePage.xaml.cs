@@ -17,6 +17,8 @@ namespace CalreRel.Core.Pages.Test
     {
         private SKCanvas canvas;
         private List<SavedStrokes> completedPaths;
+        private Dictionary<long, SKPath> temporaryPaths;
+        private bool IsEraserActive;
 
 
         private static Color selectedColor => Color.CornflowerBlue;

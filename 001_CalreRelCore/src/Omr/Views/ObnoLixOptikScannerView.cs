@@ -49,11 +49,19 @@ namespace CalreRel.Core.Omr.Views
         protected override void OnParentSet()
         {
             base.OnParentSet();
+            FindPage();
+        }
+
+        /// <summary>Follows the page the view is on (its layout may reach the page only later).</summary>
+        private void FindPage(object sender = null, System.ComponentModel.PropertyChangedEventArgs args = null)
+        {
+            if (args != null && args.PropertyName != nameof(Parent)) return;
             if (_page != null) { _page.Appearing -= OnAppearing; _page.Disappearing -= OnDisappearing; }
             Element e = this;
-            while (e != null && !(e is Page)) e = e.Parent;
+            while (e.Parent != null && !(e is Page)) { e.PropertyChanged -= FindPage; e = e.Parent; }
             _page = e as Page;
             if (_page != null) { _page.Appearing += OnAppearing; _page.Disappearing += OnDisappearing; }
+            else { e.PropertyChanged -= FindPage; e.PropertyChanged += FindPage; }
         }
 
         private void OnAppearing(object sender, EventArgs e) { _shown = true; Capture(); }

@@ -1,0 +1,257 @@
+// Book tests, their solutions and the mobile optical form (jobs J18, J19, J21): E38/E39 for the books
+// with solutions and their contents' tests, E54-E61 tests, results and solutions, E62 the optical-form
+// templates the phone's scanner reads against. Results are scored here from the tests' answer keys.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+namespace CalreRel.Server
+{
+    public class BookTestQuestion
+    {
+        public int QuestionId { get; set; }
+        public int QuestionNumber { get; set; }
+        public string CorrectAnswer { get; set; }
+        public double? Point { get; set; }
+        public string QuestionImageUrl { get; set; }
+        public string SolutionImageUrl { get; set; }
+        public string SolutionVideoUrl { get; set; }
+        public bool IsVideoApproved { get; set; }
+        public bool HasSolution => !string.IsNullOrEmpty(SolutionImageUrl) || IsVideoApproved;
+    }
+
+    public class BookTest
+    {
+        public int Id { get; set; }
+        public int BookId { get; set; }
+        public int ContentId { get; set; }
+        public string Title { get; set; }
+        public int? StartPageNumber { get; set; }
+        public int ChoiceCount { get; set; } = 5;
+        public bool IsTimeLimited { get; set; }
+        public string Duration { get; set; } = "00:30:00";
+        public bool AreSolutionsPublished { get; set; } = true;
+        public List<BookTestQuestion> Questions { get; set; } = new();
+    }
+
+    public class SolutionBookContent { public int Id { get; set; } public string Title { get; set; } public int? PageNo { get; set; } }
+
+    public class SolutionBook
+    {
+        public int BookId { get; set; }
+        public string BookName { get; set; }
+        public string ClassName { get; set; }
+        public string LessonName { get; set; }
+        public string CoverImageUrl { get; set; }
+        public bool HasSolution { get; set; } = true;
+        public List<SolutionBookContent> Contents { get; set; } = new();
+    }
+
+    /// <summary>A sheet layout: the QR text printed on it, the test it answers, sheet bounds and answer blocks (sheet units between the corner squares' centres).</summary>
+    public class OpticalForm
+    {
+        public string QrString { get; set; }
+        public int TestId { get; set; }
+        public int SheetBoundsWidth { get; set; }
+        public int SheetBoundsHeight { get; set; }
+        public List<Dictionary<string, int>> AnswerBlocks { get; set; } = new();
+    }
+
+    public class TestResult
+    {
+        public int Id { get; set; }
+        public int UserId { get; set; }
+        public int TestId { get; set; }
+        public string DurationText { get; set; }
+        public DateTime ResultDate { get; set; }
+        public Dictionary<int, string> Answers { get; set; } = new();   // question id -> the student's answer
+        public int Correct { get; set; }
+        public int Wrong { get; set; }
+        public int Empty { get; set; }
+        public double Net => Correct - Wrong / 4.0;
+    }
+
+    public partial class State
+    {
+        public List<SolutionBook> SolutionBooks { get; set; } = new();
+        public List<BookTest> BookTests { get; set; } = new();
+        public List<OpticalForm> OpticalForms { get; set; } = new();
+        public List<TestResult> TestResults { get; set; } = new();
+    }
+
+    public static partial class Api
+    {
+        static object TestOf(State s, BookTest t, User u) => new
+        {
+            t.Id, t.BookId, t.Title, t.StartPageNumber, t.ChoiceCount, t.IsTimeLimited, t.Duration,
+            Name = t.Title,
+            TestResultId = s.TestResults.LastOrDefault(r => r.TestId == t.Id && r.UserId == u.Id)?.Id,
+            HasAnySolution = t.Questions.Any(q => q.HasSolution),
+            Questions = t.Questions.Select(q => new { q.QuestionId, q.QuestionNumber, q.CorrectAnswer, q.Point, q.QuestionImageUrl, q.SolutionImageUrl, TestId = t.Id }),
+        };
+
+        static object SolutionOf(BookTestQuestion q) => new
+        {
+            q.QuestionId, q.QuestionNumber, Title = $"{q.QuestionNumber}. Soru", q.CorrectAnswer, CorrectAnswerStr = q.CorrectAnswer,
+            q.SolutionImageUrl, q.SolutionVideoUrl, ShowVideoUrl = q.SolutionVideoUrl, q.IsVideoApproved,
+            SolutionType = q.IsVideoApproved ? 20 : string.IsNullOrEmpty(q.SolutionImageUrl) ? 0 : 10,
+        };
+
+        /// <summary>A result as UserTestResultModel: counts, net, score out of 100, rank by net among the test's participants (each user's last result).</summary>
+        static object ResultOf(State s, TestResult r)
+        {
+            var t = s.BookTests.First(x => x.Id == r.TestId);
+            var book = s.SolutionBooks.FirstOrDefault(b => b.BookId == t.BookId);
+            var last = s.TestResults.Where(x => x.TestId == r.TestId).GroupBy(x => x.UserId).Select(g => g.Last()).ToList();
+            double score = Math.Round(Math.Max(0, r.Net) * 100.0 / Math.Max(1, t.Questions.Count), 2);
+            return new
+            {
+                r.Id, r.UserId, r.TestId, TestTitle = t.Title, BookName = book?.BookName,
+                BookContentName = book?.Contents.FirstOrDefault(c => c.Id == t.ContentId)?.Title,
+                QuestionCount = t.Questions.Count, r.DurationText, r.ResultDate,
+                CorrectAnswerCount = r.Correct, WrongAnswerCount = r.Wrong, NullAnswerCount = r.Empty, NetCount = r.Net,
+                TotalParticipants = last.Count, UserRank = last.Count(x => x.Net > r.Net) + 1,
+                Score = score, ScoreComment = score >= 70 ? "Çok iyi" : score >= 50 ? "İyi" : "Tekrar etmelisin",
+                HasSolution = t.Questions.Any(q => q.HasSolution),
+                UserAnswers = t.Questions.Select(q => new
+                {
+                    q.QuestionId, q.QuestionNumber, q.CorrectAnswer, q.Point, q.HasSolution,
+                    StudentAnswer = r.Answers.TryGetValue(q.QuestionId, out var a) ? a : null,
+                }),
+            };
+        }
+
+        static void MapBookTests(WebApplication app)
+        {
+            // E38: the books with solutions (the solutions page sends HasSolution), filtered by name.
+            app.MapPost("/api/book/getbooks", async (HttpContext c, State s) =>
+            {
+                if (s.UserOf(c) == null) return Results.Unauthorized();
+                var f = await Req.Body<Dictionary<string, System.Text.Json.JsonElement>>(c) ?? new();
+                string name = f.TryGetValue("Name", out var n) && n.ValueKind == System.Text.Json.JsonValueKind.String ? n.GetString() : null;
+                bool hasSolution = f.TryGetValue("HasSolution", out var h) && h.ValueKind == System.Text.Json.JsonValueKind.True;
+                var items = s.SolutionBooks.Where(b => (!hasSolution || b.HasSolution) && (string.IsNullOrWhiteSpace(name) || b.BookName.Contains(name.Trim(), StringComparison.CurrentCultureIgnoreCase)))
+                    .Select((b, i) => new { b.BookId, b.BookName, Title = b.BookName, b.ClassName, b.LessonName, GroupStr = b.ClassName, b.CoverImageUrl, b.HasSolution, DisplayOrder = i }).ToList();
+                return Data(new { Items = items, Page = 1, PageCount = 1, RecordCount = items.Count });
+            });
+
+            // E39: a book with its contents and each content's tests.
+            app.MapGet("/api/book/getbook", async (HttpContext c, State s) =>
+            {
+                if (s.UserOf(c) is not { } u) return Results.Unauthorized();
+                int? bookId = await Req.Int(c, "bookId");
+                var b = s.SolutionBooks.FirstOrDefault(x => x.BookId == bookId);
+                if (b == null) return Results.NotFound();
+                return Data(new
+                {
+                    b.BookId, b.BookName, Title = b.BookName, b.ClassName, b.LessonName, b.CoverImageUrl, b.HasSolution,
+                    Contents = b.Contents.Select(ct => new
+                    {
+                        ct.Id, ct.Title, ct.PageNo, IsRoot = false,
+                        Tests = s.BookTests.Where(t => t.BookId == b.BookId && t.ContentId == ct.Id).Select(t => TestOf(s, t, u)),
+                    }),
+                });
+            });
+
+            // E54: the contents of a book with their tests' solution state.
+            app.MapPost("/api/book/GetBookSolutionContents", async (HttpContext c, State s) =>
+            {
+                if (s.UserOf(c) == null) return Results.Unauthorized();
+                int? bookId = await Req.Int(c, "bookId");
+                var b = s.SolutionBooks.FirstOrDefault(x => x.BookId == bookId);
+                if (b == null) return Data(new object[0]);
+                return Data(b.Contents.Select((ct, i) => new
+                {
+                    ContentId = ct.Id, ContentName = ct.Title, StartPage = ct.PageNo, DisplayOrder = i,
+                    Tests = s.BookTests.Where(t => t.BookId == b.BookId && t.ContentId == ct.Id).Select(t => new
+                    {
+                        TestId = t.Id, TestName = t.Title, StartPage = t.StartPageNumber, t.AreSolutionsPublished,
+                    }),
+                }));
+            });
+
+            // E55: the solutions of a test's questions (none while they are not published).
+            app.MapPost("/api/book/gettestsolutions", async (HttpContext c, State s) =>
+            {
+                if (s.UserOf(c) == null) return Results.Unauthorized();
+                int? testId = await Req.Int(c, "testId");
+                var t = s.BookTests.FirstOrDefault(x => x.Id == testId);
+                if (t == null) return Data(new object[0]);
+                return Data(t.Questions.Select(q => t.AreSolutionsPublished ? SolutionOf(q)
+                    : new { q.QuestionId, q.QuestionNumber, Title = $"{q.QuestionNumber}. Soru" }));
+            });
+
+            // E56: one question's solution.
+            app.MapPost("/api/book/getquestionsolution", async (HttpContext c, State s) =>
+            {
+                if (s.UserOf(c) == null) return Results.Unauthorized();
+                int? id = await Req.Int(c, "questionId");
+                var q = s.BookTests.SelectMany(t => t.Questions).FirstOrDefault(x => x.QuestionId == id);
+                return q == null ? Results.NotFound() : Data(SolutionOf(q));
+            });
+
+            // E57 and E60: a test with its questions and the user's result id, if any.
+            foreach (var path in new[] { "/api/test/gettest", "/api/test/GetTestSolveModel" })
+                app.MapGet(path, async (HttpContext c, State s) =>
+                {
+                    if (s.UserOf(c) is not { } u) return Results.Unauthorized();
+                    int? testId = await Req.Int(c, "testId");
+                var t = s.BookTests.FirstOrDefault(x => x.Id == testId);
+                    return t == null ? Results.NotFound() : Data(TestOf(s, t, u));
+                });
+
+            // E59: stores the answers and scores them from the answer key (the app's counts are not trusted).
+            app.MapPost("/api/test/SaveUserTestResult", async (HttpContext c, State s) =>
+            {
+                if (s.UserOf(c) is not { } u) return Results.Unauthorized();
+                var body = await Req.Body(c);
+                var t = s.BookTests.FirstOrDefault(x => x.Id == (int?)body?["TestId"]);
+                if (t == null) return Results.BadRequest(new { Message = "Test bulunamadı." });
+                var r = new TestResult { Id = State.NextId(s.TestResults, x => x.Id), UserId = u.Id, TestId = t.Id, ResultDate = DateTime.Now, DurationText = (string)body["DurationText"] };
+                foreach (var a in body["UserAnswers"]?.AsArray() ?? new System.Text.Json.Nodes.JsonArray())
+                    if ((string)a?["StudentAnswer"] is { Length: > 0 } answer && (int?)a["QuestionId"] is int qid)
+                        r.Answers[qid] = answer;
+                foreach (var q in t.Questions)
+                    if (!r.Answers.TryGetValue(q.QuestionId, out var a)) r.Empty++;
+                    else if (a == q.CorrectAnswer) r.Correct++;
+                    else r.Wrong++;
+                s.TestResults.Add(r);
+                return Data(ResultOf(s, r));
+            });
+
+            // E58: a stored result, for its owner.
+            app.MapGet("/api/test/GetUserTestResult", async (HttpContext c, State s) =>
+            {
+                if (s.UserOf(c) is not { } u) return Results.Unauthorized();
+                int? id = await Req.Int(c, "testResultId");
+                var r = s.TestResults.FirstOrDefault(x => x.Id == id && x.UserId == u.Id);
+                return r == null ? Results.NotFound() : Data(ResultOf(s, r));
+            });
+
+            // E61: a question's image address, as a JSON string.
+            app.MapGet("/api/test/GetQuestionImage", async (HttpContext c, State s) =>
+            {
+                if (s.UserOf(c) == null) return Results.Unauthorized();
+                int? id = await Req.Int(c, "questionId");
+                var q = s.BookTests.SelectMany(t => t.Questions).FirstOrDefault(x => x.QuestionId == id);
+                return q == null ? Results.NotFound() : Data(q.QuestionImageUrl);
+            });
+
+            // E62: the sheet layout of a scanned QR text, with its test (EntityType 0 = Test); null for an unknown code.
+            app.MapGet("/api/opticalForm/GetOpticalForm", async (HttpContext c, State s) =>
+            {
+                if (s.UserOf(c) is not { } u) return Results.Unauthorized();
+                string qr = await Req.Arg(c, "qrString");
+                var f = s.OpticalForms.FirstOrDefault(x => x.QrString == qr);
+                var t = f == null ? null : s.BookTests.FirstOrDefault(x => x.Id == f.TestId);
+                if (t == null) return Data(null);
+                return Data(new
+                {
+                    EntityType = 0, Template = new { f.SheetBoundsWidth, f.SheetBoundsHeight }, f.AnswerBlocks, TestModel = TestOf(s, t, u),
+                });
+            });
+        }
+    }
+}

@@ -147,7 +147,7 @@ namespace CalreRel.Server
                 return Data(new
                 {
                     b.BookId, b.BookName, Title = b.BookName, b.ClassName, b.LessonName, b.CoverImageUrl, b.HasSolution,
-                    Contents = b.Contents.Select(ct => new
+                    BookContents = b.Contents.Select(ct => new
                     {
                         ct.Id, ct.Title, ct.PageNo, IsRoot = false,
                         Tests = s.BookTests.Where(t => t.BookId == b.BookId && t.ContentId == ct.Id).Select(t => TestOf(s, t, u)),

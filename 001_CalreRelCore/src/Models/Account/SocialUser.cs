@@ -13,5 +13,6 @@ namespace CalreRel.Core.Models.Account
         public string ProfilePicture { get; set; }
         public string ProviderSytemName { get; set; }
         public string AccessToken { get; set; }
+        public CalreRel.Core.Enums.ProjectRoles ProjectRole { get; set; }
     }
 }

@@ -318,5 +318,61 @@ namespace CalreRel.Core.Services.Implementations
                 return new ResultStatus().AddError("Bağlantı sağlanamadıği için işlem gerçekleştirilemedi.");
             }
         }
+
+        public async Task<ResultStatus> RegisterFacebookUser(FacebookUser user, Enums.ProjectRoles projectRole)
+        {
+            var model = new SocialUser
+            {
+                FirstName = user.FirstName,
+                LastName = user.LastName,
+                Name = user.Name,
+                Email = user.Email,
+                ProfilePicture = user.Picture.Data.Url,
+                ProviderSytemName = user.ProviderSytemName,
+                Id = user.Id,
+                AccessToken = user.AccessToken,
+                ProjectRole = projectRole
+            };
+            return await _restClient.MakeApiCall<ResultStatus>(_registerSocialUser, HttpMethod.Post, model);
+        }
+
+        public async Task<ResultStatus> RegisterGoogleUser(Plugin.GoogleClient.Shared.GoogleUser user, string accessToken, Enums.ProjectRoles projectRole)
+        {
+            var model = new SocialUser
+            {
+                FirstName = user.GivenName,
+                LastName = user.FamilyName,
+                Name = user.Name,
+                Email = user.Email,
+                ProfilePicture = user.Picture.AbsoluteUri,
+                ProviderSytemName = Constants.SocailAuthProviders.GoogleSystemName,
+                Id = user.Id,
+                AccessToken = accessToken,
+                ProjectRole = projectRole
+            };
+            return await _restClient.MakeApiCall<ResultStatus>(_registerSocialUser, HttpMethod.Post, model);
+        }
+
+        public async Task<ResultStatus> RegisterAppleUser(AppleSignIn.AppleAccount user, Enums.ProjectRoles projectRole)
+        {
+            string name = !String.IsNullOrEmpty(user.Name)? user.Name : (!String.IsNullOrEmpty(user.Email)? user.Email : "Apple");
+            // The surname is added only on the "Apple" fallback, which also matches a user whose
+            // actual name is "Apple".
+            string lastName = name == "Apple"? "Kullanıcısı" : "";
+            string fullName = name + " " + lastName;
+
+            var model = new SocialUser
+            {
+                FirstName = name,
+                LastName = lastName,
+                Name = fullName,
+                Email = string.IsNullOrEmpty(user.Email)? user.UserId+"@apple.com" : user.Email,
+                ProviderSytemName = Constants.SocailAuthProviders.AppleSystemName,
+                Id = user.UserId,
+                AccessToken = user.AccessToken,
+                ProjectRole = projectRole
+            };
+            return await _restClient.MakeApiCall<ResultStatus>(_registerSocialUser, HttpMethod.Post, model);
+        }
     }
 }

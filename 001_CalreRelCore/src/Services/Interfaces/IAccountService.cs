@@ -57,5 +57,8 @@ namespace CalreRel.Core.Services.Interfaces
         /// </summary>
         Task<SelectListItem> AddSchool(int districtId, string schoolName);
         Task<ResultStatus> DeleteAccount();
+        Task<ResultStatus> RegisterFacebookUser(FacebookUser user, Enums.ProjectRoles projectRole);
+        Task<ResultStatus> RegisterGoogleUser(Plugin.GoogleClient.Shared.GoogleUser user, string accessToken, Enums.ProjectRoles projectRole);
+        Task<ResultStatus> RegisterAppleUser(AppleSignIn.AppleAccount user, Enums.ProjectRoles projectRole);
     }
 }

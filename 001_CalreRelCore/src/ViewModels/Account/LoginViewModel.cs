@@ -7,6 +7,12 @@ using MvvmCross;
 using MvvmCross.Base;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
+using CalreRel.Core.Services;
+using CalreRel.Core.Helpers;
+using Newtonsoft.Json;
+using Plugin.FacebookClient;
+using Plugin.GoogleClient;
+using Plugin.GoogleClient.Shared;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -22,6 +28,7 @@ namespace CalreRel.Core.ViewModels.Account
         private readonly IMvxNavigationService _navigationService;
         private readonly IAccountService _accountService;
         private readonly IWorkContext _workContext;
+        private readonly IFacebookClient _facebookService;
 
         private MvxNotifyTask _loadInitialDataTask;
         private string _email;
@@ -40,6 +47,7 @@ namespace CalreRel.Core.ViewModels.Account
             _navigationService = navigationService;
             _accountService = accountService;
             _workContext = workContext;
+            _facebookService = CrossFacebookClient.Current;
         }
         #endregion
 
@@ -307,5 +315,226 @@ namespace CalreRel.Core.ViewModels.Account
                 ex.Log();
             }
         }
+
+        #region GoogleLogin
+        public ICommand GoogleLoginCommand => new Command(async () =>
+        {
+            if (await SelectProjectRole())
+            {
+                await LoginGoogleAsync();
+            }
+        });
+
+        private IGoogleClientManager _googleClientManager => CrossGoogleClient.Current;
+
+        public async Task LoginGoogleAsync()
+        {
+            _googleClientManager.OnLogin += OnLoginCompleted;
+            try
+            {
+                await _googleClientManager.LoginAsync();
+            }
+            catch (GoogleClientSignInNetworkErrorException)
+            {
+                await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied"), null, "Tamam");
+            }
+            catch (GoogleClientSignInCanceledErrorException)
+            {
+                await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied"), null, "Tamam");
+            }
+            catch (GoogleClientSignInInvalidAccountErrorException)
+            {
+                await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied"), null, "Tamam");
+            }
+            catch (GoogleClientSignInInternalErrorException)
+            {
+                await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied"), null, "Tamam");
+            }
+            catch (GoogleClientNotInitializedErrorException)
+            {
+                await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied"), null, "Tamam");
+            }
+            catch (GoogleClientBaseException googleEx)
+            {
+                await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied") + googleEx.Message, null, "Tamam");
+            }
+        }
+
+        private async void OnLoginCompleted(object sender, GoogleClientResultEventArgs<GoogleUser> loginEventArgs)
+        {
+            switch (loginEventArgs.Status)
+            {
+                case GoogleActionStatus.Completed:
+                    using (UserDialogs.Instance.Loading(T("loginpagemodel_loading_synchronizinginformation")))
+                    {
+                        var _result = await _accountService.RegisterGoogleUser(loginEventArgs.Data, Plugin.GoogleClient.CrossGoogleClient.Current.AccessToken, SelectedProjectRole);
+                        if (_result != null)
+                        {
+                            if (_result.IsSuccess)
+                            {
+                                await DoSocialLogin(_result.ExtraData);
+                            }
+                            else
+                            {
+                                await UserDialogs.Instance.AlertAsync(_result.Description, null, "Tamam");
+                                await _navigationService.NavigateToFirstPage();
+                            }
+                        }
+                        else
+                        {
+                            await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied"), null, "Tamam");
+                        }
+                    }
+
+                    break;
+
+                case GoogleActionStatus.Canceled:
+                    await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied"), null, "Tamam");
+                    break;
+
+                case GoogleActionStatus.Unauthorized:
+                    await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied"), null, "Tamam");
+                    break;
+
+                case GoogleActionStatus.Error:
+                    await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied"), null, "Tamam");
+                    break;
+
+                default:
+                    throw new ArgumentOutOfRangeException();
+            }
+
+            _googleClientManager.OnLogin -= OnLoginCompleted;
+        }
+        #endregion
+
+        #region FacebookLogin
+        public ICommand FacebookLoginCommand => new Command(async () =>
+        {
+            if (await SelectProjectRole())
+            {
+                await LoginFacebookAsync();
+            }
+        });
+
+        private async Task LoginFacebookAsync()
+        {
+            try
+            {
+
+                _facebookService.OnUserData += UserDataDelegate;
+
+                string[] fbRequestFields = { "email", "first_name", "picture", "last_name" };
+
+                string[] fbPermisions = { "email" };
+
+                var fbLoginResponse = await _facebookService.RequestUserDataAsync(fbRequestFields, fbPermisions, FacebookPermissionType.Read);
+
+                if (fbLoginResponse.Status == FacebookActionStatus.Canceled)
+                {
+                    UserDialogs.Instance.Alert(T("loginpagemodel_alert_sociallogindenied"), null, null);
+                }
+            }
+            catch (Exception ex)
+            {
+                ex.Log();
+            }
+        }
+
+        private async void UserDataDelegate(object sender, FBEventArgs<string> e)
+        {
+            switch (e.Status)
+            {
+                case FacebookActionStatus.Completed:
+                    var facebookProfile = await Task.Run(() => JsonConvert.DeserializeObject<FacebookUser>(e.Data));
+
+                    using (UserDialogs.Instance.Loading(T("loginpagemodel_loading_synchronizinginformation")))
+                    {
+                        var _accessToken = facebookProfile.AccessToken;
+
+                        var _Result = await _accountService.RegisterFacebookUser(facebookProfile, SelectedProjectRole);
+
+                        if (_Result.IsSuccess)
+                        {
+                            await DoSocialLogin(_Result.ExtraData);
+                        }
+                        else
+                        {
+                            await UserDialogs.Instance.AlertAsync(_Result.Description);
+                            await _navigationService.NavigateToFirstPage();
+                        }
+                    }
+
+                    break;
+
+                case FacebookActionStatus.Canceled:
+                    await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied"), null, "Tamam");
+                    await _navigationService.NavigateToFirstPage();
+                    break;
+
+                case FacebookActionStatus.Error:
+                    await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied"), null, "Tamam");
+                    await _navigationService.NavigateToFirstPage();
+                    break;
+
+                case FacebookActionStatus.Unauthorized:
+                    await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied"), null, "Tamam");
+                    await _navigationService.NavigateToFirstPage();
+                    break;
+
+                default:
+                    await _navigationService.NavigateToFirstPage();
+                    break;
+
+            }
+
+            _facebookService.OnUserData -= UserDataDelegate;
+        }
+        #endregion
+
+        #region AppleLogin
+
+        public ICommand AppleLoginCommand => new Command(async () =>
+        {
+            if (await SelectProjectRole())
+            {
+                await LoginAppleAsync();
+            }
+         });
+
+        private async Task LoginAppleAsync()
+        {
+            var account = await DependencyService.Get<IAppleSignInService>().SignInAsync();
+
+            if (string.IsNullOrEmpty(account.Email) && string.IsNullOrEmpty(account.UserId))
+            {
+                await UserDialogs.Instance.AlertAsync("Giriş işlemi tamamlanamadı.", null, "Tamam");
+            }            
+            else
+            {
+                using (UserDialogs.Instance.Loading(T("loginpagemodel_loading_synchronizinginformation")))
+                {
+                    var _result = await _accountService.RegisterAppleUser(account, SelectedProjectRole);
+                    if (_result != null)
+                    {
+                        if (_result.IsSuccess)
+                        {
+                            await DoSocialLogin(_result.ExtraData);
+                        }
+                        else
+                        {
+                            await UserDialogs.Instance.AlertAsync(_result.Description);
+                            await _navigationService.NavigateToFirstPage();
+                        }
+                    }
+                    else
+                    {
+                        await UserDialogs.Instance.AlertAsync(T("loginpagemodel_alert_sociallogindenied"), null, "Tamam");
+                    }
+                }
+            }
+        }
+
+        #endregion
     }
 }

@@ -40,6 +40,9 @@ namespace Xamarin.Forms.Platform.Android
 
         public event Action<Exception> UnhandledException;
 
+        /// <summary>Set by the phone: true while its network is off; HTTP requests then fail as on a phone without a connection.</summary>
+        public Func<bool> NetworkDown { get; set; }
+
         /// <summary>Queues work for the main thread (Android's Handler.Post).</summary>
         public void Post(Action action)
         {
@@ -181,6 +184,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 var activity = Activity.Current;
                 if (activity == null) return;
+                if (e.Key.EndsWith(".Start", StringComparison.Ordinal) && _owner.NetworkDown?.Invoke() == true)
+                    throw new System.Net.Http.HttpRequestException("Network is unreachable");
                 if (e.Key.EndsWith(".Start", StringComparison.Ordinal)) _open.AddOrUpdate(activity, _owner.BeginWork());
                 else if (e.Key.EndsWith(".Stop", StringComparison.Ordinal) && _open.TryGetValue(activity, out var mark))
                 {

@@ -79,6 +79,7 @@ namespace CalreRel.Device
             s_current = phone;
             phone._onError = e => phone.Record(e);
             Forms.MainThread.UnhandledException += phone._onError;
+            Forms.MainThread.NetworkDown = () => Essentials.NetworkAccess != Xamarin.Essentials.NetworkAccess.Internet;
             Essentials.PickFile = phone.AskFile;
             await Forms.MainThread.InvokeAsync(() => { CultureInfo.CurrentCulture = culture; CultureInfo.CurrentUICulture = culture; }).ConfigureAwait(false);
             phone.Mark();

@@ -26,6 +26,8 @@ namespace CalreRel.Tests
             DataDir = dataDir;
         }
 
+        private static int s_port;
+
         public WebApplication Server { get; }
 
         public Phone Phone { get; }
@@ -36,7 +38,9 @@ namespace CalreRel.Tests
 
         public static async Task<AppOnPhone> Start()
         {
-            var server = ServerHost.Start("http://127.0.0.1:0");
+            // The same port for every test of the run: services keep Constants.BaseUrl in static fields.
+            var server = ServerHost.Start($"http://127.0.0.1:{s_port}");
+            s_port = new Uri(server.Urls.First()).Port;
             var dataDir = Path.Combine(Path.GetTempPath(), "calrerel-test-" + Guid.NewGuid().ToString("N"));
             var phone = await Phone.Start(server.Urls.First() + "/api", dataDir);
             return new AppOnPhone(server, phone, dataDir);

@@ -26,6 +26,8 @@ namespace CalreRel.Tests
             DataDir = dataDir;
         }
 
+        private static int s_port;
+
         public WebApplication Server { get; }
 
         public Phone Phone { get; }

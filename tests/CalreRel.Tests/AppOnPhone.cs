@@ -26,8 +26,6 @@ namespace CalreRel.Tests
             DataDir = dataDir;
         }
 
-        private static int s_port;
-
         public WebApplication Server { get; }
 
         public Phone Phone { get; }

@@ -24,7 +24,7 @@ namespace CalreRel.Device
 
         public int Number { get; internal set; }
         /// <summary>label, button, entry, editor, search, switch, checkbox, radio, picker, date, time, slider,
-        /// stepper, carousel, web, tap, row, header, refresh, toolbar, tab.</summary>
+        /// stepper, carousel, web, map, tap, row, action (a row's long-press menu item), header, refresh, toolbar, tab.</summary>
         public string Kind { get; }
         /// <summary>Placeholder or title of an input, if any.</summary>
         public string Hint { get; internal set; }
@@ -150,6 +150,9 @@ namespace CalreRel.Device
                 case WebView web:
                     Add("web", web.Source is UrlWebViewSource u ? u.Url : web.Source is HtmlWebViewSource h ? Clean(h.Html, true) : "", web, depth);
                     return;
+                case Xamarin.Forms.Maps.Map map:
+                    Add("map", Join(map.Pins.Select(pin => FormattableString.Invariant($"pin {pin.Label} ({pin.Position.Latitude}, {pin.Position.Longitude})"))), map, depth);
+                    return;
                 case RefreshView refresh:
                     if (refresh.Command != null) Add("refresh", "pull to refresh", refresh, depth, () => refresh.IsRefreshing = true);
                     break;
@@ -204,7 +207,11 @@ namespace CalreRel.Device
         {
             switch (cell)
             {
-                case ViewCell vc: Row(kind, vc.View, depth, listTap); break;
+                case ViewCell vc:
+                    Row(kind, vc.View, depth, listTap);
+                    foreach (var mi in vc.ContextActions)   // a long press's menu, as lines of their own
+                        Add("action", !string.IsNullOrEmpty(mi.Text) ? mi.Text : ImageName(mi.IconImageSource), mi, depth + 1, () => ((IMenuItemController)mi).Activate());
+                    break;
                 case TextCell tc: Add(kind, Join(new[] { tc.Text, tc.Detail }), tc, depth, listTap); break;
                 case SwitchCell sc:
                     Add(kind, sc.Text + (sc.On ? " [on]" : " [off]"), sc, depth, () => sc.On = !sc.On);

@@ -15,7 +15,7 @@ namespace CalreRel.Server
     public class UserEventRec
     {
         public int Id { get; set; }
-        public int? UserId { get; set; }
+        public int UserId { get; set; }   // 0 for the publisher's events (the app reads it as int)
         public string Name { get; set; }
         public string Description { get; set; }
         public DateTime StartDate { get; set; }
@@ -83,25 +83,25 @@ namespace CalreRel.Server
                 return Data(s.EventsOf(u, start, end));
             });
 
-            // E84 / E85: the body is a UserEvent; the answer a string, non-zero when saved (the event's id).
+            // E84 / E85: the body is a UserEvent; the answer (read as a string) a bare number, non-zero when saved.
             app.MapPost("/api/UserCalendar/SaveEvent", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
                 var e = await Req.Body<UserEventRec>(c);
-                if (e == null || string.IsNullOrWhiteSpace(e.Name)) return Data("0");
+                if (e == null || string.IsNullOrWhiteSpace(e.Name)) return Data(0);
                 e.Id = State.NextId(s.UserEvents, x => x.Id);
                 e.UserId = u.Id;
                 e.IsApiEvent = false;
                 e.DayOffset = null;
                 s.UserEvents.Add(e);
-                return Data(e.Id.ToString());
+                return Data(e.Id);
             });
             app.MapPost("/api/UserCalendar/UpdateUserEvent", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
                 var e = await Req.Body<UserEventRec>(c);
                 var kept = s.UserEvents.FirstOrDefault(x => x.Id == e?.Id && x.UserId == u.Id && !x.IsApiEvent);
-                if (kept == null) return Data("0");
+                if (kept == null) return Data(0);
                 // The completed switch sends only part of the event: a missing name keeps the stored one.
                 if (!string.IsNullOrWhiteSpace(e.Name))
                 {
@@ -109,7 +109,7 @@ namespace CalreRel.Server
                     kept.StartDate = e.StartDate; kept.EndDate = e.EndDate; kept.ReminderActive = e.ReminderActive;
                 }
                 kept.IsCompleted = e.IsCompleted;
-                return Data(kept.Id.ToString());
+                return Data(kept.Id);
             });
 
             // E86: ?eventId=, empty body.

@@ -100,6 +100,9 @@ namespace CalreRel.Core.ViewModels.Events
             }
         }
         public string Title { get => T("addneweventviewmodel_title"); }
+        /// <summary>A new event gets the focus on its name; the publisher's events cannot be changed.</summary>
+        public bool IsCreating => !_isUpdate;
+        public bool CanEdit { get; private set; } = true;
         private string _name;
         public string Name
         {
@@ -250,6 +253,7 @@ namespace CalreRel.Core.ViewModels.Events
                     {
                         var selectedEvent = (UserEventAppModel)selectedEventProperty.GetValue(parameter, null);
                         EventId = selectedEvent.Id;
+                        CanEdit = !selectedEvent.IsApiEvent;
                         Name = selectedEvent.Name;
                         Description = selectedEvent.Description;
                         StartDate = selectedEvent.StartDate;

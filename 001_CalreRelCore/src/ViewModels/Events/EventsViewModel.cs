@@ -255,7 +255,7 @@ namespace CalreRel.Core.ViewModels.Events
             try
             {
                 var dayOfWeek = SelectedDate.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)SelectedDate.DayOfWeek;
-                bool success = await _navigationService.Navigate<AddNewEventViewModel, object, bool>(new { Edit = true, StartDate = SelectedDate.AddDays(1 - dayOfWeek), EndDate = SelectedDate.AddDays(1 - dayOfWeek).AddDays(7).AddSeconds(-1), UserEvent = ev });
+                bool success = await _navigationService.Navigate<AddNewEventViewModel, object, bool>(new { IsUpdate = true, StartDate = SelectedDate.AddDays(1 - dayOfWeek), EndDate = SelectedDate.AddDays(1 - dayOfWeek).AddDays(7).AddSeconds(-1), SelectedEvent = ev });
 
                 if (success)
                 {

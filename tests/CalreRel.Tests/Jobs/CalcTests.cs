@@ -49,6 +49,13 @@ namespace CalreRel.Tests.Jobs
             Assert.Equal(4, (int)saved["UserId"]);
             Assert.Equal(196, (double)saved["UserScores"][0]["Score"]);
             Assert.Equal(14, (double)saved["UserLessonStatistics"][0]["NetCount"]);
+
+            // Listed again: the home page's last scores, once refreshed.
+            for (int i = 0; i < 3; i++) screen = await app.Do("back");
+            Assert.DoesNotContain("Son Sınav Sonuçlarım", screen);
+            screen = await app.Do("tap \"pull to refresh\"");
+            while (screen.Contains("dialog: [confirm] Bağlantı Problemi")) screen = await app.Do("2");
+            Assert.Contains("Son Sınav Sonuçlarım", screen);
         }
 
         [Fact]

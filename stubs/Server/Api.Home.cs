@@ -19,7 +19,6 @@ namespace CalreRel.Server
     public class QrCode { public string Code { get; set; } public int QrCodeType { get; set; } public int EntityId { get; set; } public Guid Guid { get; set; } public int? EnumBookLetType { get; set; } public JsonNode Entity { get; set; } }
     /// <summary>A user's exam result as UserExamResult reads it (UserScores, UserLessonStatistics as they are).</summary>
     public class UserExamResult { public Guid Guid { get; set; } = Guid.NewGuid(); public int UserId { get; set; } public string Name { get; set; } public int? TryingExamId { get; set; } public DateTime ResultDate { get; set; } public JsonArray UserScores { get; set; } = new(); public JsonArray UserLessonStatistics { get; set; } = new(); }
-    public class UserEvent { public int Id { get; set; } public int UserId { get; set; } public string Name { get; set; } public string Description { get; set; } public DateTime StartDate { get; set; } public DateTime EndDate { get; set; } public bool IsCompleted { get; set; } }
 
     public partial class State
     {
@@ -29,7 +28,6 @@ namespace CalreRel.Server
         public List<ConversationMessage> ConversationMessages { get; set; } = new();
         public List<QrCode> QrCodes { get; set; } = new();
         public List<UserExamResult> UserExamResults { get; set; } = new();
-        public List<UserEvent> UserEvents { get; set; } = new();
 
         public IEnumerable<UserExamResult> LastResultsOf(User u, int count) =>
             UserExamResults.Where(r => r.UserId == u.Id).OrderByDescending(r => r.ResultDate).Take(count);
@@ -48,7 +46,6 @@ namespace CalreRel.Server
                 switch ((int?)item["HomePageItemType"])
                 {
                     case 2: item["News"] = new JsonArray(s.News.Take(5).Select(n => n.DeepClone()).ToArray()); break;
-                    case 4: item["UserEvents"] = JsonSerializer.SerializeToNode(s.UserEvents.Where(e => e.UserId == u.Id && e.StartDate.Date == DateTime.Today), Json.Options); break;
                     case 5: item["UserExamResults"] = JsonSerializer.SerializeToNode(s.LastResultsOf(u, 5), Json.Options); break;
                 }
             });
@@ -156,10 +153,6 @@ namespace CalreRel.Server
                 Guid.TryParse(await Req.Arg(c, "guid"), out var guid);
                 return s.UserExamResults.RemoveAll(r => r.Guid == guid && r.UserId == u.Id) > 0 ? Ok("Sınav sonucu silindi.") : Error("Sınav sonucu bulunamadı.");
             });
-
-            // E87: the user's five latest events.
-            app.MapGet("/api/UserCalendar/GetUserLastEvents", (HttpContext c, State s) =>
-                s.UserOf(c) is not { } u ? Results.Unauthorized() : Data(s.UserEvents.Where(e => e.UserId == u.Id).OrderByDescending(e => e.StartDate).Take(5)));
         }
     }
 }

@@ -29,7 +29,7 @@ namespace CalreRel.Tests.Jobs
         public async Task HomeShowsTheServedSectionsAndDeletesAScore()   // J13
         {
             await using var app = await AppOnPhone.Start();
-            app.State.UserEvents.Add(new UserEvent { Id = 9, UserId = 4, Name = "Fen deneyi", StartDate = DateTime.Today.AddHours(23) });
+            app.State.UserEvents.Add(new UserEventRec { Id = 9, UserId = 4, Name = "Fen deneyi", StartDate = DateTime.Today.AddHours(23), EndDate = DateTime.Today.AddHours(23).AddMinutes(30) });
 
             var home = await app.SignIn(Ali, AliPassword);
 

@@ -28,6 +28,8 @@ namespace CalreRel.Core
 
         public static string ExplicitConsentPage = $"{BaseWeb}/pages/acik-riza-metni";
 
+        public static string ContentUrl = "https://content.example";
+
         public const string OneSignalAppId = "YOUR_ONESIGNAL_APP_ID";
 
         public const string AppleCallbackUriScheme = "com.example.learningapp.signin";

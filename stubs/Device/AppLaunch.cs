@@ -38,6 +38,7 @@ namespace CalreRel.Device
             Constants.KVKKPage = Move(s_kvkk);
             Constants.ExplicitConsentPage = Move(s_consent);
             Constants.BaseUrl = api;
+            Constants.ContentUrl = web + "/content";
         }
 
         static string FirstSet(params string[] values)

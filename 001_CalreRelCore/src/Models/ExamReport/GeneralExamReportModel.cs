@@ -15,5 +15,7 @@ namespace CalreRel.Core.Models.ExamReport
         public string TryingExamCategoryName { get; set; }
         public List<LineChartModel> StudentScoreStatsChartModels { get; set; } = new List<LineChartModel>();
         public List<LineChartModel> StudentLessonStatsChartModels { get; set; } = new List<LineChartModel>();
+        /// <summary>The student's results in this category; ExamReportDetailViewModel.ExamSelectedCommand opens one.</summary>
+        public List<UserResultModel> UserResults { get; set; } = new List<UserResultModel>();
     }
 }

@@ -279,7 +279,7 @@ namespace CalreRel.Core.Models.OnlineExam
         /// The relative download path is appended after the host plus a slash; a null path leaves
         /// only the prefix.
         /// </summary>
-        public string DownloadUrlApp => "https://content.example/" + DownloadUrl;
+        public string DownloadUrlApp => Constants.ContentUrl + "/" + DownloadUrl;
 
         public bool IsMobilOptik { get; set; }
 

@@ -17,6 +17,7 @@ namespace CalreRel.Core.Pages.OnlineExam
     {
         
         bool _firstTime = true;
+        bool IsEraserActive;
 
         private static Color selectedColor
         {

@@ -24,6 +24,7 @@ namespace CalreRel.Core
         public static Color PrimaryLightColor { get; set; } = Color.FromHex("#62efff");
         public static Color PrimaryTextColor { get; set; } = Color.White;
         public static Color SecondaryColor { get; set; } = Color.FromHex("#ff8a50");
+        public static Color SecondaryLightColor { get; set; } = Color.FromHex("#ffbb93");
         public static Color SecondaryTextColor { get; set; } = Color.FromHex("#757575");
     }
 }

@@ -8,8 +8,6 @@ using CalreRel.Core.ViewModels.ExamReports;
 
 namespace CalreRel.Core.Pages.ExamReports
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [MvxContentPagePresentation(WrapInNavigationPage = true, NoHistory = false)]
     public partial class ReportResultPage : MvxContentPage<ReportResultViewModel>
     {
         // Row template of the result list: test name, answer counts, net and average.
@@ -30,12 +28,12 @@ namespace CalreRel.Core.Pages.ExamReports
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
-                // The casts on FindResource results throw when a key is missing: the unboxing to
-                // double throws on null, and a value of the wrong type throws for both casts.
+                // The casts on FindResource results throw when a key is missing or of another type;
+                // the font size is an OnPlatform<double> resource, read through its conversion.
                 var nameLabel = new Label
                 {
                     FontAttributes = FontAttributes.Bold,
-                    FontSize = (double)FindResource("smallMediumSize"),
+                    FontSize = (OnPlatform<double>)FindResource("smallMediumSize"),
                     LineBreakMode = LineBreakMode.WordWrap,
                     MaxLines = 2,
                     Style = (Style)FindResource("LabelStyle")

@@ -18,6 +18,7 @@ namespace CalreRel.Core.Pages.ExamReports
             // Builds the XAML-declared controls; bindings to the view model need them to exist
             // first.
             InitializeComponent();
+            lessonStatistics.ItemTemplate = CreateResultTemplate();
         }
     }
 }

@@ -92,7 +92,8 @@ namespace CalreRel.Device
                 case ListView list: List(list, depth); return;
                 case ItemsView items: ItemsOf(items, depth); return;
                 case Layout<View> layout when BindableLayout.GetItemsSource(layout) != null:
-                    foreach (var child in layout.Children.Where(c => c.IsVisible).Take(MaxRows)) Row("row", child, depth, null);
+                    foreach (var child in layout.Children.Where(c => c.IsVisible).Take(MaxRows))
+                        if (child is Button) Walk(child, depth); else Row("row", child, depth, null);   // a bare button item is a button
                     return;
                 case Label label:
                     var spanTaps = label.FormattedText?.Spans.SelectMany(s => s.GestureRecognizers.OfType<TapGestureRecognizer>()).ToList();

@@ -34,9 +34,13 @@ namespace CalreRel.Tests
 
         public State State => (State)Server.Services.GetService(typeof(State));
 
+        static int s_port;
+
         public static async Task<AppOnPhone> Start()
         {
-            var server = ServerHost.Start("http://127.0.0.1:0");
+            // One port for the whole run: the app keeps addresses built from BaseUrl in static fields.
+            var server = ServerHost.Start($"http://127.0.0.1:{s_port}");
+            s_port = new Uri(server.Urls.First()).Port;
             var dataDir = Path.Combine(Path.GetTempPath(), "calrerel-test-" + Guid.NewGuid().ToString("N"));
             var phone = await Phone.Start(server.Urls.First() + "/api", dataDir);
             return new AppOnPhone(server, phone, dataDir);

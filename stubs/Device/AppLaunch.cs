@@ -40,6 +40,7 @@ namespace CalreRel.Device
             Constants.BaseUrl = api;
             // The other hosts the code names, as the server stand-in serves them.
             FFImageLoading.ImageService.MapUrl = url => url != null && url.StartsWith("https://content.example", StringComparison.Ordinal) ? web + "/content" + url.Substring(23) : url;
+            Constants.ContentUrl = web + "/content";
         }
 
         static string FirstSet(params string[] values)

@@ -144,15 +144,9 @@ namespace CalreRel.Server
                 return Data(s.QrCodes.FirstOrDefault(x => string.Equals(x.Code, code, StringComparison.OrdinalIgnoreCase)) ?? new QrCode { Code = code, QrCodeType = -1 });
             });
 
-            // E72 (?recordCount=) and E70 (?guid= and the same as JSON): the user's own results.
+            // E72 (?recordCount=): the user's own results.
             app.MapGet("/api/UserResult/GetUserTryingExamResults", async (HttpContext c, State s) =>
                 s.UserOf(c) is not { } u ? Results.Unauthorized() : Data(s.LastResultsOf(u, await Req.Int(c, "recordCount") ?? int.MaxValue)));
-            app.MapPost("/api/OnlineExam/OnlineExamMobile/DeleteExamResult", async (HttpContext c, State s) =>
-            {
-                if (s.UserOf(c) is not { } u) return Results.Unauthorized();
-                Guid.TryParse(await Req.Arg(c, "guid"), out var guid);
-                return s.UserExamResults.RemoveAll(r => r.Guid == guid && r.UserId == u.Id) > 0 ? Ok("Sınav sonucu silindi.") : Error("Sınav sonucu bulunamadı.");
-            });
         }
     }
 }

@@ -73,6 +73,8 @@ namespace CalreRel.Device
             Essentials.NetworkAccess = Xamarin.Essentials.NetworkAccess.Internet;
             Dialogs.Reset();
             Push.Reset();
+            // A new app process: no MessagingCenter subscriber of an earlier app (its page models) is left.
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
             configure?.Invoke();
 
             var phone = new Phone(async () => await Android.App.Activity.Launch<TActivity>().ConfigureAwait(false));

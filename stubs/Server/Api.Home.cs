@@ -1,6 +1,6 @@
 // Stand-in for the publisher's API, home area: news (E27), notifications (E28..E32), messages
-// (E33..E37), QR codes (E26), and what the home page reads beside its items: favourite books (E51),
-// last exam results (E70, E72) and the user's events (E87). Part of the server stand-in (Program.cs).
+// (E33..E37), QR codes (E26), and what the home page reads beside its items: favourite books (E51)
+// and last exam results (E70, E72); the user's events (E87) are in Api.Calc.cs. Part of the server stand-in (Program.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,18 +37,21 @@ namespace CalreRel.Server
     {
         static bool Has(string text, string filter) => string.IsNullOrEmpty(filter) || (text ?? "").Contains(filter, StringComparison.CurrentCultureIgnoreCase);
 
+        /// <summary>The home items: the news item carries the latest news, LastScores the user's last five
+        /// results after what other areas put there.</summary>
+        static void FillHomeItems(State s, User u, JsonObject item)
+        {
+            switch ((int?)item["HomePageItemType"])
+            {
+                case 2: item["News"] = new JsonArray(s.News.Take(5).Select(n => n.DeepClone()).ToArray()); break;
+                case 5: item["UserExamResults"] = new JsonArray((item["UserExamResults"] as JsonArray ?? new JsonArray()).Select(x => x?.DeepClone())
+                    .Concat(s.LastResultsOf(u, 5).Select(r => JsonSerializer.SerializeToNode(r, Json.Options))).ToArray()); break;
+            }
+        }
+
         static void MapHome(WebApplication app)
         {
-            // The home items: the news item carries the latest news, LastScores the user's last five
-            // results, EventsOfDay the user's events of today.
-            HomeItemFillers.Add((s, u, item) =>
-            {
-                switch ((int?)item["HomePageItemType"])
-                {
-                    case 2: item["News"] = new JsonArray(s.News.Take(5).Select(n => n.DeepClone()).ToArray()); break;
-                    case 5: item["UserExamResults"] = JsonSerializer.SerializeToNode(s.LastResultsOf(u, 5), Json.Options); break;
-                }
-            });
+            if (!HomeItemFillers.Contains(FillHomeItems)) HomeItemFillers.Add(FillHomeItems);
 
             // E27
             app.MapGet("/api/news/getallnews", (HttpContext c, State s) => s.UserOf(c) is null ? Results.Unauthorized() : Data(s.News));

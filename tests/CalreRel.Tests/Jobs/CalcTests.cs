@@ -52,10 +52,10 @@ namespace CalreRel.Tests.Jobs
 
             // Listed again: the home page's last scores, once refreshed.
             for (int i = 0; i < 3; i++) screen = await app.Do("back");
-            Assert.DoesNotContain("Son Sınav Sonuçlarım", screen);
+            Assert.DoesNotContain("Ekim denemesi", screen);
             screen = await app.Do("tap \"pull to refresh\"");
             while (screen.Contains("dialog: [confirm] Bağlantı Problemi")) screen = await app.Do("2");
-            Assert.Contains("Son Sınav Sonuçlarım", screen);
+            Assert.Contains("row: Ekim denemesi | LGS Puanı:196", screen);
         }
 
         [Fact]

@@ -39,11 +39,11 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("row: Fen deneyi", home);
             Assert.Contains("row: LGS Matematik Soru Bankası", home);
 
-            await app.Do("tap 24");   // "Sil" on the second (older) result
+            await app.Do("tap \"Sil\"");   // on the first (newest) result
             var screen = await app.Do("1");
             Assert.Contains("Sınav sonucu silindi.", screen);
-            Assert.DoesNotContain("LGS Deneme 1", screen);
-            Assert.Single(app.State.UserExamResults, r => r.UserId == 4);
+            Assert.DoesNotContain("LGS Deneme 2", screen);
+            Assert.Equal("LGS Deneme 1", Assert.Single(app.State.UserExamResults, r => r.UserId == 4).Name);
         }
 
         [Fact]

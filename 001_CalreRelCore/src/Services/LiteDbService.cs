@@ -14,7 +14,7 @@ namespace CalreRel.Core.Services
 
         public LiteDbService()
         {
-            var db = new LiteDatabase(Path.Combine(FileSystem.AppDataDirectory, "com.fenlavia.moya.db"));
+            var db = new LiteDatabase(new ConnectionString { Filename = Path.Combine(FileSystem.AppDataDirectory, "com.fenlavia.moya.db"), Connection = ConnectionType.Shared });
             _collection = db.GetCollection<T>();
         }
 

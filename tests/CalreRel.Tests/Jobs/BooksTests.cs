@@ -170,6 +170,10 @@ namespace CalreRel.Tests.Jobs
             await app.Do("tap Kapat");
             var again = await app.Do("tap \"Akıllı Kitap LGS Matematik\"");
             Assert.Contains("label: Sayfa 2", again);
+            Assert.Contains("button: Kayıtlı Çizimleri Sil", again);
+
+            Assert.Contains("Kitap indirildi", await app.Do("tap İndir"));
+            Assert.Contains("Kitap silindi", await app.Do("tap Sil"));
         }
 
         static T Find<T>(Element root) where T : Element =>

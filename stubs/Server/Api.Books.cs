@@ -44,6 +44,7 @@ namespace CalreRel.Server
     public class UserActivation
     {
         public int UserACtivationId { get; set; }
+        public int Id => UserACtivationId;             // the app keeps its copy under Id and deletes it by UserACtivationId
         public int UserId { get; set; }
         public string Code { get; set; }
         public DateTime? ExpireDate { get; set; }

@@ -43,7 +43,7 @@ namespace CalreRel.Core.Services
         {
             try
             {
-                _collection.DeleteMany(i => i.Equals(item));
+                _collection.Delete(BsonMapper.Global.ToDocument(item)["_id"]);
             }
             catch (Exception exception)
             {

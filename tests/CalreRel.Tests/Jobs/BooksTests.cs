@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using CalreRel.Core.Models.Books;
+using CalreRel.Core.ViewModels.ActivationCode;
 using CalreRel.Core.ViewModels.Books;
 using CalreRel.Core.ViewModels.Main;
 using MvvmCross;
@@ -117,6 +118,17 @@ namespace CalreRel.Tests.Jobs
             Assert.Equal(3, app.State.UserActivations.Count(a => a.UserId == 4));
 
             Assert.Contains("Aktivasyon kodunuzun kullanım süresi dolmuş.", await app.Do("tap 5"));
+
+            // Delete: ActivationCodeListPage.xaml binds no control to DeleteCommand; run it as a control would.
+            await app.Phone.OnMain(() =>
+            {
+                var vm = (ActivationCodeListViewModel)app.Phone.CurrentPage.BindingContext;
+                vm.DeleteCommand.Execute(vm.ActivationCodes.Single(a => a.Code == "119204"));
+            });
+            var deleted = await app.Do("1");
+            Assert.Contains("Aktivasyon kodu silindi.", deleted);
+            Assert.DoesNotContain("119204", deleted);
+            Assert.DoesNotContain(app.State.UserActivations, a => a.Code == "119204");
 
             // J35: a package code opens the package's contents.
             var package = await app.Do("tap 4");

@@ -134,6 +134,7 @@ namespace CalreRel.Tests.Jobs
             var package = await app.Do("tap 4");
             Assert.Contains("row: LGS Türkçe Konu Anlatımlı 8. Sınıf - Türkçe", package);
             Assert.Contains("tab: Video Dersler", package);
+            Assert.Contains("row: Asal Çarpanlara Ayırma | 2", await app.Do("tap \"LGS Matematik Soru Bankası\""));
         }
 
         [Fact]

@@ -53,6 +53,18 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("header: 6. Sınıf", list);
             Assert.Contains("row: 6. Sınıf Fen Bilimleri Soru Bankası", list);
 
+            // The filter page (E42-E46): a class and "with solutions" narrow the list; reset brings all back.
+            await app.Do("tap Filtrele");
+            Assert.Contains("choices: 1) 6. Sınıf  2) 8. Sınıf", await app.Do("pick \"Sınıf Seçiniz\""));
+            await app.Do("pick \"Sınıf Seçiniz\" 1");
+            Assert.Contains("checkbox: [x]", await app.Do("tap \"Çözümlü Kitapları Göster\""));
+            var filtered = await app.Do("tap \"Filtreyi Uygula\"");
+            Assert.Contains("row: 6. Sınıf Fen Bilimleri Soru Bankası", filtered);
+            Assert.DoesNotContain("8. Sınıf", filtered);
+            Assert.DoesNotContain("Deneme Seti", filtered);
+            Assert.Contains("picker [Sınıf Seçiniz]: 6. Sınıf", await app.Do("tap Filtrele"));
+            Assert.Contains("header: 8. Sınıf", await app.Do("tap \"Filtreyi Sıfırla ve Kapat\""));
+
             var found = await app.Do("type \"Kitabınızı Arayın\" türkçe");
             Assert.Contains("row: LGS Türkçe Konu Anlatımlı", found);
             Assert.DoesNotContain("Fen Bilimleri", found);

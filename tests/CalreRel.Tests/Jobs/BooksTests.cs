@@ -26,7 +26,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         /// <summary>A side-menu entry that LeftMenuPage.xaml does not bind: its menu command, run as the menu would.</summary>
-        static async Task<string> MenuEntry(AppOnPhone app, Func<LeftMenuViewModel, ICommand> entry)
+        internal static async Task<string> MenuEntry(AppOnPhone app, Func<LeftMenuViewModel, ICommand> entry)
         {
             await app.Phone.OnMain(() =>
             {
@@ -185,10 +185,13 @@ namespace CalreRel.Tests.Jobs
 
             Assert.Contains("Kitap favorilere eklendi.", await app.Do("tap Favori"));
             Assert.Contains(app.State.FavoriteBooks, f => f.UserId == 4 && f.BookId == 101);
+            Assert.Contains("Kitap favorilerden çıkarıldı.", await app.Do("tap Favori"));
+            Assert.DoesNotContain(app.State.FavoriteBooks, f => f.UserId == 4 && f.BookId == 101);
 
             // Test mode: the page's first question, its answer and solution.
             var test = await app.Do("tap \"\U000F0756\"");
             Assert.Contains("button: Cevap", test);
+            Assert.Contains("button: D", test);
             Assert.Contains("Doğru Cevap : B", await app.Do("tap Cevap"));
             Assert.Contains("button: \U000F06D1", await app.Do("tap \"\U000F06D0\""));
 

@@ -14,7 +14,7 @@ namespace CalreRel.Core.Services
 
         public LiteDbService()
         {
-            var db = new LiteDatabase(Path.Combine(FileSystem.AppDataDirectory, "com.fenlavia.moya.db"));
+            var db = new LiteDatabase(new ConnectionString { Filename = Path.Combine(FileSystem.AppDataDirectory, "com.fenlavia.moya.db"), Connection = ConnectionType.Shared });
             _collection = db.GetCollection<T>();
         }
 
@@ -43,7 +43,7 @@ namespace CalreRel.Core.Services
         {
             try
             {
-                _collection.DeleteMany(i => i.Equals(item));
+                _collection.Delete(BsonMapper.Global.ToDocument(item)["_id"]);
             }
             catch (Exception exception)
             {

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using CalreRel.Core.Models.Books;
+using CalreRel.Core.ViewModels.ActivationCode;
 using CalreRel.Core.ViewModels.Books;
 using CalreRel.Core.ViewModels.Main;
 using MvvmCross;
@@ -25,7 +26,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         /// <summary>A side-menu entry that LeftMenuPage.xaml does not bind: its menu command, run as the menu would.</summary>
-        static async Task<string> MenuEntry(AppOnPhone app, Func<LeftMenuViewModel, ICommand> entry)
+        internal static async Task<string> MenuEntry(AppOnPhone app, Func<LeftMenuViewModel, ICommand> entry)
         {
             await app.Phone.OnMain(() =>
             {
@@ -51,6 +52,18 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("header: 8. Sınıf", list);
             Assert.Contains("header: 6. Sınıf", list);
             Assert.Contains("row: 6. Sınıf Fen Bilimleri Soru Bankası", list);
+
+            // The filter page (E42-E46): a class and "with solutions" narrow the list; reset brings all back.
+            await app.Do("tap Filtrele");
+            Assert.Contains("choices: 1) 6. Sınıf  2) 8. Sınıf", await app.Do("pick \"Sınıf Seçiniz\""));
+            await app.Do("pick \"Sınıf Seçiniz\" 1");
+            Assert.Contains("checkbox: [x]", await app.Do("tap \"Çözümlü Kitapları Göster\""));
+            var filtered = await app.Do("tap \"Filtreyi Uygula\"");
+            Assert.Contains("row: 6. Sınıf Fen Bilimleri Soru Bankası", filtered);
+            Assert.DoesNotContain("8. Sınıf", filtered);
+            Assert.DoesNotContain("Deneme Seti", filtered);
+            Assert.Contains("picker [Sınıf Seçiniz]: 6. Sınıf", await app.Do("tap Filtrele"));
+            Assert.Contains("header: 8. Sınıf", await app.Do("tap \"Filtreyi Sıfırla ve Kapat\""));
 
             var found = await app.Do("type \"Kitabınızı Arayın\" türkçe");
             Assert.Contains("row: LGS Türkçe Konu Anlatımlı", found);
@@ -118,10 +131,22 @@ namespace CalreRel.Tests.Jobs
 
             Assert.Contains("Aktivasyon kodunuzun kullanım süresi dolmuş.", await app.Do("tap 5"));
 
+            // Delete: ActivationCodeListPage.xaml binds no control to DeleteCommand; run it as a control would.
+            await app.Phone.OnMain(() =>
+            {
+                var vm = (ActivationCodeListViewModel)app.Phone.CurrentPage.BindingContext;
+                vm.DeleteCommand.Execute(vm.ActivationCodes.Single(a => a.Code == "119204"));
+            });
+            var deleted = await app.Do("1");
+            Assert.Contains("Aktivasyon kodu silindi.", deleted);
+            Assert.DoesNotContain("119204", deleted);
+            Assert.DoesNotContain(app.State.UserActivations, a => a.Code == "119204");
+
             // J35: a package code opens the package's contents.
             var package = await app.Do("tap 4");
             Assert.Contains("row: LGS Türkçe Konu Anlatımlı 8. Sınıf - Türkçe", package);
             Assert.Contains("tab: Video Dersler", package);
+            Assert.Contains("row: Asal Çarpanlara Ayırma | 2", await app.Do("tap \"LGS Matematik Soru Bankası\""));
         }
 
         [Fact]
@@ -160,16 +185,23 @@ namespace CalreRel.Tests.Jobs
 
             Assert.Contains("Kitap favorilere eklendi.", await app.Do("tap Favori"));
             Assert.Contains(app.State.FavoriteBooks, f => f.UserId == 4 && f.BookId == 101);
+            Assert.Contains("Kitap favorilerden çıkarıldı.", await app.Do("tap Favori"));
+            Assert.DoesNotContain(app.State.FavoriteBooks, f => f.UserId == 4 && f.BookId == 101);
 
             // Test mode: the page's first question, its answer and solution.
             var test = await app.Do("tap \"\U000F0756\"");
             Assert.Contains("button: Cevap", test);
+            Assert.Contains("button: D", test);
             Assert.Contains("Doğru Cevap : B", await app.Do("tap Cevap"));
             Assert.Contains("button: \U000F06D1", await app.Do("tap \"\U000F06D0\""));
 
             await app.Do("tap Kapat");
             var again = await app.Do("tap \"Akıllı Kitap LGS Matematik\"");
             Assert.Contains("label: Sayfa 2", again);
+            Assert.Contains("button: Kayıtlı Çizimleri Sil", again);
+
+            Assert.Contains("Kitap indirildi", await app.Do("tap İndir"));
+            Assert.Contains("Kitap silindi", await app.Do("tap Sil"));
         }
 
         static T Find<T>(Element root) where T : Element =>

@@ -14,12 +14,12 @@ namespace Xamarin.Forms.Platform.Android
     public sealed class MainThread
     {
         readonly object _gate = new object();
-        readonly Queue<Action> _queue = new Queue<Action>();
+        readonly Queue<(Action, bool)> _queue = new Queue<(Action, bool)>();
         readonly Thread _thread;
         readonly Stopwatch _clock = Stopwatch.StartNew();
         readonly List<Exception> _errors = new List<Exception>();
         bool _running;
-        int _work;
+        int _work, _loud;
         long _lastActivity;
 
         public MainThread()
@@ -44,11 +44,17 @@ namespace Xamarin.Forms.Platform.Android
         public Func<bool> NetworkDown { get; set; }
 
         /// <summary>Queues work for the main thread (Android's Handler.Post).</summary>
-        public void Post(Action action)
+        public void Post(Action action) => Post(action, false);
+
+        /// <summary>Queues a tick of a clock that runs faster than the quiet time: it does not count as work, else a ticking clock on screen would never let the app settle.</summary>
+        public void PostTick(Action action) => Post(action, true);
+
+        void Post(Action action, bool quiet)
         {
             lock (_gate)
             {
-                _queue.Enqueue(action);
+                _queue.Enqueue((action, quiet));
+                if (!quiet) _loud++;
                 Monitor.PulseAll(_gate);
             }
         }
@@ -97,7 +103,7 @@ namespace Xamarin.Forms.Platform.Android
                 while (true)
                 {
                     long now = _clock.ElapsedMilliseconds;
-                    if (_queue.Count > 0 || _running || _work > 0) _lastActivity = now;
+                    if (_loud > 0 || _running || _work > 0) _lastActivity = now;
                     else if (now - _lastActivity >= settle) return true;
                     if (now >= deadline) return false;
                     Monitor.Wait(_gate, (int)Math.Max(1, Math.Min(20, deadline - now)));
@@ -111,11 +117,13 @@ namespace Xamarin.Forms.Platform.Android
             while (true)
             {
                 Action next;
+                bool quiet;
                 lock (_gate)
                 {
                     while (_queue.Count == 0) Monitor.Wait(_gate);
-                    next = _queue.Dequeue();
-                    _running = true;
+                    (next, quiet) = _queue.Dequeue();
+                    if (!quiet) _loud--;
+                    _running = !quiet;
                 }
                 try { next(); }
                 catch (Exception ex)
@@ -129,7 +137,7 @@ namespace Xamarin.Forms.Platform.Android
                     lock (_gate)
                     {
                         _running = false;
-                        _lastActivity = _clock.ElapsedMilliseconds;
+                        if (!quiet) _lastActivity = _clock.ElapsedMilliseconds;
                         Monitor.PulseAll(_gate);
                     }
                 }

@@ -66,15 +66,15 @@ namespace CalreRel.Tests.Jobs
 
             var added = app.State.Assignments.Single(a => a.Title == "Karekök ödevi");
             Assert.Equal(new[] { 1 }, added.ClassRoomIds);
-            Assert.Equal(new[] { 502 }, added.TestIds);
+            Assert.Equal(new[] { 102 }, added.TestIds);
             Assert.Contains("Karekök ödevi", list);
         }
 
-        [Fact(Skip = "Unfinished: the second list tap finds no row yet on the test phone (works when typed on stubs/start)")]
+        [Fact]
         public async Task TeacherSeesAStudentsResultThroughClassRoomsAndStudents()
         {
             await using var app = await SignedIn(Teacher, "ogretmen1");
-            app.State.AssignmentResults.Add(new Server.AssignmentResult { Id = 1, AssignmentId = 1, TestId = 501, StudentId = 4, CompleteDate = DateTime.Now, Answers = { [1] = "A", [2] = "B", [3] = "D" } });
+            app.State.AssignmentResults.Add(new Server.AssignmentResult { Id = 1, AssignmentId = 1, TestId = 101, StudentId = 4, CompleteDate = DateTime.Now, Answers = { [1] = "A", [2] = "B", [3] = "D" } });
             await Do(app, "menu");
             await Do(app, "tap \"Ödevler\"");
             await Do(app, "tap \"Üslü sayılar ödevi\"");
@@ -87,7 +87,7 @@ namespace CalreRel.Tests.Jobs
             Assert.Matches(@"Doğru\D*2|2\D*Doğru", result);
         }
 
-        [Fact(Skip = "Unfinished: the second list tap finds no row yet on the test phone (works when typed on stubs/start)")]
+        [Fact]
         public async Task StudentSolvesByOpticalFormAndSeesTheResult()
         {
             await using var app = await SignedIn(Student, "ogrenci1");
@@ -100,22 +100,22 @@ namespace CalreRel.Tests.Jobs
 
             // The scan step as the page hands it over: the view model reads the sheet (E62) and opens the answer screen.
             var scan = Mvx.IoCProvider.Resolve<AssignmentOptikViewModel>();
-            scan.Param = new AssignmentOptikParam { AssignmentId = 1, StudentId = 4, TestId = 501 };
-            scan.Result = Sheet("T|501");
+            scan.Param = new AssignmentOptikParam { AssignmentId = 1, StudentId = 4, TestId = 101 };
+            scan.Result = Sheet("T|101");
             await app.Phone.OnMain(() => scan.OnBarcodeScannedCommand.Execute(null));
             var answers = await Do(app, "show");
             Assert.Contains("Üslü İfadeler Test 1", answers);
             await Do(app, "tap \"Testi Bitir\"");
 
             var saved = app.State.AssignmentResults.Single(r => r.AssignmentId == 1 && r.StudentId == 4);
-            Assert.Equal(501, saved.TestId);
+            Assert.Equal(101, saved.TestId);
             detail = await Do(app, "show");
             Assert.Contains("Tamamlandı", detail);
             var result = await Do(app, "tap \"Üslü İfadeler Test 1\"");
             Assert.Contains("Üslü sayılar ödevi", result);
         }
 
-        [Fact(Skip = "Unfinished: the second list tap finds no row yet on the test phone (works when typed on stubs/start)")]
+        [Fact]
         public async Task TeacherAddsAnExistingStudentToAClassRoomAndRemovesOne()
         {
             await using var app = await SignedIn(Teacher, "ogretmen1");
@@ -131,7 +131,7 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("Can Öztürk", detail);
         }
 
-        [Fact(Skip = "Unfinished: the second list tap finds no row yet on the test phone (works when typed on stubs/start)")]
+        [Fact]
         public async Task TeacherBatchScansAStudentsSheetAndSavesTheResult()
         {
             await using var app = await SignedIn(Teacher, "ogretmen1");

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using CalreRel.Core.Models;
@@ -83,36 +84,33 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("Ali Demir", users);
             Assert.Contains("Zeynep Çelik", users);
             var result = await Do(app, "tap \"Ali Demir\"");
-            Assert.Contains("Üslü İfadeler Test 1", result);
-            Assert.Matches(@"Doğru\D*2|2\D*Doğru", result);
+            Assert.Contains("Test : Üslü İfadeler Test 1", result);
+            Assert.Contains("label: Doğru\n4. label: 2\n5. label: Yanlış\n6. label: 1\n7. label: Boş\n8. label: 7", result);
         }
 
         [Fact]
-        public async Task StudentSolvesByOpticalFormAndSeesTheResult()
+        public async Task StudentSolvesInTheAppAndSeesTheResultTheReportAndASolution()
         {
             await using var app = await SignedIn(Student, "ogrenci1");
             await Do(app, "menu");
             await Do(app, "tap \"Ödevler\"");
-            var detail = await Do(app, "tap \"Üslü sayılar ödevi\"");
-            Assert.Contains("Üslü İfadeler Test 1", detail);
-            Assert.Contains("Optik Form Okut", await Do(app, "tap \"Üslü İfadeler Test 1\""));
-            await Do(app, "3");   // cancel: the optical-form page waits for the scanner view (see the README)
-
-            // The scan step as the page hands it over: the view model reads the sheet (E62) and opens the answer screen.
-            var scan = Mvx.IoCProvider.Resolve<AssignmentOptikViewModel>();
-            scan.Param = new AssignmentOptikParam { AssignmentId = 1, StudentId = 4, TestId = 101 };
-            scan.Result = Sheet("T|101");
-            await app.Phone.OnMain(() => scan.OnBarcodeScannedCommand.Execute(null));
-            var answers = await Do(app, "show");
-            Assert.Contains("Üslü İfadeler Test 1", answers);
+            await Do(app, "tap \"Üslü sayılar ödevi\"");
+            Assert.Contains("Uygulama üzerinden çöz", await Do(app, "tap \"Üslü İfadeler Test 1\""));
+            await Do(app, "2");
+            await Do(app, "tap \"Devam Et\"");
+            await Do(app, "tap \"A\"");
+            await Do(app, "tap \"Sonraki\"");
+            await Do(app, "tap \"C\"");
             await Do(app, "tap \"Testi Bitir\"");
+            var detail = await Do(app, "1");
+            Assert.Contains("row: Üslü İfadeler Test 1 | Üslü İfadeler | Tamamlandı", detail);
+            Assert.Equal("1:A,2:C", string.Join(",", app.State.AssignmentResults.Single(r => r.StudentId == 4).Answers.Where(a => !string.IsNullOrEmpty(a.Value)).OrderBy(a => a.Key).Select(a => $"{a.Key}:{a.Value}")));
+            Assert.Contains("opened: browser: ", await Do(app, "tap \"Rapor\""));
 
-            var saved = app.State.AssignmentResults.Single(r => r.AssignmentId == 1 && r.StudentId == 4);
-            Assert.Equal(101, saved.TestId);
-            detail = await Do(app, "show");
-            Assert.Contains("Tamamlandı", detail);
             var result = await Do(app, "tap \"Üslü İfadeler Test 1\"");
-            Assert.Contains("Üslü sayılar ödevi", result);
+            Assert.Contains("label: Doğru\n4. label: 1\n5. label: Yanlış\n6. label: 1", result);
+            await Do(app, "tap \"2 | C | Cevap : | B\"");
+            Assert.Contains("== 2. Soru ==", await Do(app, "2"));
         }
 
         [Fact]
@@ -122,30 +120,48 @@ namespace CalreRel.Tests.Jobs
             await Do(app, "menu");
             await Do(app, "tap \"Sınıflarım\"");
             var detail = await Do(app, "tap \"8-A\"");
-            Assert.Contains("Ali Demir", detail);
-            await Do(app, "tap \"Öğrenci Ekle\"");
+            Assert.Contains("row: 101 | Ali Demir", detail);
+            Assert.Contains("Mevcut Öğrencilerden Seç", await Do(app, "tap \"\U000f0801\""));
             await Do(app, "1");
             await Do(app, "tap \"Can Öztürk\"");
-            detail = await Do(app, "tap \"Kaydet\"");
-            Assert.Contains(6, app.State.ClassRooms[0].StudentIds);
+            detail = await Do(app, "tap \"Seç ve Kapat\"");
+            Assert.Equal(new[] { 4, 5, 6 }, app.State.ClassRooms[0].StudentIds);
             Assert.Contains("Can Öztürk", detail);
+
+            Assert.Contains("10. row: 101 | Ali Demir\n  11. button: Sonuçlar\n  12. button: [", detail);
+            await Do(app, "tap 12");
+            detail = await Do(app, "1");
+            Assert.Equal(new[] { 5, 6 }, app.State.ClassRooms[0].StudentIds);
+            Assert.DoesNotContain("Ali Demir", detail);
         }
 
         [Fact]
-        public async Task TeacherBatchScansAStudentsSheetAndSavesTheResult()
+        public async Task TeacherSeesABatchScanResultAndAStudentsResult()
         {
+            await using var app = await SignedIn(Teacher, "ogretmen1");
+            app.State.BatchResults.Add(new Server.BatchResult { Id = 1, ExamId = 301, UserId = 4, ResultDate = DateTime.Now, Answers = { [301101] = "A", [301102] = "B", [301201] = "A" } });
+            await Do(app, "tap \"Toplu Okutma\"");
+            await Do(app, "tap \"LGS Deneme 1\"");
+            var results = await Do(app, "2");
+            Assert.Contains("Ali Demir", results);
+            Assert.Contains("row: 0 | Ali Demir | Toplam | 25,000 | 0", results);
+            var result = await Do(app, "tap \"Ali Demir\"");
+            Assert.Contains("row: Matematik | 2 | 0 | 2 | 2", result);
+        }
+
+        [Fact]
+        public async Task ABookTestSheetInBatchScanGetsTheAppsMessage()
+        {
+            var sheet = OptikSheet.Write(Path.Combine(Path.GetTempPath(), "calrerel-batch-booksheet.png"), "CALREREL-OPTIK-TEST-101", "A");
             await using var app = await SignedIn(Teacher, "ogretmen1");
             await Do(app, "tap \"Toplu Okutma\"");
             await Do(app, "tap \"LGS Deneme 1\"");
-            var students = await Do(app, "tap \"8-A\"");
-            Assert.Contains("Ali Demir", students);
-
-            var scan = Mvx.IoCProvider.Resolve<BatchOptikViewModel>();
-            scan.Param = new BatchOptikParam { ExamId = 301, ClassRoomId = 1, StudentId = 4, StudentName = "Ali Demir" };
-            scan.Result = Sheet("E|0b000000-0000-4000-8000-000000000301");
-            await app.Phone.OnMain(() => scan.OnBarcodeScannedCommand.Execute(null));
-            var control = await Do(app, "show");
-            Assert.Contains("Matematik", control);
+            await Do(app, "1");
+            Assert.Contains("Ali Demir", await Do(app, "tap \"8-A\""));
+            await Do(app, "tap \"Ali Demir\"");
+            await app.Do("1");   // the scanner's help
+            Assert.Contains("Okutulan optik form deneme olmalı", await app.Do(sheet));
+            Assert.Empty(app.State.BatchResults);
         }
     }
 }

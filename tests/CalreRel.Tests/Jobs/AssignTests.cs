@@ -2,15 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using CalreRel.Core.Models;
-using CalreRel.Core.Models.Assignments.Params;
-using CalreRel.Core.Models.MobilOptik.Params;
-using CalreRel.Core.ViewModels.BatchScan;
-using CalreRel.Core.ViewModels.MobilOptik;
-using MvvmCross;
 using Xunit;
-using ZXing;
-using ZXing.Common;
 
 namespace CalreRel.Tests.Jobs
 {
@@ -34,14 +26,6 @@ namespace CalreRel.Tests.Jobs
             for (int i = 0; i < 3 && screen.StartsWith("no such choice"); i++) { await app.Do("2"); screen = await app.Do(command); }
             return screen;
         }
-
-        /// <summary>A camera frame the scanner view would hand over: a sheet whose four corner marks were found, with its QR text.</summary>
-        static OmrResult Sheet(string qr) => new OmrResult
-        {
-            IsDetected = true, BitMatrix = new BitMatrix(1000, 1400), QrResult = new Result(qr, null, null, BarcodeFormat.QR_CODE),
-            OpticalFormPoints = new[] { (100, 100, SquarePosition.TopLeft), (900, 100, SquarePosition.TopRight), (100, 1300, SquarePosition.BottomLeft), (900, 1300, SquarePosition.BottomRight) }
-                .Select(p => new Square { X = p.Item1, Y = p.Item2, Width = 20, Height = 20, Position = p.Item3 }).ToList(),
-        };
 
         [Fact]
         public async Task TeacherFiltersAndAddsAnAssignmentForAClassRoomWithAPickedTest()

@@ -2,6 +2,7 @@
 // It shows a row of header buttons and the selected tab; the phone taps a header button (or sets
 // SelectedTabIndex) to switch tabs.
 using System.Collections.ObjectModel;
+using System.Linq;
 using Xamarin.Forms;
 
 namespace Xam.Plugin.TabView
@@ -62,15 +63,16 @@ namespace Xam.Plugin.TabView
             Sync();
         }
 
-        /// <summary>Rebuilds the header buttons and shows only the selected tab.</summary>
+        /// <summary>Rebuilds the header buttons and shows only the selected tab (the tabs stay in place, keeping their bindings).</summary>
         void Sync()
         {
             if (_root == null) return; // a property default set before construction
             _header.Spacing = TabHeaderSpacing;
             _header.BackgroundColor = HeaderBackgroundColor;
             _header.Children.Clear();
-            while (_root.Children.Count > 1) _root.Children.RemoveAt(1);
             var items = ItemSource;
+            bool same = items != null && _root.Children.Skip(1).SequenceEqual(items);
+            if (!same) while (_root.Children.Count > 1) _root.Children.RemoveAt(1);
             if (items == null) return;
             for (int i = 0; i < items.Count; i++)
             {
@@ -86,7 +88,7 @@ namespace Xam.Plugin.TabView
                 button.SetBinding(Button.TextProperty, new Binding(nameof(TabItem.HeaderText), source: items[i]));
                 _header.Children.Add(button);
                 items[i].IsVisible = selected;
-                _root.Children.Add(items[i]);
+                if (!same) _root.Children.Add(items[i]);
             }
         }
     }

@@ -86,14 +86,24 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("opened: open file: " + file, screen);
         }
 
+        /// <summary>The values of the charts (Microcharts' ChartView) in the screen's rows.</summary>
+        static string Charts(AppOnPhone app) => string.Join(" / ", app.Phone.Items.Where(i => i.Kind == "row")
+            .SelectMany(i => ((Xamarin.Forms.Layout<Xamarin.Forms.View>)i.Element).Children.OfType<Microcharts.Forms.ChartView>())
+            .Select(v => string.Join(" ", v.Chart.Entries.Select(e => e.ValueLabel))));
+
         [Fact]
-        public async Task StatisticsListTheResultsAndDeleteOne()
+        public async Task StatisticsListTheResultsChartThemAndDeleteOne()
         {
             await using var app = await SignedIn("ali.demir@calrerel.test", "ogrenci1");
             await app.Do("menu");
             var list = await app.Do("tap \"İstatistikler\"");
             Assert.Contains("LGS Deneme 0 |", list);
             Assert.Contains("LGS Puanı:219,414 (Türkçe:D:3,Y:1,Matematik:D:3,Y:0)", list);
+            Assert.Contains("row: LGS Puanı", await app.Do("tap \"Puan Grafiği\""));
+            Assert.Equal("219,414", Charts(app));
+            Assert.Contains("row: Matematik", await app.Do("tap \"Net Grafiği\""));
+            Assert.Equal("2.67 / 3", Charts(app));
+            await app.Do("tap Puanlarım");
 
             await app.Do("tap Sil");
             Assert.Contains("[alert] Sınav sonucu silindi.", await app.Do("Evet"));

@@ -61,6 +61,8 @@ namespace CalreRel.Tests.Jobs
 
             Assert.Contains("tab: Net (selected)", result);
             Assert.Contains("row: Türkçe | 0 | 1 | 1 | -0,33", result);
+            Assert.Contains("row: Türkçe", await app.Do("tap Grafikler"));
+            Assert.StartsWith("0 1 1 -0.33 / ", Charts(app));   // right, wrong, empty, net
         }
 
         [Fact]

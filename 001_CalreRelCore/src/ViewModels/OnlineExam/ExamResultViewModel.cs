@@ -1,16 +1,22 @@
 using Acr.UserDialogs;
 using CalreRel.Core.AppContext;
 using CalreRel.Core.Models;
+using CalreRel.Core.Models.Exam;
 using CalreRel.Core.Models.OnlineExam;
 using CalreRel.Core.Models.Solution;
 using CalreRel.Core.Services.Interfaces;
 using CalreRel.Core.ViewModels.Solution;
+using DLToolkit.Forms.Controls;
+using Microcharts;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmHelpers;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -30,6 +36,7 @@ namespace CalreRel.Core.ViewModels.OnlineExam
         private Guid _examResultGuid;
         private bool _hasDuration;
         private bool _resultIsVisible;
+        private FlowObservableCollection<TryingExamResultModel> _resultCharts;
         private string _orderVisibilityMessage;
         private string _pointAndOrderTitle;
         private string _answerKeyVisibilityMessage;
@@ -101,6 +108,20 @@ namespace CalreRel.Core.ViewModels.OnlineExam
             }
         }
 
+        public FlowObservableCollection<TryingExamResultModel> ResultCharts
+        {
+            get => _resultCharts;
+            set
+            {
+                if (Equals(ResultCharts, value))
+                {
+                    return;
+                }
+
+                SetProperty(ref _resultCharts, value);
+            }
+        }
+
         public string OrderVisibilityMessage
         {
             get { return _orderVisibilityMessage; }
@@ -148,6 +169,59 @@ namespace CalreRel.Core.ViewModels.OnlineExam
                     // A null result closes the page instead of leaving it open with no data bound.
                     if (UserExamResult != null)
                     {
+                        var resultCharts = new FlowObservableCollection<TryingExamResultModel>();
+
+                        foreach (var book in UserExamResult.LessonModels)
+                        {
+                            var entries = new List<ChartEntry>();
+                            // Each lesson gets one bar chart with four bars in a fixed order:
+                            // correct, wrong, blank, then net.
+                            entries.AddRange(new List<ChartEntry>
+                            {
+                                new ChartEntry(book.CorrectAnswerCount)
+                                {
+                                    Label = T("examresultpage_label_correctanswercount"),
+                                    ValueLabel = book.CorrectAnswerCount.ToString(),
+                                    ValueLabelColor = AppColors.TrueQuestionColor.ToSKColor(),
+                                    Color = AppColors.TrueQuestionColor.ToSKColor()
+                                },
+                                new ChartEntry(book.WrongAnswerCount)
+                                {
+                                    Label = T("examresultpage_label_wronganswercount"),
+                                    ValueLabel = book.WrongAnswerCount.ToString(),
+                                    ValueLabelColor = AppColors.WrongQuestionColor.ToSKColor(),
+                                    Color = AppColors.WrongQuestionColor.ToSKColor()
+                                },
+                                new ChartEntry(book.NullAnswerCount)
+                                {
+                                    Label = T("examresultpage_label_nullanswercount"),
+                                    ValueLabel = book.NullAnswerCount.ToString(),
+                                    ValueLabelColor = AppColors.NullQuestionColor.ToSKColor(),
+                                    Color = AppColors.NullQuestionColor.ToSKColor()
+                                },
+                                new ChartEntry((int)book.NetCount)
+                                {
+                                    Label = T("examresultpage_label_netcount"),
+                                    ValueLabel = book.NetCount.ToString(CultureInfo.InvariantCulture),
+                                    ValueLabelColor = AppColors.NetQuestionColor.ToSKColor(),
+                                    Color = AppColors.NetQuestionColor.ToSKColor()
+                                }
+                            });
+
+                            resultCharts.Add(new TryingExamResultModel
+                            {
+                                Name = book.LessonName,
+                                Chart = new BarChart
+                                {
+                                    Entries = entries,
+                                    LabelTextSize = 30,
+                                    BackgroundColor = SKColor.Empty,
+                                    MaxValue = book.UserAnswers.Count
+                                }
+                            });
+                        }
+
+                        ResultCharts = resultCharts;
                         HasDuration = !string.IsNullOrEmpty(UserExamResult.DurationText);
                         // Results and rankings show only for a real exam result, and then only
                         // once the server marks them visible or the current user is an admin; a

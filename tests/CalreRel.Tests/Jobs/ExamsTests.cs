@@ -110,6 +110,7 @@ namespace CalreRel.Tests.Jobs
             await app.Do("tap Sil");
             Assert.Contains("[alert] Sınav sonucu silindi.", await app.Do("Evet"));
             Assert.DoesNotContain(app.State.OnlineExamResults, r => r.UserId == 4);
+            Assert.Empty(app.State.ErrorLogs);       // the home page after sign-in and the statistics log no error
         }
 
         [Fact]

@@ -90,6 +90,13 @@ namespace CalreRel.Device
                 case null: return;
                 case FlowListView flow: Flow(flow, depth); return;
                 case ListView list: List(list, depth); return;
+                case TableView table:
+                    foreach (var section in table.Root)
+                    {
+                        if (!string.IsNullOrEmpty(section.Title)) Add("header", section.Title, table, depth);
+                        foreach (var cell in section) CellRow("row", cell, depth, null);
+                    }
+                    return;
                 case ItemsView items: ItemsOf(items, depth); return;
                 case Layout<View> layout when BindableLayout.GetItemsSource(layout) != null:
                     foreach (var child in layout.Children.Where(c => c.IsVisible).Take(MaxRows))

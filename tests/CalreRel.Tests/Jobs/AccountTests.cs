@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
@@ -158,6 +159,100 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("Parolanız başarıyla değiştirlmiştir.", done);
             Assert.Contains("E-posta adresi ile doğrulama kodu eşleşmiyor.", log);
             Assert.Equal("yeni123", app.State.UserByEmail("zeynep.celik@calrerel.test").Password);
+        }
+
+        [Fact]
+        public async Task ProfileIsReSyncedRenamedAndThePasswordChangedWithTheOldOneChecked()
+        {
+            await using var app = await Start();
+            await app.SignIn("ali.demir@calrerel.test", "ogrenci1");
+            await app.Do("menu");
+            await app.Do("tap \"Ali Demir\"");
+            var ali = app.State.UserByEmail("ali.demir@calrerel.test");
+            ali.GroupIds = new List<int> { 7 };
+            Assert.Contains("label: Öğrenci 7. Sınıf", await app.Do("tap 2"));   // re-sync
+            await app.Do("tap \"Profili Düzenle\"");
+            await app.Do("type 4 Ali Rıza");
+            Assert.Contains("label: Ali Rıza Demir", await app.Do("tap \"Kaydet ve Kapat\""));
+            await app.Do("tap \"Şifre Değiştir\"");
+            await app.Do("type \"Mevcut şifre\" yanlis");
+            await app.Do("type \"Yeni şifre\" yeni123");
+            await app.Do("type \"Yeni şifre (tekrar)\" yeni123");
+            Assert.Contains("Mevcut parolanız hatalı.", await app.Do("tap \"Kaydet ve Kapat\""));
+            await app.Do("type \"Mevcut şifre\" ogrenci1");
+            Assert.Contains("Parolanız başarıyla değiştirildi.", await app.Do("tap \"Kaydet ve Kapat\""));
+            await app.Do("tap 2");
+            await app.Do("tap \"Hasabımı Kaldır\"");
+            // The app calls E20 without its token: the server cannot tell whose account it is.
+            Assert.Contains("Oturum bilgisi gönderilmediği için hesap belirlenemedi.", await app.Do("1"));
+            Assert.Equal(("Ali Rıza", "yeni123", false), (ali.FirstName, ali.Password, ali.IsDeleted));
+        }
+
+        [Fact]
+        public async Task SettingsAreKeptOnThePhoneAndNotificationsOffEndThePushSubscription()
+        {
+            await using var app = await Start();
+            await app.SignIn("ali.demir@calrerel.test", "ogrenci1");
+            await app.Do("menu");
+            await app.Do("tap \"Ali Demir\"");
+            await app.Do("tap 1");
+            await app.Do("tap 3");   // Bildirimler
+            await app.Do("tap 7");   // Çevrimdışı Kullanım
+            Assert.False(Com.OneSignal.PhoneHooks.Subscribed);
+            while (!(await app.Do("back")).Contains("the app is closed")) { }
+            await app.Do("launch");
+            await app.Do("menu");
+            await app.Do("tap \"Ali Demir\"");
+            var page = await app.Do("tap 1");
+            Assert.Contains("2. row: Bildirimler\n  3. switch: off", page);
+            Assert.Contains("6. row: Çevrimdışı Kullanım\n  7. switch: on", page);
+        }
+
+        [Fact]
+        public async Task AdminOpensTheAboutPageFromTheMenuHeader()
+        {
+            await using var app = await Start();
+            await app.SignIn("admin@calrerel.test", "admin123");
+            await app.Do("menu");
+            var about = await app.Do("tap 1");
+            Assert.Contains("== Uygulama Hakkında ==", about);
+            Assert.Contains("3. label: Version\n4. label: 1.0.0", about);
+            Assert.Contains("web: https://dijital.publisher.example/publichome/devappsysteminfo", about);
+        }
+
+        [Fact]
+        public async Task SignOutAsksFirstThenForgetsTheUser()
+        {
+            await using var app = await Start();
+            await app.SignIn("ali.demir@calrerel.test", "ogrenci1");
+            await app.Do("menu");
+            Assert.Contains("dialog: [confirm]", await app.Do("tap \"Çıkış Yap\""));
+            Assert.Contains("tap: Ali Demir", await app.Do("2"));
+            await app.Do("tap \"Çıkış Yap\"");
+            Assert.Contains("PublicHomePage", await app.Do("1"));
+            while (!(await app.Do("back")).Contains("the app is closed")) { }
+            Assert.Contains("PublicHomePage", await app.Do("launch"));
+        }
+
+        [Fact]
+        public async Task HomePageRefreshesAnExpiredTokenAndSignsOutAnInactiveUser()
+        {
+            await using var app = await Start();
+            await app.SignIn("ali.demir@calrerel.test", "ogrenci1");
+            var ali = app.State.UserByEmail("ali.demir@calrerel.test");
+            app.State.AccessTokens.Clear();   // the server has let the access token go
+            ali.FirstName = "Alican";
+            while (!(await app.Do("back")).Contains("the app is closed")) { }
+            // E3 fails, E2 gives a new token; the home page's pull-to-refresh, started beside the
+            // check with the old token, asks about the connection: "Tekrar Kontrol Et".
+            Assert.Contains("[confirm] Bağlantı Problemi", await app.Do("launch"));
+            Assert.Contains("== Ana Sayfa ==", await app.Do("1"));
+            await app.Do("menu");
+            Assert.Contains("label: Alican Demir", await app.Do("tap \"Ali Demir\""));   // the header keeps the name it was built with; the profile reads the stored user
+            Assert.Single(app.State.AccessTokens);
+            ali.IsActive = false;
+            while (!(await app.Do("back")).Contains("the app is closed")) { }
+            Assert.Contains("PublicHomePage", await app.Do("launch"));
         }
     }
 }

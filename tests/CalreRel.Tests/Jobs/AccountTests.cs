@@ -15,6 +15,13 @@ namespace CalreRel.Tests.Jobs
             return app;
         }
 
+        /// <summary>Backs out of the app until it closes, then starts it again on the same data.</summary>
+        static async Task<string> Relaunch(AppOnPhone app)
+        {
+            for (int i = 0; i < 9 && !(await app.Do("back")).Contains("the app is closed"); i++) { }
+            return await app.Do("launch");
+        }
+
         [Fact]
         public async Task SignInNeedsBothFieldsShowsTheServersErrorAndOpensTheMenuOfTheSettings()
         {
@@ -199,8 +206,7 @@ namespace CalreRel.Tests.Jobs
             await app.Do("tap 3");   // Bildirimler
             await app.Do("tap 7");   // Çevrimdışı Kullanım
             Assert.False(Com.OneSignal.PhoneHooks.Subscribed);
-            while (!(await app.Do("back")).Contains("the app is closed")) { }
-            await app.Do("launch");
+            await Relaunch(app);
             await app.Do("menu");
             await app.Do("tap \"Ali Demir\"");
             var page = await app.Do("tap 1");
@@ -230,8 +236,7 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("tap: Ali Demir", await app.Do("2"));
             await app.Do("tap \"Çıkış Yap\"");
             Assert.Contains("PublicHomePage", await app.Do("1"));
-            while (!(await app.Do("back")).Contains("the app is closed")) { }
-            Assert.Contains("PublicHomePage", await app.Do("launch"));
+            Assert.Contains("PublicHomePage", await Relaunch(app));
         }
 
         [Fact]
@@ -242,17 +247,18 @@ namespace CalreRel.Tests.Jobs
             var ali = app.State.UserByEmail("ali.demir@calrerel.test");
             app.State.AccessTokens.Clear();   // the server has let the access token go
             ali.FirstName = "Alican";
-            while (!(await app.Do("back")).Contains("the app is closed")) { }
             // E3 fails, E2 gives a new token; the home page's pull-to-refresh, started beside the
             // check with the old token, asks about the connection: "Tekrar Kontrol Et".
-            Assert.Contains("[confirm] Bağlantı Problemi", await app.Do("launch"));
+            Assert.Contains("[confirm] Bağlantı Problemi", await Relaunch(app));
             Assert.Contains("== Ana Sayfa ==", await app.Do("1"));
             await app.Do("menu");
             Assert.Contains("label: Alican Demir", await app.Do("tap \"Ali Demir\""));   // the header keeps the name it was built with; the profile reads the stored user
             Assert.Single(app.State.AccessTokens);
             ali.IsActive = false;
-            while (!(await app.Do("back")).Contains("the app is closed")) { }
-            Assert.Contains("PublicHomePage", await app.Do("launch"));
+            var screen = await Relaunch(app);
+            Assert.Contains("PublicHomePage", screen);
+            // The home page's refresh, with the token of a user the server no longer serves.
+            while (screen.Contains("[confirm] Bağlantı Problemi")) screen = await app.Do("2");
         }
     }
 }

@@ -83,6 +83,8 @@ namespace CalreRel.Tests.Jobs
             // Mark the seeded event completed, then edit it (its long-press menu: edit, delete).
             int row = Line(screen, "Matematik tekrarı");
             await app.Do($"tap {row + 1}");
+            // The app sends the change after the tap has settled on screen: give the call a moment.
+            for (int i = 0; i < 50 && !app.State.UserEvents.Single(e => e.Id == 1).IsCompleted; i++) await Task.Delay(100);
             Assert.True(app.State.UserEvents.Single(e => e.Id == 1).IsCompleted);
             screen = await app.Do($"tap {row + 2}");
             Assert.Contains("entry [Başlık]: Matematik tekrarı", screen);

@@ -1,8 +1,8 @@
 // Stand-in for the publisher's assignment, class-room and batch-scan API (Assignments/Assignment,
-// MySchool/SchoolManage, OnlineExam/BatchScan) and for the test, book and exam calls these jobs make
-// (test pickers, solve model, question images, solutions, optical-form lookup, exam model, exam
-// result). Those shared calls are mapped with a lower priority (Order 1): when another area serves
-// the same route, its endpoint wins.
+// MySchool/SchoolManage, OnlineExam/BatchScan), the test pickers, and the exam calls these jobs make
+// (exam model, exam result by id; mapped with a lower priority, Order 1, so that the online-exams
+// area's endpoints win once it serves them). The test, question, solution and optical-form calls
+// (assignment tests and batch-scan sheets too) are served in Api.BookTests.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -247,7 +247,7 @@ namespace CalreRel.Server
             app.MapPost(B + "DeleteExamResult", async (HttpContext c, State s) =>
                 s.BatchResults.RemoveAll(r => r.Id == Req.Int(c, "id").Result) > 0 ? Ok("Sonuç silindi.") : Error("Sonuç bulunamadı."));
 
-            // ---- Calls of other areas these jobs make (lower priority) ----
+            // ---- Exam calls of the online-exams area these jobs make (lower priority), and the test pickers ----
             app.MapPost("/api/OnlineExam/OnlineExamMobile/GetExamResultById", async (HttpContext c, State s) =>
             {
                 var r = s.BatchResults.FirstOrDefault(x => x.Id == Req.Int(c, "resultId").Result);
@@ -276,39 +276,17 @@ namespace CalreRel.Server
                 string guid = (await Req.Arg(c, "guid"))?.Trim('"');
                 return s.BatchExams.FirstOrDefault(e => e.Guid.ToString() == guid) is { } e ? Data(ExamModel(e)) : Results.NotFound();
             }).WithOrder(1);
-            // E62: a sheet's QR text "E|<exam guid>" is an exam sheet, "T|<test id>" a test sheet.
-            app.MapGet("/api/opticalForm/GetOpticalForm", async (HttpContext c, State s) =>
-            {
-                var qr = (await Req.Arg(c, "qrString"))?.Split('|');
-                var sheet = new { SheetBoundsWidth = 200, SheetBoundsHeight = 280 };
-                if (qr?.Length == 2 && qr[0] == "E" && s.BatchExams.FirstOrDefault(e => e.Guid.ToString() == qr[1]) is { } exam)
-                    return Data(new { EntityType = 13, ExamGuid = exam.Guid, Template = sheet, AnswerBlocks = Array.Empty<object>() });
-                if (qr?.Length == 2 && qr[0] == "T" && s.AssignTests.FirstOrDefault(t => t.Id.ToString() == qr[1]) is { } test)
-                    return Data(new { EntityType = 10, Template = sheet, AnswerBlocks = Array.Empty<object>(), TestModel = TestOf(test) });
-                return Results.Content("null", "application/json");
-            }).WithOrder(1);
-            app.MapGet("/api/test/GetTestSolveModel", async (HttpContext c, State s) =>
-                s.AssignTests.FirstOrDefault(t => t.Id == Req.Int(c, "testId").Result) is { } t ? Data(new { t.Id, Name = t.Title, t.BookId, t.ChoiceCount, Questions = QuestionsOf(t) }) : Results.NotFound()).WithOrder(1);
-            app.MapGet("/api/test/GetQuestionImage", async (HttpContext c, State s) =>
-                Data($"{s.ServerUrl}/digital/questions/{await Req.Arg(c, "questionId")}.png")).WithOrder(1);
-            app.MapPost("/api/book/getquestionsolution", async (HttpContext c, State s) =>
-            {
-                int q = await Req.Int(c, "questionId") ?? 0;
-                var t = s.AssignTests.FirstOrDefault(x => x.Id == q / 100);
-                if (t == null || q % 100 < 1 || q % 100 > t.Answers.Length) return Results.NotFound();
-                return Data(new { QuestionId = q, QuestionNumber = q % 100, CorrectAnswer = t.Answers[q % 100 - 1].ToString(), SolutionImageUrl = $"solutions/{q}.png", SolutionType = 2 });
-            }).WithOrder(1);
-            app.MapGet("/api/book/GetBooksSelectList", (State s) => Data(s.AssignTests.GroupBy(t => t.BookId).Select(g => Item(g.Key, g.First().BookName)))).WithOrder(1);
+            app.MapGet("/api/book/GetBooksSelectList", (State s) => Data(s.AssignTests.GroupBy(t => t.BookId).Select(g => Item(g.Key, g.First().BookName))));
             app.MapGet("/api/book/GetBookContentsSelectList", async (HttpContext c, State s) =>
             {
                 int book = await Req.Int(c, "bookId") ?? 0;
                 return Data(s.AssignTests.Where(t => t.BookId == book).GroupBy(t => t.ContentId).Select(g => Item(g.Key, g.First().ContentName)));
-            }).WithOrder(1);
+            });
             app.MapGet("/api/book/GetTestsSelectList", async (HttpContext c, State s) =>
             {
                 int content = await Req.Int(c, "bookContentId") ?? 0;
                 return Data(s.AssignTests.Where(t => t.ContentId == content).Select(t => Item(t.Id, t.Title)));
-            }).WithOrder(1);
+            });
         }
 
         static double Score(State s, BatchResult r)
@@ -318,8 +296,6 @@ namespace CalreRel.Server
             return Math.Round(100.0 * key.Count(a => r.Answers.GetValueOrDefault(a.id) == a.k) / key.Count, 2);
         }
 
-        static object TestOf(AssignTest t) => new { t.Id, t.Title, t.ChoiceCount, t.BookId, Questions = QuestionsOf(t) };
-        static object[] QuestionsOf(AssignTest t) => t.Answers.Select((k, i) => (object)new { QuestionId = t.Id * 100 + i + 1, t.BookId, TestId = t.Id, QuestionNumber = i + 1, CorrectAnswer = k.ToString(), QuestionImageUrl = $"questions/{t.Id * 100 + i + 1}.png", OptionsCount = t.ChoiceCount }).ToArray();
         static DateTime? Date(JsonNode n) => DateTime.TryParse(n?.ToString(), out var d) ? d : null;
     }
 }

@@ -1,6 +1,7 @@
-// Book tests, their solutions and the mobile optical form (jobs J18, J19, J21): E38/E39 for the books
-// with solutions and their contents' tests, E54-E61 tests, results and solutions, E62 the optical-form
-// templates the phone's scanner reads against. Results are scored here from the tests' answer keys.
+// Book tests, their solutions and the optical form (jobs J18, J19, J21, and J31/J33's shared calls):
+// E54-E61 tests, results and solutions, E62 the optical-form templates the phone's scanner reads
+// against. The tests belong to the contents of State.Books (E38/E39 in Api.Books.cs); the assignment
+// tests (State.AssignTests) are served by the same calls. Results are scored here from the answer keys.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,19 +37,6 @@ namespace CalreRel.Server
         public List<BookTestQuestion> Questions { get; set; } = new();
     }
 
-    public class SolutionBookContent { public int Id { get; set; } public string Title { get; set; } public int? PageNo { get; set; } }
-
-    public class SolutionBook
-    {
-        public int BookId { get; set; }
-        public string BookName { get; set; }
-        public string ClassName { get; set; }
-        public string LessonName { get; set; }
-        public string CoverImageUrl { get; set; }
-        public bool HasSolution { get; set; } = true;
-        public List<SolutionBookContent> Contents { get; set; } = new();
-    }
-
     /// <summary>A sheet layout: the QR text printed on it, the test it answers, sheet bounds and answer blocks (sheet units between the corner squares' centres).</summary>
     public class OpticalForm
     {
@@ -75,7 +63,6 @@ namespace CalreRel.Server
 
     public partial class State
     {
-        public List<SolutionBook> SolutionBooks { get; set; } = new();
         public List<BookTest> BookTests { get; set; } = new();
         public List<OpticalForm> OpticalForms { get; set; } = new();
         public List<TestResult> TestResults { get; set; } = new();
@@ -83,6 +70,21 @@ namespace CalreRel.Server
 
     public static partial class Api
     {
+        /// <summary>A book's test, or an assignment test (its questions 1..n with ids Id*100+n).</summary>
+        static BookTest TestById(State s, int? id) => s.BookTests.FirstOrDefault(t => t.Id == id)
+            ?? s.AssignTests.Where(t => t.Id == id).Select(t => new BookTest
+            {
+                Id = t.Id, BookId = t.BookId, ContentId = t.ContentId, Title = t.Title, ChoiceCount = t.ChoiceCount,
+                Questions = t.Answers.Select((k, i) => new BookTestQuestion
+                {
+                    QuestionId = t.Id * 100 + i + 1, QuestionNumber = i + 1, CorrectAnswer = k.ToString(),
+                    QuestionImageUrl = $"{s.ServerUrl}/digital/questions/{t.Id * 100 + i + 1}.png", SolutionImageUrl = $"{s.ServerUrl}/digital/solutions/{t.Id * 100 + i + 1}.png",
+                }).ToList(),
+            }).FirstOrDefault();
+
+        static BookTestQuestion QuestionById(State s, int? id) =>
+            (s.BookTests.SelectMany(t => t.Questions).FirstOrDefault(q => q.QuestionId == id) is { } q) ? q : TestById(s, id / 100)?.Questions.FirstOrDefault(x => x.QuestionId == id);
+
         static object TestOf(State s, BookTest t, User u) => new
         {
             t.Id, t.BookId, t.Title, t.StartPageNumber, t.ChoiceCount, t.IsTimeLimited, t.Duration,
@@ -103,13 +105,13 @@ namespace CalreRel.Server
         static object ResultOf(State s, TestResult r)
         {
             var t = s.BookTests.First(x => x.Id == r.TestId);
-            var book = s.SolutionBooks.FirstOrDefault(b => b.BookId == t.BookId);
+            var book = s.Books.FirstOrDefault(b => b.BookId == t.BookId);
             var last = s.TestResults.Where(x => x.TestId == r.TestId).GroupBy(x => x.UserId).Select(g => g.Last()).ToList();
             double score = Math.Round(Math.Max(0, r.Net) * 100.0 / Math.Max(1, t.Questions.Count), 2);
             return new
             {
                 r.Id, r.UserId, r.TestId, TestTitle = t.Title, BookName = book?.BookName,
-                BookContentName = book?.Contents.FirstOrDefault(c => c.Id == t.ContentId)?.Title,
+                BookContentName = book?.BookContents.FirstOrDefault(c => c.Id == t.ContentId)?.Title,
                 QuestionCount = t.Questions.Count, r.DurationText, r.ResultDate,
                 CorrectAnswerCount = r.Correct, WrongAnswerCount = r.Wrong, NullAnswerCount = r.Empty, NetCount = r.Net,
                 TotalParticipants = last.Count, UserRank = last.Count(x => x.Net > r.Net) + 1,
@@ -125,16 +127,14 @@ namespace CalreRel.Server
 
         static void MapBookTests(WebApplication app)
         {
-            // E38: the books with solutions (the solutions page sends HasSolution), filtered by name.
-
             // E54: the contents of a book with their tests' solution state.
             app.MapPost("/api/book/GetBookSolutionContents", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) == null) return Results.Unauthorized();
                 int? bookId = await Req.Int(c, "bookId");
-                var b = s.SolutionBooks.FirstOrDefault(x => x.BookId == bookId);
+                var b = s.Books.FirstOrDefault(x => x.BookId == bookId);
                 if (b == null) return Data(new object[0]);
-                return Data(b.Contents.Select((ct, i) => new
+                return Data(b.BookContents.Select((ct, i) => new
                 {
                     ContentId = ct.Id, ContentName = ct.Title, StartPage = ct.PageNo, DisplayOrder = i,
                     Tests = s.BookTests.Where(t => t.BookId == b.BookId && t.ContentId == ct.Id).Select(t => new
@@ -160,7 +160,7 @@ namespace CalreRel.Server
             {
                 if (s.UserOf(c) == null) return Results.Unauthorized();
                 int? id = await Req.Int(c, "questionId");
-                var q = s.BookTests.SelectMany(t => t.Questions).FirstOrDefault(x => x.QuestionId == id);
+                var q = QuestionById(s, id);
                 return q == null ? Results.NotFound() : Data(SolutionOf(q));
             });
 
@@ -170,7 +170,7 @@ namespace CalreRel.Server
                 {
                     if (s.UserOf(c) is not { } u) return Results.Unauthorized();
                     int? testId = await Req.Int(c, "testId");
-                var t = s.BookTests.FirstOrDefault(x => x.Id == testId);
+                    var t = TestById(s, testId);
                     return t == null ? Results.NotFound() : Data(TestOf(s, t, u));
                 });
 
@@ -207,22 +207,26 @@ namespace CalreRel.Server
             {
                 if (s.UserOf(c) == null) return Results.Unauthorized();
                 int? id = await Req.Int(c, "questionId");
-                var q = s.BookTests.SelectMany(t => t.Questions).FirstOrDefault(x => x.QuestionId == id);
+                var q = QuestionById(s, id);
                 return q == null ? Results.NotFound() : Data(q.QuestionImageUrl);
             });
 
-            // E62: the sheet layout of a scanned QR text, with its test (EntityType 0 = Test); null for an unknown code.
+            // E62: the sheet layout of a scanned QR text: a book test's sheet with its test (EntityType 0 = Test);
+            // "E|<exam guid>" a batch-scan exam sheet (13), "T|<test id>" an assignment test sheet (10); null for an unknown code.
             app.MapGet("/api/opticalForm/GetOpticalForm", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
                 string qr = await Req.Arg(c, "qrString");
                 var f = s.OpticalForms.FirstOrDefault(x => x.QrString == qr);
-                var t = f == null ? null : s.BookTests.FirstOrDefault(x => x.Id == f.TestId);
-                if (t == null) return Data(null);
-                return Data(new
-                {
-                    EntityType = 0, Template = new { f.SheetBoundsWidth, f.SheetBoundsHeight }, f.AnswerBlocks, TestModel = TestOf(s, t, u),
-                });
+                if (f != null && TestById(s, f.TestId) is { } t)
+                    return Data(new { EntityType = 0, Template = new { f.SheetBoundsWidth, f.SheetBoundsHeight }, f.AnswerBlocks, TestModel = TestOf(s, t, u) });
+                var p = qr?.Split('|');
+                var sheet = new { SheetBoundsWidth = 200, SheetBoundsHeight = 280 };
+                if (p?.Length == 2 && p[0] == "E" && s.BatchExams.FirstOrDefault(e => e.Guid.ToString() == p[1]) is { } exam)
+                    return Data(new { EntityType = 13, ExamGuid = exam.Guid, Template = sheet, AnswerBlocks = Array.Empty<object>() });
+                if (p?.Length == 2 && p[0] == "T" && int.TryParse(p[1], out var id) && TestById(s, id) is { } test)
+                    return Data(new { EntityType = 10, Template = sheet, AnswerBlocks = Array.Empty<object>(), TestModel = TestOf(s, test, u) });
+                return Data(null);
             });
         }
     }

@@ -1,5 +1,6 @@
 // Stand-in for the publisher's book, smart-book, activation-code, package and video-lesson API
-// (E38-E46, E50-E51, E88-E94, E120-E121). Books, smart books, packages and video lessons come from
+// (E38-E46, E50-E51, E88-E94, E120-E121). Books (one list for the catalogue, reading, tests and
+// solutions; their contents' tests are State.BookTests), smart books, packages and video lessons come from
 // the seed; favourites and deletions are kept in memory. Activation codes are a purchase check:
 // RegisterCode refuses every code.
 using System;
@@ -35,11 +36,12 @@ namespace CalreRel.Server
         public int DisplayEndPage { get; set; }
         public bool IsSmartBook { get; set; }
         public JsonArray BookPages { get; set; } = new();
-        public JsonArray BookContents { get; set; } = new();
+        public List<BookContentItem> BookContents { get; set; } = new();   // their tests: State.BookTests
         public JsonArray Exams { get; set; } = new();
         public JsonArray Questions { get; set; } = new();   // smart books: DbQuestion
     }
 
+    public class BookContentItem { public int Id { get; set; } public string Title { get; set; } public int? PageNo { get; set; } public bool IsRoot { get; set; } }
     public class BookFilterItem { public int Id { get; set; } public string Name { get; set; } }
     public class UserActivation
     {
@@ -87,7 +89,7 @@ namespace CalreRel.Server
             app.MapPost("/api/book/getbooks", (HttpContext c, State s) => FindBooks(c, s, false));
             app.MapPost("/api/smartbook/smartbook/getbooks", (HttpContext c, State s) => FindBooks(c, s, true));
 
-            // E39 / E121: one book with its pages, contents, exams (smart books: questions) and the user's favourite mark.
+            // E39 / E121: one book with its pages, contents (each with its tests), exams (smart books: questions) and the user's favourite mark.
             app.MapGet("/api/book/getbook", (HttpContext c, State s) => OneBook(c, s, false));
             app.MapGet("/api/smartbook/smartbook/GetSmartBook", (HttpContext c, State s) => OneBook(c, s, true));
 
@@ -208,7 +210,8 @@ namespace CalreRel.Server
             return Data(new
             {
                 b.BookId, b.DisplayOrder, b.BookName, b.ClassName, b.LessonName, b.GroupStr, b.Publisher, b.Author, b.CoverImageUrl,
-                b.HasSolution, b.ShopUrl, b.BookFlipBookUrl, b.DisplayStartPage, b.DisplayEndPage, b.BookPages, b.BookContents, b.Exams,
+                b.HasSolution, b.ShopUrl, b.BookFlipBookUrl, b.DisplayStartPage, b.DisplayEndPage, b.BookPages, b.Exams,
+                BookContents = b.BookContents.Select(ct => new { ct.Id, ct.Title, ct.PageNo, ct.IsRoot, Tests = s.BookTests.Where(t => t.BookId == b.BookId && t.ContentId == ct.Id).Select(t => TestOf(s, t, u)) }),
                 Questions = smart ? b.Questions : null, IsFavorite = s.FavoriteBooks.Contains(new FavoriteBook(u.Id, b.BookId)),
             });
         }

@@ -39,7 +39,7 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("row: Fen deneyi", home);
             Assert.Contains("row: LGS Matematik Soru Bankası", home);
 
-            await app.Do("tap 24");   // "Sil" on the second (older) result
+            await app.Do("tap 25");   // "Sil" on the second (older) result
             var screen = await app.Do("1");
             Assert.Contains("Sınav sonucu silindi.", screen);
             Assert.DoesNotContain("LGS Deneme 1", screen);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using CalreRel.Core;
 using CalreRel.Core.Models.MobilOptik;
 using CalreRel.Core.Models.Exam;
@@ -16,8 +17,9 @@ namespace CalreRel.Tests.Rules
     {
         /// <summary>The scanner finds the corners and the code, and OmrService reads one mark a row; a row with two marks stays empty.</summary>
         [Fact]
-        public void OmrServiceReadsTheMarkedBubblesOfAGeneratedSheet()
+        public async Task OmrServiceReadsTheMarkedBubblesOfAGeneratedSheet()
         {
+            await using var app = await AppOnPhone.Start();   // the test's models are view models: the app's IoC
             var path = OptikSheet.Write(Path.Combine(Path.GetTempPath(), "calrerel-optik-rule.png"), "CALREREL-OPTIK-TEST-101",
                 "E", "D", "", "AC", "B", "A", "C", "E", "B", "D");
             using var bitmap = SKBitmap.Decode(path);

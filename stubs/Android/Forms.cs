@@ -77,16 +77,17 @@ namespace Xamarin.Forms
             public void StartTimer(TimeSpan interval, Func<bool> callback)
             {
                 Timer timer = null;
+                bool repeated = false;
                 timer = new Timer(_ => MainThread.Post(() =>
                 {
                     bool again = false;
-                    try { again = callback(); }
+                    try { again = repeated = callback(); }
                     finally
                     {
                         if (again) timer.Change(interval, Timeout.InfiniteTimeSpan);
                         else { lock (s_timers) s_timers.Remove(timer); timer.Dispose(); }
                     }
-                }), null, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
+                }, quiet: repeated), null, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
                 lock (s_timers) s_timers.Add(timer);
                 timer.Change(interval, Timeout.InfiniteTimeSpan);
             }

@@ -14,7 +14,8 @@ namespace Xamarin.Forms.Platform.Android
     public sealed class MainThread
     {
         readonly object _gate = new object();
-        readonly Queue<Action> _queue = new Queue<Action>();
+        readonly Queue<(Action Run, bool Quiet)> _queue = new Queue<(Action, bool)>();
+        int _quietQueued;   // ticks of a repeating timer: they do not keep the app from settling
         readonly Thread _thread;
         readonly Stopwatch _clock = Stopwatch.StartNew();
         readonly List<Exception> _errors = new List<Exception>();
@@ -43,12 +44,14 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Set by the phone: true while its network is off; HTTP requests then fail as on a phone without a connection.</summary>
         public Func<bool> NetworkDown { get; set; }
 
-        /// <summary>Queues work for the main thread (Android's Handler.Post).</summary>
-        public void Post(Action action)
+        /// <summary>Queues work for the main thread (Android's Handler.Post); quiet work (a repeating
+        /// timer's later ticks) does not count against settling.</summary>
+        public void Post(Action action, bool quiet = false)
         {
             lock (_gate)
             {
-                _queue.Enqueue(action);
+                _queue.Enqueue((action, quiet));
+                if (quiet) _quietQueued++;
                 Monitor.PulseAll(_gate);
             }
         }
@@ -97,7 +100,7 @@ namespace Xamarin.Forms.Platform.Android
                 while (true)
                 {
                     long now = _clock.ElapsedMilliseconds;
-                    if (_queue.Count > 0 || _running || _work > 0) _lastActivity = now;
+                    if (_queue.Count > _quietQueued || _running || _work > 0) _lastActivity = now;
                     else if (now - _lastActivity >= settle) return true;
                     if (now >= deadline) return false;
                     Monitor.Wait(_gate, (int)Math.Max(1, Math.Min(20, deadline - now)));
@@ -110,14 +113,15 @@ namespace Xamarin.Forms.Platform.Android
             SynchronizationContext.SetSynchronizationContext(Context);
             while (true)
             {
-                Action next;
+                (Action Run, bool Quiet) next;
                 lock (_gate)
                 {
                     while (_queue.Count == 0) Monitor.Wait(_gate);
                     next = _queue.Dequeue();
-                    _running = true;
+                    if (next.Quiet) _quietQueued--;
+                    else _running = true;
                 }
-                try { next(); }
+                try { next.Run(); }
                 catch (Exception ex)
                 {
                     lock (_gate) _errors.Add(ex);
@@ -128,8 +132,8 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     lock (_gate)
                     {
+                        if (!next.Quiet) _lastActivity = _clock.ElapsedMilliseconds;
                         _running = false;
-                        _lastActivity = _clock.ElapsedMilliseconds;
                         Monitor.PulseAll(_gate);
                     }
                 }

@@ -38,6 +38,28 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
+        public async Task J18_SolvesABookTestInTheAppOnceTheTimerRuns()
+        {
+            await using var app = await Student();
+            await app.Do("menu");
+            await app.Do("tap \"Kitaplar\"");
+            await app.Do("tap \"Matematik Soru Bankası\"");
+            await app.Do("tap \"Üslü İfadeler\"");
+            await app.Do("tap \"Testi Çöz\"");
+            Assert.Contains("button: Testi Bitir (disabled)", await app.Do("2"));   // Uygulama üzerinden çöz
+            Assert.Contains("button: Testi Bitir\n", await app.Do("tap \"Devam Et\""));
+            await app.Do("tap A");            // question 1: A (key A)
+            await app.Do("tap Sonraki");
+            await app.Do("tap C");            // question 2: C (key B)
+            await app.Do("tap \"Testi Bitir\"");
+            await app.Do("1");
+            var stored = app.State.TestResults.Single();
+            Assert.Equal((101, 1, 1, 8), (stored.TestId, stored.Correct, stored.Wrong, stored.Empty));
+            await app.Do("tap Kapat");        // the result page opens under the (modal) solving page
+            Assert.Contains("row: 2 | C | Cevap : | B", await app.Do("1"));
+        }
+
+        [Fact]
         public async Task J19_BookSolutionsOpenTheVideoOnTheBrowserAndToastWhenThereIsNone()
         {
             await using var app = await Student();

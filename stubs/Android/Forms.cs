@@ -77,17 +77,18 @@ namespace Xamarin.Forms
             public void StartTimer(TimeSpan interval, Func<bool> callback)
             {
                 Timer timer = null;
-                bool repeated = false;
-                timer = new Timer(_ => MainThread.Post(() =>
+                bool ticking = false;   // a clock faster than the quiet time: its further ticks are not work (MainThread.PostTick)
+                Action tick = () =>
                 {
                     bool again = false;
-                    try { again = repeated = callback(); }
+                    try { again = callback(); }
                     finally
                     {
-                        if (again) timer.Change(interval, Timeout.InfiniteTimeSpan);
+                        if (again) { ticking = interval.TotalMilliseconds < 300; timer.Change(interval, Timeout.InfiniteTimeSpan); }
                         else { lock (s_timers) s_timers.Remove(timer); timer.Dispose(); }
                     }
-                }, quiet: repeated), null, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
+                };
+                timer = new Timer(_ => { if (ticking) MainThread.PostTick(tick); else MainThread.Post(tick); }, null, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
                 lock (s_timers) s_timers.Add(timer);
                 timer.Change(interval, Timeout.InfiniteTimeSpan);
             }

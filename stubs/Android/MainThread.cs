@@ -14,13 +14,12 @@ namespace Xamarin.Forms.Platform.Android
     public sealed class MainThread
     {
         readonly object _gate = new object();
-        readonly Queue<(Action Run, bool Quiet)> _queue = new Queue<(Action, bool)>();
-        int _quietQueued;   // ticks of a repeating timer: they do not keep the app from settling
+        readonly Queue<(Action, bool)> _queue = new Queue<(Action, bool)>();
         readonly Thread _thread;
         readonly Stopwatch _clock = Stopwatch.StartNew();
         readonly List<Exception> _errors = new List<Exception>();
         bool _running;
-        int _work;
+        int _work, _loud;
         long _lastActivity;
 
         public MainThread()
@@ -44,14 +43,18 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Set by the phone: true while its network is off; HTTP requests then fail as on a phone without a connection.</summary>
         public Func<bool> NetworkDown { get; set; }
 
-        /// <summary>Queues work for the main thread (Android's Handler.Post); quiet work (a repeating
-        /// timer's later ticks) does not count against settling.</summary>
-        public void Post(Action action, bool quiet = false)
+        /// <summary>Queues work for the main thread (Android's Handler.Post).</summary>
+        public void Post(Action action) => Post(action, false);
+
+        /// <summary>Queues a tick of a clock that runs faster than the quiet time: it does not count as work, else a ticking clock on screen would never let the app settle.</summary>
+        public void PostTick(Action action) => Post(action, true);
+
+        void Post(Action action, bool quiet)
         {
             lock (_gate)
             {
                 _queue.Enqueue((action, quiet));
-                if (quiet) _quietQueued++;
+                if (!quiet) _loud++;
                 Monitor.PulseAll(_gate);
             }
         }
@@ -100,7 +103,7 @@ namespace Xamarin.Forms.Platform.Android
                 while (true)
                 {
                     long now = _clock.ElapsedMilliseconds;
-                    if (_queue.Count > _quietQueued || _running || _work > 0) _lastActivity = now;
+                    if (_loud > 0 || _running || _work > 0) _lastActivity = now;
                     else if (now - _lastActivity >= settle) return true;
                     if (now >= deadline) return false;
                     Monitor.Wait(_gate, (int)Math.Max(1, Math.Min(20, deadline - now)));
@@ -113,15 +116,16 @@ namespace Xamarin.Forms.Platform.Android
             SynchronizationContext.SetSynchronizationContext(Context);
             while (true)
             {
-                (Action Run, bool Quiet) next;
+                Action next;
+                bool quiet;
                 lock (_gate)
                 {
                     while (_queue.Count == 0) Monitor.Wait(_gate);
-                    next = _queue.Dequeue();
-                    if (next.Quiet) _quietQueued--;
-                    else _running = true;
+                    (next, quiet) = _queue.Dequeue();
+                    if (!quiet) _loud--;
+                    _running = !quiet;
                 }
-                try { next.Run(); }
+                try { next(); }
                 catch (Exception ex)
                 {
                     lock (_gate) _errors.Add(ex);
@@ -132,8 +136,8 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     lock (_gate)
                     {
-                        if (!next.Quiet) _lastActivity = _clock.ElapsedMilliseconds;
                         _running = false;
+                        if (!quiet) _lastActivity = _clock.ElapsedMilliseconds;
                         Monitor.PulseAll(_gate);
                     }
                 }

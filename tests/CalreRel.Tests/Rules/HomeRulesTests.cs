@@ -43,7 +43,7 @@ namespace CalreRel.Tests.Rules
             await app.SignIn("ali.demir@calrerel.test", "ogrenci1");
             app.State.UserExamResults.RemoveAll(r => r.Name == "LGS Deneme 1");
 
-            await app.Do("tap 24");   // "Sil" on LGS Deneme 1
+            await app.Do("tap 25");   // "Sil" on LGS Deneme 1
             var screen = await app.Do("1");
 
             Assert.Contains("Sınav sonucu bulunamadı.", screen);

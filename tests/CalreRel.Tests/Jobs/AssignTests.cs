@@ -98,6 +98,27 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
+        public async Task StudentSolvesThroughTheOpticalFormAndSeesTheResult()
+        {
+            var sheet = OptikSheet.Write(Path.Combine(Path.GetTempPath(), "calrerel-assignment-sheet.png"), "T|101", "A", "B", "C", "A");
+            await using var app = await SignedIn(Student, "ogrenci1");
+            await Do(app, "menu");
+            await Do(app, "tap \"Ödevler\"");
+            await Do(app, "tap \"Üslü sayılar ödevi\"");
+            await Do(app, "tap \"Üslü İfadeler Test 1\"");
+            await Do(app, "1");
+            await app.Do("1");   // the scanner's help
+            // The app's OmrService reads marks only of test (0) and booklet sheets; the assignment page takes
+            // the sheet as ExamResult (10), so the control page opens unmarked and the student marks it.
+            Assert.Contains("label: 0 Çözülen - Toplam 10 Soru", await app.Do(sheet));
+            await app.Do("tap 6");
+            var detail = await Do(app, "tap 2");
+            Assert.Contains("row: Üslü İfadeler Test 1 | Üslü İfadeler | Tamamlandı", detail);
+            Assert.Equal("A", app.State.AssignmentResults.Single(r => r.StudentId == 4).Answers[1]);
+            Assert.Contains("label: Doğru\n4. label: 1\n5. label: Yanlış\n6. label: 0", await Do(app, "tap \"Üslü İfadeler Test 1\""));
+        }
+
+        [Fact]
         public async Task TeacherAddsAnExistingStudentToAClassRoomAndRemovesOne()
         {
             await using var app = await SignedIn(Teacher, "ogretmen1");

@@ -1,7 +1,7 @@
 // Stand-in for the publisher's assignment, class-room and batch-scan API (Assignments/Assignment,
 // MySchool/SchoolManage, OnlineExam/BatchScan), the test pickers, and the exam calls these jobs make
-// (exam model, exam result by id; mapped with a lower priority, Order 1, so that the online-exams
-// area's endpoints win once it serves them). The test, question, solution and optical-form calls
+// (exam result by id; mapped with a lower priority, Order 1, so that the online-exams area's
+// endpoints win once it serves them; the exam model call serves batch exams in Api.Exams.cs). The test, question, solution and optical-form calls
 // (assignment tests and batch-scan sheets too) are served in Api.BookTests.cs.
 using System;
 using System.Collections.Generic;
@@ -199,17 +199,8 @@ namespace CalreRel.Server
 
             // ---- Batch scan (E114..E119) ----
             const string B = "/api/OnlineExam/BatchScan/";
-            object ExamModel(BatchExam e) => new
-            {
-                e.Id, e.Guid, e.Name, e.ClassName, CanSolvable = true, UseOpticalForm = true, IsActive = true,
-                Sections = e.Sections.Select(x => new
-                {
-                    x.Id, x.Name, DisplayOrder = x.Id,
-                    Questions = x.Answers.Select((k, i) => new { Id = e.Id * 1000 + x.Id * 100 + i + 1, SectionId = x.Id, SectionName = x.Name, SectionLessonId = x.Id, SectionLessonName = x.Name, QuestionNumber = i + 1, CorrectAnswer = k.ToString(), OptionCount = 4 }),
-                }),
-            };
             object Student(State s, User u, int examId) { var r = s.BatchResults.FirstOrDefault(x => x.ExamId == examId && x.UserId == u.Id); return new { UserId = u.Id, Name = Name(u), u.StudentNumber, ExamResultId = r?.Id, ResultDate = r?.ResultDate }; }
-            app.MapGet(B + "GetAllExams", (HttpContext c, State s) => s.UserOf(c) is { } u ? Data(s.BatchExams.Where(e => e.SchoolId == u.SchoolId).Select(ExamModel)) : Results.Unauthorized());
+            app.MapGet(B + "GetAllExams", (HttpContext c, State s) => s.UserOf(c) is { } u ? Data(s.BatchExams.Where(e => e.SchoolId == u.SchoolId).Select(BatchExamModel)) : Results.Unauthorized());
             app.MapGet(B + "GetClassRoomUserByExamId", async (HttpContext c, State s) =>
             {
                 int exam = await Req.Int(c, "examId") ?? 0;
@@ -271,11 +262,6 @@ namespace CalreRel.Server
                     }),
                 });
             }).WithOrder(1);
-            app.MapPost("/api/OnlineExam/OnlineExamMobile/GetOnlineExam", async (HttpContext c, State s) =>
-            {
-                string guid = (await Req.Arg(c, "guid"))?.Trim('"');
-                return s.BatchExams.FirstOrDefault(e => e.Guid.ToString() == guid) is { } e ? Data(ExamModel(e)) : Results.NotFound();
-            }).WithOrder(1);
             app.MapGet("/api/book/GetBooksSelectList", (State s) => Data(s.AssignTests.GroupBy(t => t.BookId).Select(g => Item(g.Key, g.First().BookName))));
             app.MapGet("/api/book/GetBookContentsSelectList", async (HttpContext c, State s) =>
             {
@@ -288,6 +274,17 @@ namespace CalreRel.Server
                 return Data(s.AssignTests.Where(t => t.ContentId == content).Select(t => Item(t.Id, t.Title)));
             });
         }
+
+        /// <summary>A batch-scan exam as the exam model (E115, E68 in Api.Exams.cs).</summary>
+        static object BatchExamModel(BatchExam e) => new
+            {
+                e.Id, e.Guid, e.Name, e.ClassName, CanSolvable = true, UseOpticalForm = true, IsActive = true,
+                Sections = e.Sections.Select(x => new
+                {
+                    x.Id, x.Name, DisplayOrder = x.Id,
+                    Questions = x.Answers.Select((k, i) => new { Id = e.Id * 1000 + x.Id * 100 + i + 1, SectionId = x.Id, SectionName = x.Name, SectionLessonId = x.Id, SectionLessonName = x.Name, QuestionNumber = i + 1, CorrectAnswer = k.ToString(), OptionCount = 4 }),
+                }),
+            };
 
         static double Score(State s, BatchResult r)
         {

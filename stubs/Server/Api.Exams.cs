@@ -117,6 +117,7 @@ namespace CalreRel.Server
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
                 string guid = (await Req.Arg(c, "guid"))?.ToLowerInvariant();
                 var e = s.OnlineExams.FirstOrDefault(x => x.Guid.ToString() == guid);
+                if (e == null && s.BatchExams.FirstOrDefault(x => x.Guid.ToString() == guid) is { } b) return Data(BatchExamModel(b));   // a batch-scan exam (Api.Assign.cs)
                 return e == null ? Results.NotFound() : Data(ExamOf(s, u, e, true));
             });
 

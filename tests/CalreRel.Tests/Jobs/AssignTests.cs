@@ -155,6 +155,29 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
+        public async Task TeacherScansAStudentsBatchSheetChecksItAndSavesTheResult()
+        {
+            var sheet = OptikSheet.Write(Path.Combine(Path.GetTempPath(), "calrerel-batch-sheet.png"), "E|0b000000-0000-4000-8000-000000000301", "A", "B");
+            await using var app = await SignedIn(Teacher, "ogretmen1");
+            await Do(app, "tap \"Toplu Okutma\"");
+            await Do(app, "tap \"LGS Deneme 1\"");
+            await Do(app, "1");
+            await Do(app, "tap \"8-A\"");
+            await Do(app, "tap \"Ali Demir\"");
+            await app.Do("1");   // the scanner's help
+            // The app's OmrService reads marks only of test and booklet sheets (not of GeneralTryingExam, 13),
+            // so the control page opens unmarked and the teacher marks the answers there.
+            Assert.Contains("8 sorudan 0 soru işaretlenmiş olarak okundu.", await app.Do(sheet));
+            Assert.Contains("label: Matematik", await app.Do("tap 6"));
+            await app.Do("tap 7");
+            await app.Do("tap 13");
+            await app.Do("tap \"Kaydet ve Devam Et\"");
+            await app.Do("tap \"Sonucu Kaydet\"");
+            Assert.Contains("row: Matematik | 2 | 0 | 2 | 2", await app.Do("1"));
+            Assert.Equal("301101:A,301102:B", string.Join(",", app.State.BatchResults.Single(r => r.UserId == 4).Answers.Where(x => !string.IsNullOrEmpty(x.Value)).OrderBy(x => x.Key).Select(x => $"{x.Key}:{x.Value}")));
+        }
+
+        [Fact]
         public async Task ABookTestSheetInBatchScanGetsTheAppsMessage()
         {
             var sheet = OptikSheet.Write(Path.Combine(Path.GetTempPath(), "calrerel-batch-booksheet.png"), "CALREREL-OPTIK-TEST-101", "A");

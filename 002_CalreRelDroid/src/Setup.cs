@@ -19,8 +19,9 @@ namespace CalreRel.Droid
             Mvx.IoCProvider.RegisterSingleton<ILocalizeService>(() => new LocalizeService());
             Mvx.IoCProvider.RegisterSingleton<IFileService>(() => new FileService());
             Mvx.IoCProvider.RegisterSingleton<CalreRel.Core.Services.IDownloadManager>(() => new DownloadManager());
-            // The shared pages resolve the status bar through Xamarin.Forms' DependencyService.
+            // The shared pages resolve the status bar, and the login page the Apple sign-in, through Xamarin.Forms' DependencyService.
             Xamarin.Forms.DependencyService.Register<CalreRel.Core.VideoLibrary.IStatusBar, StatusBar>();
+            Xamarin.Forms.DependencyService.Register<CalreRel.Core.Services.IAppleSignInService, AppleSignInService>();
         }
     }
 }

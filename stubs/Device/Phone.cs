@@ -25,7 +25,7 @@ namespace CalreRel.Device
         public const string Help =
             "commands: tap N | type N text | pick N choice | back | menu | show | offline | online | " +
             "push [open] {\"title\":..,\"body\":..,\"data\":{..}} | launch | quit   " +
-            "(N: a line number, or \"text\" of a line; a waiting question or file picker takes the next line as its answer)";
+            "(N: a line number, or \"text\" of a line; a waiting question, file picker or sign-in takes the next line as its answer)";
 
         static Phone s_current;
 
@@ -33,7 +33,7 @@ namespace CalreRel.Device
         readonly Func<Task<Activity>> _launch;
         Action<Exception> _onError;
         int _openedMark, _urisMark, _errorMark;
-        (string Title, TaskCompletionSource<string> Answer)? _pick;
+        (string Title, TaskCompletionSource<string> Answer, bool IsFile)? _pick;
 
         Phone(Func<Task<Activity>> launch) { _launch = launch; }
 
@@ -83,6 +83,7 @@ namespace CalreRel.Device
             Forms.MainThread.UnhandledException += phone._onError;
             Forms.MainThread.NetworkDown = () => Essentials.NetworkAccess != Xamarin.Essentials.NetworkAccess.Internet;
             Essentials.PickFile = phone.AskFile;
+            Plugin.GoogleClient.PhoneHooks.Ask = Plugin.FacebookClient.PhoneHooks.Ask = SignInWithApple.PhoneHooks.Ask = phone.AskLine;
             await Forms.MainThread.InvokeAsync(() => { CultureInfo.CurrentCulture = culture; CultureInfo.CurrentUICulture = culture; }).ConfigureAwait(false);
             phone.Mark();
             await phone.LaunchActivity().ConfigureAwait(false);
@@ -110,10 +111,10 @@ namespace CalreRel.Device
             {
                 if (_pick is { } pick)
                 {
-                    if (line.Length > 0 && !File.Exists(line)) return $"no such file: {line} (type a file path, or an empty line to cancel)";
+                    if (pick.IsFile && line.Length > 0 && !File.Exists(line)) return $"no such file: {line} (type a file path, or an empty line to cancel)";
                     Mark();
                     _pick = null;
-                    pick.Answer.TrySetResult(line.Length == 0 ? null : Path.GetFullPath(line));
+                    pick.Answer.TrySetResult(line.Length == 0 ? null : pick.IsFile ? Path.GetFullPath(line) : line);
                     return await Step().ConfigureAwait(false);
                 }
                 if (Dialogs.Question != null && verb != "show" && verb != "quit" && verb != "back" && verb != "help")
@@ -243,10 +244,15 @@ namespace CalreRel.Device
             _ => v.GetRawText(),
         };
 
-        Task<string> AskFile(string title)
+        Task<string> AskFile(string title) => Ask(title, true);
+
+        /// <summary>A sign-in service's question (Google, Facebook, Apple): the next line is the answer.</summary>
+        Task<string> AskLine(string title) => Ask(title, false);
+
+        Task<string> Ask(string title, bool isFile)
         {
             var answer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
-            _pick = (title, answer);
+            _pick = (title, answer, isFile);
             return answer.Task;
         }
 
@@ -356,7 +362,8 @@ namespace CalreRel.Device
             }
             foreach (var item in b.Items) sb.Append('\n').Append(item);
             foreach (var dialog in Dialogs.Open) sb.Append("\ndialog: ").Append(dialog);
-            if (_pick is { } pick) sb.Append($"\ndialog: [file] {pick.Title}  (type a file path; an empty line cancels)");
+            if (_pick is { } pick) sb.Append(pick.IsFile ? $"\ndialog: [file] {pick.Title}  (type a file path; an empty line cancels)"
+                : $"\ndialog: [sign-in] {pick.Title}  (type the answer; an empty line cancels)");
             foreach (var opened in Essentials.OpenedItems.Skip(_openedMark)) sb.Append("\nopened: ").Append(opened);
             foreach (var uri in Forms.OpenedUris.Skip(_urisMark)) sb.Append("\nopened: uri: ").Append(uri);
             lock (_errors) foreach (var error in _errors.Skip(_errorMark)) sb.Append("\nerror: ").Append(error);
@@ -376,6 +383,8 @@ namespace CalreRel.Device
             catch (Exception e) { Record(e); }
             Forms.MainThread.UnhandledException -= _onError;
             if (Essentials.PickFile == (Func<string, Task<string>>)AskFile) Essentials.PickFile = null;
+            if (Plugin.GoogleClient.PhoneHooks.Ask == (Func<string, Task<string>>)AskLine)
+                Plugin.GoogleClient.PhoneHooks.Ask = Plugin.FacebookClient.PhoneHooks.Ask = SignInWithApple.PhoneHooks.Ask = null;
             _pick?.Answer.TrySetResult(null);
             Dialogs.Reset();
             Activity = null;

@@ -61,12 +61,37 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task GoogleSignInOnAPhoneWithoutAnAccountEndsInTheAppsMessage()
+        public async Task SocialSignInRegistersANewUserWithTheRoleAndFindsItAgain()
         {
             await using var app = await Start();
             await app.Do("tap 1");
             Assert.Contains("Kullanıcı Tipini Seçiniz", await app.Do("tap \"Google ile Bağlan\""));
-            Assert.Contains("Sosyal hesapla giriş yapılamadı.", await app.Do("2"));
+            Assert.Contains("[sign-in] Google hesabı: e-posta adresi", await app.Do("2"));   // Öğrenciyim
+            await app.Do("zeynep.kaya@example.test");
+            Assert.Contains("== Sınıf Değiştir ==", await app.Do("Zeynep Kaya"));
+            await app.Do("tap \"6. Sınıf\"");
+            await app.Do("tap \"Kaydet ve Kapat\"");
+            Assert.Contains("Zeynep Kaya", await app.Do("menu"));
+            var user = app.State.UserByEmail("zeynep.kaya@example.test");
+            Assert.Equal(new[] { 20 }, user.Roles);
+
+            await app.Do("tap \"Çıkış Yap\"");
+            await app.Do("1");
+            await app.Do("tap 1");
+            await app.Do("tap \"Apple ile Bağlan\"");
+            Assert.Contains("[sign-in] Apple Kimliği: e-posta adresi", await app.Do("1"));   // Öğretmenim: the account is found as it is
+            await app.Do("zeynep.kaya@example.test");
+            Assert.Contains("== Ana Sayfa ==", await app.Do("Zeynep Kaya"));
+            Assert.Equal(new[] { 20 }, app.State.UserByEmail("zeynep.kaya@example.test").Roles);
+            Assert.Single(app.State.Users, u => u.Email == "zeynep.kaya@example.test");
+
+            await app.Do("menu");
+            await app.Do("tap \"Çıkış Yap\"");
+            await app.Do("1");
+            await app.Do("tap 1");
+            await app.Do("tap \"Facebook ile Bağlan\"");
+            await app.Do("2");
+            Assert.Contains("Sosyal hesapla giriş yapılamadı.", await app.Do(""));
         }
 
         [Fact]

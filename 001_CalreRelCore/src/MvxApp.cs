@@ -153,7 +153,7 @@ namespace CalreRel.Core
 
                     if (notification.payload.additionalData.TryGetValue(AppNavigation.Calendar.ToString(), out object resultEvent))
                     {
-                        await _navigationService.Navigate<EventsViewModel>();
+                        await _navigationService.Navigate<EventsViewModel, DateTime>(DateTime.Now);
                     }
                     if (notification.payload.additionalData.TryGetValue(AppNavigation.Book.ToString(), out object resultBook))
                     {

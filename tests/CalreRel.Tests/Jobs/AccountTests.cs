@@ -73,7 +73,7 @@ namespace CalreRel.Tests.Jobs
         public async Task StudentSignsInWithSchoolAndNumber()
         {
             await using var app = await Start();
-            await app.Do("tap \"Öğrenci Girişi\"");
+            Assert.Contains("button: Çözümler", await app.Do("tap \"Öğrenci Girişi\""));   // ShowSolutionsEveryone is served on
             await app.Do("tap \"Öğrenci Numarası ile\"");
             await app.Do("type \"Öğrenci Numarası\" 101");
             await app.Do("type \"Şifre\" ogrenci1");

@@ -77,7 +77,7 @@ namespace CalreRel.Tests.Jobs
         {
             await using var app = await SignedIn(Student, "ogrenci1");
             await Do(app, "menu");
-            await Do(app, "tap \"Ödevler\"");
+            Assert.DoesNotContain("Ödev Ekle", await Do(app, "tap \"Ödevler\""));   // a teacher's toolbar item
             await Do(app, "tap \"Üslü sayılar ödevi\"");
             Assert.Contains("Uygulama üzerinden çöz", await Do(app, "tap \"Üslü İfadeler Test 1\""));
             await Do(app, "2");
@@ -171,7 +171,7 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("label: Matematik", await app.Do("tap 6"));
             await app.Do("tap 7");
             await app.Do("tap 13");
-            await app.Do("tap \"Kaydet ve Devam Et\"");
+            Assert.Contains("row: Matematik | 2 Çözülen - Toplam 4 | Düzenlemek İçin Dokunun", await app.Do("tap \"Kaydet ve Devam Et\""));
             await app.Do("tap \"Sonucu Kaydet\"");
             Assert.Contains("row: Matematik | 2 | 0 | 2 | 2", await app.Do("1"));
             Assert.Equal("301101:A,301102:B", string.Join(",", app.State.BatchResults.Single(r => r.UserId == 4).Answers.Where(x => !string.IsNullOrEmpty(x.Value)).OrderBy(x => x.Key).Select(x => $"{x.Key}:{x.Value}")));

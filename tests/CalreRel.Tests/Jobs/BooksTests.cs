@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Input;
 using CalreRel.Core.Models.Books;
-using CalreRel.Core.ViewModels.ActivationCode;
 using CalreRel.Core.ViewModels.Books;
-using CalreRel.Core.ViewModels.Main;
 using MvvmCross;
 using MvvmCross.Navigation;
 using SkiaSharp;
@@ -25,23 +22,14 @@ namespace CalreRel.Tests.Jobs
             return app;
         }
 
-        /// <summary>A side-menu entry that LeftMenuPage.xaml does not bind: its menu command, run as the menu would.</summary>
-        internal static async Task<string> MenuEntry(AppOnPhone app, Func<LeftMenuViewModel, ICommand> entry)
-        {
-            await app.Phone.OnMain(() =>
-            {
-                Page page = Application.Current.MainPage;
-                while (page is NavigationPage n) page = n.CurrentPage;
-                entry((LeftMenuViewModel)((MasterDetailPage)page).Master.BindingContext).Execute(null);
-            });
-            return await app.Do("show");
-        }
-
-        static async Task<string> Books(AppOnPhone app)
+        /// <summary>Opens the side menu and taps one of its entries.</summary>
+        internal static async Task<string> MenuEntry(AppOnPhone app, string entry)
         {
             await app.Do("menu");
-            return await app.Do("tap Kitaplar");
+            return await app.Do($"tap \"{entry}\"");
         }
+
+        static Task<string> Books(AppOnPhone app) => MenuEntry(app, "Kitaplar");
 
         [Fact]
         public async Task CatalogueIsGroupedSearchedAndOpensABookToBuyAndShare()
@@ -120,30 +108,35 @@ namespace CalreRel.Tests.Jobs
         public async Task ActivationCodesAreListedANewCodeIsRefusedAndAPackageOpens()
         {
             await using var app = await Student();
+            // Codes registered for the student, as after purchases (the stand-in registers none itself).
+            app.State.UserActivations.AddRange(new[]
+            {
+                new Server.UserActivation { UserACtivationId = 101, UserId = 4, Code = "640218", ActivationCodeType = 10, BookType = 10, EntityId = 1, EntityName = "LGS Matematik Soru Bankası" },
+                new Server.UserActivation { UserACtivationId = 102, UserId = 4, Code = "905317", ActivationCodeType = 30, EntityId = 1, EntityName = "LGS Hazırlık Paketi", ExpireDate = new DateTime(2030, 6, 30) },
+                new Server.UserActivation { UserACtivationId = 103, UserId = 4, Code = "287640", ActivationCodeType = 40, EntityId = 1, EntityName = "LGS Matematik Video Dersleri", ExpireDate = new DateTime(2023, 6, 30) },
+            });
+            int count = app.State.UserActivations.Count;
 
-            var list = await MenuEntry(app, m => m.ShowActivationCodesCommand);
-            Assert.Contains("482913 | Süresiz | LGS Matematik Soru Bankası", list);
-            Assert.Contains("119204 | 30.06.2023", list);
+            var list = await MenuEntry(app, "Etkinlik Kodları");
+            Assert.Contains("640218 | Süresiz | LGS Matematik Soru Bankası", list);
+            Assert.Contains("287640 | 30.06.2023", list);
 
             await app.Do("tap \"Kod Ekle\"");
             Assert.Contains("Aktivasyon kodu geçersiz", await app.Do("111222"));
-            Assert.Equal(3, app.State.UserActivations.Count(a => a.UserId == 4));
+            Assert.Equal(count, app.State.UserActivations.Count);
 
-            Assert.Contains("Aktivasyon kodunuzun kullanım süresi dolmuş.", await app.Do("tap 5"));
+            // A code's row, and its delete button on the line below.
+            int Row(string code) => app.Phone.Items.Single(i => i.Kind == "row" && i.Text.Contains(code)).Number;
+            Assert.Contains("Aktivasyon kodunuzun kullanım süresi dolmuş.", await app.Do($"tap {Row("287640")}"));
 
-            // Delete: ActivationCodeListPage.xaml binds no control to DeleteCommand; run it as a control would.
-            await app.Phone.OnMain(() =>
-            {
-                var vm = (ActivationCodeListViewModel)app.Phone.CurrentPage.BindingContext;
-                vm.DeleteCommand.Execute(vm.ActivationCodes.Single(a => a.Code == "119204"));
-            });
+            await app.Do($"tap {Row("287640") + 1}");
             var deleted = await app.Do("1");
             Assert.Contains("Aktivasyon kodu silindi.", deleted);
-            Assert.DoesNotContain("119204", deleted);
-            Assert.DoesNotContain(app.State.UserActivations, a => a.Code == "119204");
+            Assert.DoesNotContain("287640", deleted);
+            Assert.DoesNotContain(app.State.UserActivations, a => a.Code == "287640");
 
             // J35: a package code opens the package's contents.
-            var package = await app.Do("tap 4");
+            var package = await app.Do($"tap {Row("905317")}");
             Assert.Contains("row: LGS Türkçe Konu Anlatımlı 8. Sınıf - Türkçe", package);
             Assert.Contains("tab: Video Dersler", package);
             Assert.Contains("row: Asal Çarpanlara Ayırma | 2", await app.Do("tap \"LGS Matematik Soru Bankası\""));
@@ -154,7 +147,7 @@ namespace CalreRel.Tests.Jobs
         {
             await using var app = await Student();
 
-            var list = await MenuEntry(app, m => m.ShowVideoLessonsCommand);
+            var list = await MenuEntry(app, "Video Dersler");
             Assert.Contains("row: 6. Sınıf Fen Video Dersleri", list);
             var contents = await app.Do("tap \"LGS Matematik Video Dersleri\"");
             Assert.Contains("header: Üslü İfadeler", contents);
@@ -169,7 +162,7 @@ namespace CalreRel.Tests.Jobs
         public async Task ASmartBookSavesPenStrokesKeepsLastPageAndFavouriteAndShowsAnswers()
         {
             await using var app = await Student();
-            await MenuEntry(app, m => m.ShowSmartBooksViewModelCommand);
+            await MenuEntry(app, "Akıllı Kitaplar");
 
             Assert.Contains("label: Sayfa 1", await app.Do("tap \"Akıllı Kitap LGS Matematik\""));
             await app.Do("tap Sonraki");

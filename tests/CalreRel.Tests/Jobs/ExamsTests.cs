@@ -127,6 +127,8 @@ namespace CalreRel.Tests.Jobs
             await app.Do("back");
             await app.Do("back");
             await app.Do("tap \"LGS Deneme 0\"");
+            Assert.Contains("row: LGS Puanı | 219,414", await app.Do("tap \"Puan - Sıralama\""));
+            await app.Do("back");
             var key = await app.Do("tap \"Cevap Anahtarı\"");
             Assert.Contains("row: 3 | C | Cevap : | A", key);
         }

@@ -33,6 +33,10 @@ namespace CalreRel.Tests.Jobs
 
             var home = await app.SignIn(Ali, AliPassword);
 
+            Assert.DoesNotContain("toolbar:", home);   // batch scan and the toolbar's QR and optical-form icons are hidden for a student
+            Assert.Contains("tap: [1.png]", home);
+            Assert.Contains("tap: [2.png]", await app.Do($"pick {app.Phone.Items.First(i => i.Kind == "carousel").Number} 2"));
+            Assert.Contains("opened: browser: " + app.State.ServerUrl + "/pages/deneme-takvimi", await app.Do("tap \"[2.png]\""));
             Assert.Contains("button: QR Kod Okut", home);
             Assert.Contains("Deneme sınavı sonuçları açıklandı", home);
             Assert.Contains("LGS Deneme 2 | LGS:436", home);
@@ -138,6 +142,10 @@ namespace CalreRel.Tests.Jobs
 
             Assert.Contains("Yeni bir haber yayımlandı", screen);
             Assert.Contains("Kütüphane saatleri değişti", screen);
+
+            // A calendar push opens the week of today.
+            var week = await app.Do("push open {\"title\":\"Takvim\",\"body\":\"Etkinlik eklendi\",\"data\":{\"Calendar\":\"1\"}}");
+            Assert.Contains("header: " + DateTime.Today.ToString("dddd, d MMMM", new System.Globalization.CultureInfo("tr-TR")), week);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using CalreRel.Core.Helpers;
 using Xunit;
 
@@ -14,6 +15,20 @@ namespace CalreRel.Tests.Rules
             Assert.NotEqual("Gizli+Şifre 12", kept);
             Assert.Equal("Gizli+Şifre 12", kept.Decrypt());
             Assert.NotEqual("gizli+şifre 12", kept.Decrypt());
+        }
+
+        /// <summary>Solutions while signed out follow the served ShowSolutionsEveryone on both landings.</summary>
+        [Fact]
+        public async Task SolutionsNotOpenToEveryoneAreOfferedOnNeitherLanding()
+        {
+            await using var app = await AppOnPhone.Start();
+            app.State.AppSettings["ShowSolutionsEveryone"] = false;
+
+            // The public landing's shortcut reads the served settings before it opens anything.
+            var landing = await app.Do("tap \"Çözümler\"");
+            Assert.Contains("Çözümleri görüntülemek için giriş yapmanız gerekmektedir.", landing);
+            Assert.DoesNotContain("button: Çözümler", landing);
+            Assert.DoesNotContain("button: Çözümler", await app.Do("tap \"Öğrenci Girişi\""));
         }
     }
 }

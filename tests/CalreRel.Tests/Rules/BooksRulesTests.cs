@@ -12,7 +12,7 @@ namespace CalreRel.Tests.Rules
         {
             await using var app = await AppOnPhone.Start();
             await app.SignIn("ali.demir@calrerel.test", "ogrenci1");
-            await BooksTests.MenuEntry(app, m => m.ShowActivationCodesCommand);
+            await BooksTests.MenuEntry(app, "Etkinlik Kodları");
             var before = app.State.UserActivations.Count;
 
             foreach (var code in app.State.UserActivations.Select(a => a.Code).ToList())
@@ -28,7 +28,7 @@ namespace CalreRel.Tests.Rules
         {
             await using var app = await AppOnPhone.Start();
             await app.SignIn("ali.demir@calrerel.test", "ogrenci1");
-            await BooksTests.MenuEntry(app, m => m.ShowSmartBooksViewModelCommand);
+            await BooksTests.MenuEntry(app, "Akıllı Kitaplar");
             Assert.DoesNotContain("\U000F0756", await app.Do("tap \"Akıllı Kitap LGS Matematik\""));   // no question up to page 1
             await app.Do("tap Sonraki");
 

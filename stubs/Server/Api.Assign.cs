@@ -1,5 +1,6 @@
 // Stand-in for the publisher's assignment, class-room and batch-scan API (Assignments/Assignment,
-// MySchool/SchoolManage, OnlineExam/BatchScan), the test pickers, and the exam calls these jobs make
+// MySchool/SchoolManage, OnlineExam/BatchScan), a student's book-test results for his teachers
+// (MepStatistics E124-E126), the test pickers, and the exam calls these jobs make
 // (exam result by id; mapped with a lower priority, Order 1, so that the online-exams area's
 // endpoints win once it serves them; the exam model call serves batch exams in Api.Exams.cs). The test, question, solution and optical-form calls
 // (assignment tests and batch-scan sheets too) are served in Api.BookTests.cs.
@@ -19,7 +20,8 @@ namespace CalreRel.Server
     public class AssignmentResult { public int Id { get; set; } public int AssignmentId { get; set; } public int TestId { get; set; } public int StudentId { get; set; } public int Duration { get; set; } public DateTime CompleteDate { get; set; } public Dictionary<int, string> Answers { get; set; } = new(); }
     /// <summary>An exam for batch scanning; one section per lesson, question ids Id*1000+section*100+n.</summary>
     public class BatchExam { public int Id { get; set; } public Guid Guid { get; set; } public string Name { get; set; } public string ClassName { get; set; } public int SchoolId { get; set; } public List<BatchSection> Sections { get; set; } = new(); }
-    public class BatchSection { public int Id { get; set; } public string Name { get; set; } public string Answers { get; set; } }
+    /// <summary>A section: its answer key (one letter a question) and each question's solution image ("" none).</summary>
+    public class BatchSection { public int Id { get; set; } public string Name { get; set; } public string Answers { get; set; } public List<string> Solutions { get; set; } = new(); }
     public class BatchResult { public int Id { get; set; } public int ExamId { get; set; } public int UserId { get; set; } public DateTime ResultDate { get; set; } public Dictionary<int, string> Answers { get; set; } = new(); }
 
     public partial class State
@@ -114,9 +116,12 @@ namespace CalreRel.Server
                 int aid = (int?)b?["AssignmentId"] ?? 0, tid = (int?)b?["TestId"] ?? 0;
                 var a = Visible(s, u).FirstOrDefault(x => x.Id == aid);
                 if (a == null || !a.TestIds.Contains(tid)) return Error("Ödev bulunamadı.");
+                // The assignment's teacher saves a scan for a student of its class rooms (StudentId); a student for himself.
+                int student = a.TeacherId == u.Id ? (int?)b["StudentId"] ?? 0 : u.Id;
+                if (!s.ClassRooms.Any(r => a.ClassRoomIds.Contains(r.Id) && r.StudentIds.Contains(student))) return Error("Öğrenci bu ödevin sınıflarında bulunamadı.");
                 if (DateTime.Now < a.StartDate || DateTime.Now > a.EndDate) return Error("Ödev için belirlenen süre dışında ödev çözülemez.");
-                if (s.AssignmentResults.Any(x => x.AssignmentId == aid && x.TestId == tid && x.StudentId == u.Id)) return Error("Bu ödevi daha önce tamamladınız.");
-                s.AssignmentResults.Add(new AssignmentResult { Id = State.NextId(s.AssignmentResults, x => x.Id), AssignmentId = aid, TestId = tid, StudentId = u.Id, Duration = (int?)b["Duration"] ?? 0, CompleteDate = DateTime.Now, Answers = AnswersOf(b, q => (int?)q["QuestionNumber"] ?? 0) });
+                if (s.AssignmentResults.Any(x => x.AssignmentId == aid && x.TestId == tid && x.StudentId == student)) return Error("Bu ödevi daha önce tamamladınız.");
+                s.AssignmentResults.Add(new AssignmentResult { Id = State.NextId(s.AssignmentResults, x => x.Id), AssignmentId = aid, TestId = tid, StudentId = student, Duration = (int?)b["Duration"] ?? 0, CompleteDate = DateTime.Now, Answers = AnswersOf(b, q => (int?)q["QuestionNumber"] ?? 0) });
                 return Ok("Ödeviniz kaydedildi.");
             });
             app.MapGet(A + "GetAssignmentTestResult", async (HttpContext c, State s) =>
@@ -197,6 +202,23 @@ namespace CalreRel.Server
                 return Ok("Öğrenci sınıftan çıkarıldı.");
             });
 
+            // ---- A student's book-test results (E124..E126): for the student, a teacher of his class rooms and admins ----
+            const string S = "/api/MepStatistics/Statistics/";
+            object All() => Item(0, "Tümü");   // 0: no filter
+            app.MapGet(S + "GetClassSelectList", (State s) => Data(s.Books.GroupBy(b => b.ClassId).OrderBy(g => g.Key).Select(g => Item(g.Key, g.First().ClassName)).Prepend(All())));
+            app.MapGet(S + "GetLessonSelectList", (State s) => Data(s.Books.GroupBy(b => b.LessonId).OrderBy(g => g.First().LessonName).Select(g => Item(g.Key, g.First().LessonName)).Prepend(All())));
+            app.MapGet(S + "GetUserTestResults", async (HttpContext c, State s) =>
+            {
+                if (s.UserOf(c) is not { } u) return Results.Unauthorized();
+                int student = await Req.Int(c, "userId") ?? 0;
+                int? classId = await Req.Int(c, "classId"), lessonId = await Req.Int(c, "lessonId");
+                if (student != u.Id && !TeachesStudent(s, u, student)) return Results.StatusCode(403);
+                return Data(s.TestResults.Where(r => r.UserId == student).OrderByDescending(r => r.ResultDate)
+                    .Select(r => (r, b: s.Books.FirstOrDefault(b => b.BookId == s.BookTests.First(t => t.Id == r.TestId).BookId)))
+                    .Where(x => (classId is null or 0 || x.b?.ClassId == classId) && (lessonId is null or 0 || x.b?.LessonId == lessonId))
+                    .Select(x => ResultOf(s, x.r)));
+            });
+
             // ---- Batch scan (E114..E119) ----
             const string B = "/api/OnlineExam/BatchScan/";
             object Student(State s, User u, int examId) { var r = s.BatchResults.FirstOrDefault(x => x.ExamId == examId && x.UserId == u.Id); return new { UserId = u.Id, Name = Name(u), u.StudentNumber, ExamResultId = r?.Id, ResultDate = r?.ResultDate }; }
@@ -229,11 +251,14 @@ namespace CalreRel.Server
                 var b = await Req.Body(c);
                 int exam = (int?)b?["TryingExamId"] ?? 0;
                 string name = (string)b?["UserName"];
-                var results = s.BatchResults.Where(r => r.ExamId == exam).Select(r => (r, u: s.Users.First(x => x.Id == r.UserId)))
+                var e = s.BatchExams.FirstOrDefault(x => x.Id == exam);
+                var all = s.BatchResults.Where(r => r.ExamId == exam).ToList();
+                var results = all.Select(r => (r, u: s.Users.First(x => x.Id == r.UserId)))
                     .Where(x => string.IsNullOrEmpty(name) || Name(x.u).Contains(name, StringComparison.CurrentCultureIgnoreCase))
-                    .Select(x => new { x.r.Id, UserId = x.u.Id, UserName = Name(x.u), ScoreTypeName = "Toplam", Score = Score(s, x.r), SchoolOrder = 0, CommonOrder = 0 })
+                    .Select(x => new { x.r.Id, UserId = x.u.Id, UserName = Name(x.u), ScoreTypeName = "Toplam", Score = Score(s, x.r), SchoolOrder = Rank(s, x.r, true), CommonOrder = Rank(s, x.r, false) })
                     .OrderByDescending(x => x.Score).ToList();
-                return Data(new { Results = results, ScoreTypes = new[] { Item(1, "Toplam") }, CommonParticipantCount = results.Count, SchoolParticipantCount = results.Count });
+                return Data(new { Results = results, ScoreTypes = new[] { Item(1, "Toplam") }, CommonParticipantCount = all.Count,
+                    SchoolParticipantCount = all.Count(r => s.Users.First(x => x.Id == r.UserId).SchoolId == e?.SchoolId) });
             });
             app.MapPost(B + "DeleteExamResult", async (HttpContext c, State s) =>
                 s.BatchResults.RemoveAll(r => r.Id == Req.Int(c, "id").Result) > 0 ? Ok("Sonuç silindi.") : Error("Sonuç bulunamadı."));
@@ -249,15 +274,15 @@ namespace CalreRel.Server
                 {
                     UserTitle = Name(u), ExamName = e.Name, ExamId = e.Id, r.ResultDate, ExamResultVisible = true,
                     SchoolName = s.Schools.FirstOrDefault(x => x.Id == u.SchoolId)?.Name,
-                    ScoreTypeResults = new[] { new { ScoreType = "Toplam", Score = Score(s, r), CommonOrder = 1, CommonParticipantCount = 1 } },
+                    ScoreTypeResults = new[] { new { ScoreType = "Toplam", Score = Score(s, r), CommonOrder = Rank(s, r, false), CommonParticipantCount = s.BatchResults.Count(x => x.ExamId == e.Id) } },
                     LessonModels = e.Sections.Select(x =>
                     {
-                        var ans = x.Answers.Select((k, i) => (id: e.Id * 1000 + x.Id * 100 + i + 1, k: k.ToString())).ToList();
+                        var ans = x.Answers.Select((k, i) => (id: e.Id * 1000 + x.Id * 100 + i + 1, k: k.ToString(), solution: x.Solutions.ElementAtOrDefault(i))).ToList();
                         int ok = ans.Count(a => r.Answers.GetValueOrDefault(a.id) == a.k), blank = ans.Count(a => string.IsNullOrEmpty(r.Answers.GetValueOrDefault(a.id)));
                         return new
                         {
                             LessonName = x.Name, CorrectAnswerCount = ok, WrongAnswerCount = ans.Count - ok - blank, NullAnswerCount = blank, NetCount = ok,
-                            UserAnswers = ans.Select((a, i) => new { QuestionId = a.id, QuestionNumber = i + 1, CorrectAnswer = a.k, StudentAnswer = r.Answers.GetValueOrDefault(a.id) }),
+                            UserAnswers = ans.Select((a, i) => new { QuestionId = a.id, QuestionNumber = i + 1, CorrectAnswer = a.k, StudentAnswer = r.Answers.GetValueOrDefault(a.id), HasSolution = !string.IsNullOrEmpty(a.solution) }),
                         };
                     }),
                 });
@@ -285,6 +310,26 @@ namespace CalreRel.Server
                     Questions = x.Answers.Select((k, i) => new { Id = e.Id * 1000 + x.Id * 100 + i + 1, SectionId = x.Id, SectionName = x.Name, SectionLessonId = x.Id, SectionLessonName = x.Name, QuestionNumber = i + 1, CorrectAnswer = k.ToString(), OptionCount = 4 }),
                 }),
             };
+
+        /// <summary>1 + the results of the exam scored higher (among the student's school's results when <paramref name="school"/>).</summary>
+        static int Rank(State s, BatchResult r, bool school)
+        {
+            int schoolId = s.Users.First(x => x.Id == r.UserId).SchoolId;
+            double mine = Score(s, r);
+            return 1 + s.BatchResults.Count(x => x.ExamId == r.ExamId && Score(s, x) > mine && (!school || s.Users.First(y => y.Id == x.UserId).SchoolId == schoolId));
+        }
+
+        /// <summary>A batch-scan exam's question for E56 (its seeded solution).</summary>
+        static BookTestQuestion BatchQuestionById(State s, int? id) =>
+            s.BatchExams.SelectMany(e => e.Sections.SelectMany(x => x.Answers.Select((k, i) => new BookTestQuestion
+            {
+                QuestionId = e.Id * 1000 + x.Id * 100 + i + 1, QuestionNumber = i + 1, CorrectAnswer = k.ToString(), SolutionImageUrl = x.Solutions.ElementAtOrDefault(i),
+                QuestionImageUrl = $"{s.ServerUrl}/exams/batch/{e.Id}/questions/{e.Id * 1000 + x.Id * 100 + i + 1}.png",
+            }))).FirstOrDefault(q => q.QuestionId == id);
+
+        /// <summary>A teacher of one of the student's class rooms, or an admin.</summary>
+        static bool TeachesStudent(State s, User u, int studentId) =>
+            u.IsAdmin || s.ClassRooms.Any(r => r.TeacherIds.Contains(u.Id) && r.StudentIds.Contains(studentId));
 
         static double Score(State s, BatchResult r)
         {

@@ -1,10 +1,12 @@
 // Book tests, their solutions and the optical form (jobs J18, J19, J21, and J31/J33's shared calls):
 // E54-E61 tests, results and solutions, E62 the optical-form templates the phone's scanner reads
 // against. The tests belong to the contents of State.Books (E38/E39 in Api.Books.cs); the assignment
-// tests (State.AssignTests) are served by the same calls. Results are scored here from the answer keys.
+// tests (State.AssignTests) are served by the same calls, E56 also the exams' questions. Results are scored
+// here from the answer keys. The solution calls need no sign-in while ShowSolutionsEveryone is on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
@@ -83,7 +85,13 @@ namespace CalreRel.Server
             }).FirstOrDefault();
 
         static BookTestQuestion QuestionById(State s, int? id) =>
-            (s.BookTests.SelectMany(t => t.Questions).FirstOrDefault(q => q.QuestionId == id) is { } q) ? q : TestById(s, id / 100)?.Questions.FirstOrDefault(x => x.QuestionId == id);
+            (s.BookTests.SelectMany(t => t.Questions).FirstOrDefault(q => q.QuestionId == id) is { } q) ? q
+            : TestById(s, id / 100)?.Questions.FirstOrDefault(x => x.QuestionId == id) ?? ExamQuestionById(s, id);
+
+        /// <summary>The solution calls (E38's solutions list, E54-E56) answer without a sign-in while the served setting offers them to everyone.</summary>
+        static bool SolutionsForEveryone(State s) => s.AppSettings["ShowSolutionsEveryone"] is JsonValue v && v.TryGetValue(out bool on) && on;
+
+        static bool MayReadSolutions(HttpContext c, State s) => s.UserOf(c) != null || SolutionsForEveryone(s);
 
         static object TestOf(State s, BookTest t, User u) => new
         {
@@ -130,7 +138,7 @@ namespace CalreRel.Server
             // E54: the contents of a book with their tests' solution state.
             app.MapPost("/api/book/GetBookSolutionContents", async (HttpContext c, State s) =>
             {
-                if (s.UserOf(c) == null) return Results.Unauthorized();
+                if (!MayReadSolutions(c, s)) return Results.Unauthorized();
                 int? bookId = await Req.Int(c, "bookId");
                 var b = s.Books.FirstOrDefault(x => x.BookId == bookId);
                 if (b == null) return Data(new object[0]);
@@ -147,7 +155,7 @@ namespace CalreRel.Server
             // E55: the solutions of a test's questions (none while they are not published).
             app.MapPost("/api/book/gettestsolutions", async (HttpContext c, State s) =>
             {
-                if (s.UserOf(c) == null) return Results.Unauthorized();
+                if (!MayReadSolutions(c, s)) return Results.Unauthorized();
                 int? testId = await Req.Int(c, "testId");
                 var t = s.BookTests.FirstOrDefault(x => x.Id == testId);
                 if (t == null) return Data(new object[0]);
@@ -155,10 +163,10 @@ namespace CalreRel.Server
                     : new { q.QuestionId, q.QuestionNumber, Title = $"{q.QuestionNumber}. Soru" }));
             });
 
-            // E56: one question's solution.
+            // E56: one question's solution (book, assignment and exam questions).
             app.MapPost("/api/book/getquestionsolution", async (HttpContext c, State s) =>
             {
-                if (s.UserOf(c) == null) return Results.Unauthorized();
+                if (!MayReadSolutions(c, s)) return Results.Unauthorized();
                 int? id = await Req.Int(c, "questionId");
                 var q = QuestionById(s, id);
                 return q == null ? Results.NotFound() : Data(SolutionOf(q));
@@ -193,12 +201,12 @@ namespace CalreRel.Server
                 return Data(ResultOf(s, r));
             });
 
-            // E58: a stored result, for its owner.
+            // E58: a stored result, for its owner, a teacher of the owner's class rooms and admins.
             app.MapGet("/api/test/GetUserTestResult", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
                 int? id = await Req.Int(c, "testResultId");
-                var r = s.TestResults.FirstOrDefault(x => x.Id == id && x.UserId == u.Id);
+                var r = s.TestResults.FirstOrDefault(x => x.Id == id && (x.UserId == u.Id || TeachesStudent(s, u, x.UserId)));
                 return r == null ? Results.NotFound() : Data(ResultOf(s, r));
             });
 

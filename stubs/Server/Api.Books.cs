@@ -2,7 +2,7 @@
 // (E38-E46, E50-E51, E88-E94, E120-E121). Books (one list for the catalogue, reading, tests and
 // solutions; their contents' tests are State.BookTests), smart books, packages and video lessons come from
 // the seed; favourites and deletions are kept in memory. Activation codes are a purchase check:
-// RegisterCode refuses every code.
+// RegisterCode refuses every code, and the seed registers none (UserActivations starts empty).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -182,7 +182,9 @@ namespace CalreRel.Server
 
         static async Task<IResult> FindBooks(HttpContext c, State s, bool smart)
         {
-            if (s.UserOf(c) is null) return Results.Unauthorized();
+            // Signed out, only the solutions list is served, and only while the setting offers it to everyone.
+            if (s.UserOf(c) is null && !(SolutionsForEveryone(s) && !smart && bool.TryParse(await Req.Arg(c, "IsSolutionsPage"), out var page) && page))
+                return Results.Unauthorized();
             string name = await Req.Arg(c, "Name");
             int? classId = await Req.Int(c, "ClassId"), lessonId = await Req.Int(c, "LessonId"), categoryId = await Req.Int(c, "CategoryId"),
                 yearId = await Req.Int(c, "EducationYearId"), publisherId = await Req.Int(c, "PublisherId");

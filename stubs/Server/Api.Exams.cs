@@ -40,23 +40,23 @@ namespace CalreRel.Server
         [JsonIgnore] public bool InProgress => Start <= DateTime.Now && DateTime.Now <= End;
         [JsonIgnore] public bool Completed => DateTime.Now > End;
 
-        /// <summary>Every question in exam order: (id, section, lesson, number in section, key letter, gain).</summary>
-        public List<(int Id, ExamSectionSeed Section, ExamLessonSeed Lesson, int Number, string Key, string Gain)> Questions()
+        /// <summary>Every question in exam order: (id, section, lesson, number in section, key letter, gain, solution image).</summary>
+        public List<(int Id, ExamSectionSeed Section, ExamLessonSeed Lesson, int Number, string Key, string Gain, string Solution)> Questions()
         {
-            var list = new List<(int, ExamSectionSeed, ExamLessonSeed, int, string, string)>();
+            var list = new List<(int, ExamSectionSeed, ExamLessonSeed, int, string, string, string)>();
             foreach (var s in Sections)
             {
                 int n = 0;
                 foreach (var l in s.Lessons)
                     for (int i = 0; i < l.Key.Length; i++)
-                        list.Add((Id * 1000 + list.Count + 1, s, l, ++n, l.Key[i].ToString(), l.Gains.ElementAtOrDefault(i) ?? "Genel"));
+                        list.Add((Id * 1000 + list.Count + 1, s, l, ++n, l.Key[i].ToString(), l.Gains.ElementAtOrDefault(i) ?? "Genel", l.Solutions.ElementAtOrDefault(i)));
             }
             return list;
         }
     }
     public class ExamSectionSeed { public int Id { get; set; } public string Name { get; set; } public List<ExamLessonSeed> Lessons { get; set; } = new(); }
-    /// <summary>A lesson of a section: its answer key (one letter a question) and each question's gain (kazanım).</summary>
-    public class ExamLessonSeed { public int LessonId { get; set; } public string Name { get; set; } public string Key { get; set; } public int OptionCount { get; set; } = 4; public List<string> Gains { get; set; } = new(); }
+    /// <summary>A lesson of a section: its answer key (one letter a question), each question's gain (kazanım) and solution image ("" none).</summary>
+    public class ExamLessonSeed { public int LessonId { get; set; } public string Name { get; set; } public string Key { get; set; } public int OptionCount { get; set; } = 4; public List<string> Gains { get; set; } = new(); public List<string> Solutions { get; set; } = new(); }
     /// <summary>Score = Base + the sum of each lesson's net times its weight.</summary>
     public class ScoreTypeSeed { public int Id { get; set; } public string Name { get; set; } public double Base { get; set; } public Dictionary<string, double> Weights { get; set; } = new(); }
     public class OnlineExamResult
@@ -175,9 +175,8 @@ namespace CalreRel.Server
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
                 string guid = (await Req.Arg(c, "guid"))?.ToLowerInvariant();
                 var r = s.OnlineExamResults.FirstOrDefault(x => x.Guid.ToString() == guid && x.UserId == u.Id);
-                if (r != null) s.OnlineExamResults.Remove(r);
-                // The home page's last scores (seeded past results) are deleted through the same call.
-                else if (s.UserExamResults.RemoveAll(x => x.Guid.ToString() == guid && x.UserId == u.Id) == 0) return Error("Sınav sonucu bulunamadı.");
+                if (r == null) return Error("Sınav sonucu bulunamadı.");
+                s.OnlineExamResults.Remove(r);
                 return Ok("Sınav sonucu silindi.");
             });
 
@@ -302,8 +301,20 @@ namespace CalreRel.Server
             e.Questions().Select((q, i) => (q, i)).Where(x => x.q.Lesson == l).Select(x => (object)new
             {
                 QuestionId = x.q.Id, QuestionNumber = x.q.Number, EntityId = l.LessonId, CorrectAnswer = x.q.Key,
-                StudentAnswer = Answer(r.Answers, x.i), HasSolution = e.SolutionsAccessible,
+                StudentAnswer = Answer(r.Answers, x.i), HasSolution = e.SolutionsAccessible && !string.IsNullOrEmpty(x.q.Solution),
             }).ToList();
+
+        /// <summary>An exam question for E56 and E61: its solution once the exam's solutions are open; batch-scan exams' questions in Api.Assign.cs.</summary>
+        static BookTestQuestion ExamQuestionById(State s, int? id)
+        {
+            var (e, q) = s.OnlineExams.SelectMany(e => e.Questions().Select(q => (e, q))).FirstOrDefault(x => x.q.Id == id);
+            if (e == null) return BatchQuestionById(s, id);
+            return new BookTestQuestion
+            {
+                QuestionId = q.Id, QuestionNumber = q.Number, QuestionImageUrl = $"{s.ServerUrl}/exams/{e.Id}/questions/{q.Id}.png",
+                CorrectAnswer = e.SolutionsAccessible ? q.Key : null, SolutionImageUrl = e.SolutionsAccessible ? q.Solution : null,
+            };
+        }
 
         static object LessonStatOf((ExamLessonSeed Lesson, int Correct, int Wrong, int Empty, double Net) l, OnlineExamResult r) => new
         {
@@ -311,13 +322,14 @@ namespace CalreRel.Server
             NullAnswerCount = l.Empty, NetCount = l.Net, ResultDate = r.Date, TryingExamResultId = r.Id,
         };
 
-        /// <summary>The user's result as UserExamResult (E73, the home page's last scores).</summary>
+        /// <summary>The user's result as UserExamResult (E73, the home page's last scores). No TryingExamId: that marks a
+        /// practice-exam result; an online exam's result opens by its Guid (E67) and is deleted by it (E70).</summary>
         public static object UserExamResultOf(State s, OnlineExam e, OnlineExamResult r)
         {
             var (lessons, scores) = Score(s, e, r.Answers);
             return new
             {
-                r.Guid, r.Id, TryingExamId = e.Id, TryingExamCategoryId = e.CategoryId, TryingExamName = e.Name, e.Name, r.UserId,
+                r.Guid, r.Id, TryingExamCategoryId = e.CategoryId, TryingExamName = e.Name, e.Name, r.UserId,
                 UserLessonStatistics = lessons.Select(l => LessonStatOf(l, r)),
                 UserScores = scores.Select(x => new
                 {

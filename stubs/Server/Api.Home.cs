@@ -1,6 +1,7 @@
 // Stand-in for the publisher's API, home area: news (E27), notifications (E28..E32), messages
 // (E33..E37), QR codes (E26), and what the home page reads beside its items: favourite books (E51)
-// and last exam results (E70, E72); the user's events (E87) are in Api.Calc.cs. Part of the server stand-in (Program.cs).
+// and last exam results (E72, from the online-exam results of Api.Exams.cs, which E67 and E70 open
+// and delete); the user's events (E87) are in Api.Calc.cs. Part of the server stand-in (Program.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,10 +16,10 @@ namespace CalreRel.Server
     public class Notification { public int Id { get; set; } public int UserId { get; set; } public string Title { get; set; } public string Message { get; set; } public DateTime NotifyDate { get; set; } public bool IsRead { get; set; } }
     public class Conversation { public int Id { get; set; } public string Title { get; set; } public List<int> UserIds { get; set; } = new(); }
     public class ConversationMessage { public int Id { get; set; } public int ConversationId { get; set; } public int SenderId { get; set; } public string Content { get; set; } public DateTime CreateDate { get; set; } public string Attachment { get; set; } }
-    /// <summary>QrCodeType as the app's enum numbers it (News 34, Browser 35, Exam 9 ...); Entity is the type's model.</summary>
+    /// <summary>QrCodeType as the app's enum numbers it (Test 0, Books 2, BookCategory 3, BookActivity 4, Exam 9, News 34,
+    /// Browser 35, VideoLesson 36, VideoLessonContent 37, VideoLessonVideo 38); EntityId names a seeded item, whose model
+    /// is built at each scan (EntityOf). Only a browser code keeps its Entity (the address) in the seed.</summary>
     public class QrCode { public string Code { get; set; } public int QrCodeType { get; set; } public int EntityId { get; set; } public Guid Guid { get; set; } public int? EnumBookLetType { get; set; } public JsonNode Entity { get; set; } }
-    /// <summary>A user's exam result as UserExamResult reads it (UserScores, UserLessonStatistics as they are).</summary>
-    public class UserExamResult { public Guid Guid { get; set; } = Guid.NewGuid(); public int UserId { get; set; } public string Name { get; set; } public int? TryingExamId { get; set; } public DateTime ResultDate { get; set; } public JsonArray UserScores { get; set; } = new(); public JsonArray UserLessonStatistics { get; set; } = new(); }
 
     public partial class State
     {
@@ -27,14 +28,45 @@ namespace CalreRel.Server
         public List<Conversation> Conversations { get; set; } = new();
         public List<ConversationMessage> ConversationMessages { get; set; } = new();
         public List<QrCode> QrCodes { get; set; } = new();
-        public List<UserExamResult> UserExamResults { get; set; } = new();
 
-        public IEnumerable<UserExamResult> LastResultsOf(User u, int count) =>
-            UserExamResults.Where(r => r.UserId == u.Id).OrderByDescending(r => r.ResultDate).Take(count);
+        /// <summary>The user's last online-exam results (State.OnlineExamResults, the store E67 opens them from), newest first, as UserExamResult.</summary>
+        public IEnumerable<object> LastResultsOf(User u, int count) =>
+            OnlineExamResults.Where(r => r.UserId == u.Id).OrderByDescending(r => r.Date).Take(count)
+                .Select(r => Api.UserExamResultOf(this, OnlineExams.First(e => e.Id == r.ExamId), r));
     }
 
     public static partial class Api
     {
+        /// <summary>The model a code's type opens, from the item it names as stored now (null: no such item).</summary>
+        static JsonNode EntityOf(State s, User u, QrCode q)
+        {
+            JsonNode Node(object o) => o == null ? null : JsonSerializer.SerializeToNode(o, Json.Options);
+            var book = s.Books.FirstOrDefault(b => b.BookId == q.EntityId);
+            var videoContents = s.VideoLessons.SelectMany(v => v.VideoLessonContentModels.Select(ct => (v, ct))).ToList();
+            switch (q.QrCodeType)
+            {
+                case 0:   // Test: the test with its book
+                    if (TestById(s, q.EntityId) is not { } t) return null;
+                    var test = Node(TestOf(s, t, u));
+                    test["Book"] = Node(s.Books.Where(b => b.BookId == t.BookId).Select(b => Summary(b, false)).FirstOrDefault());
+                    return test;
+                case 2: return Node(book == null ? null : Summary(book, false));   // Books
+                case 3:   // BookCategory: (book, content with its tests); EntityId is the content
+                    book = s.Books.FirstOrDefault(b => b.BookContents.Any(ct => ct.Id == q.EntityId));
+                    var content = book?.BookContents.First(ct => ct.Id == q.EntityId);
+                    return Node(book == null ? null : new { Item1 = Summary(book, false), Item2 = new { content.Id, content.Title, content.PageNo, content.IsRoot,
+                        Tests = s.BookTests.Where(t => t.BookId == book.BookId && t.ContentId == content.Id).Select(t => TestOf(s, t, u)) } });
+                case 4: return s.BookActivities.FirstOrDefault(a => (int?)a?["Id"] == q.EntityId)?.DeepClone();   // BookActivity
+                case 9: return s.OnlineExams.Any(e => e.Id == q.EntityId) ? Node(q.EntityId) : null;   // Exam: opened by its Guid
+                case 34: return s.News.FirstOrDefault(n => (int?)n["Id"] == q.EntityId)?.DeepClone();   // News
+                case 36: return s.VideoLessons.Any(v => v.Id == q.EntityId) ? Node(q.EntityId) : null;   // VideoLesson
+                case 37: return videoContents.Where(x => (int?)x.ct?["Id"] == q.EntityId).Select(x => Node(x.v.Id)).FirstOrDefault();   // VideoLessonContent: its lesson's id
+                case 38: return videoContents.Where(x => x.ct?["VideoLessonItemModels"]?.AsArray().Any(i => (int?)i?["Id"] == q.EntityId) == true)
+                    .Select(x => Node(x.v.Id)).FirstOrDefault();   // VideoLessonVideo: the lesson holding the video
+                default: return q.Entity?.DeepClone();
+            }
+        }
+
         static bool Has(string text, string filter) => string.IsNullOrEmpty(filter) || (text ?? "").Contains(filter, StringComparison.CurrentCultureIgnoreCase);
 
         /// <summary>The home items: the news item carries the latest news, LastScores the user's last five
@@ -139,12 +171,16 @@ namespace CalreRel.Server
                 return Results.Ok();
             });
 
-            // E26: a code nothing is bound to comes back with a type the app does not route (-1).
+            // E26: a code nothing is bound to (or whose item is gone) comes back with a type the app does not route (-1).
             app.MapGet("/api/QrCode/QrCode/GetQrCodeModel", async (HttpContext c, State s) =>
             {
-                if (s.UserOf(c) is null) return Results.Unauthorized();
+                if (s.UserOf(c) is not { } u) return Results.Unauthorized();
                 string code = (await Req.Arg(c, "qrCode"))?.Trim();
-                return Data(s.QrCodes.FirstOrDefault(x => string.Equals(x.Code, code, StringComparison.OrdinalIgnoreCase)) ?? new QrCode { Code = code, QrCodeType = -1 });
+                var q = s.QrCodes.FirstOrDefault(x => string.Equals(x.Code, code, StringComparison.OrdinalIgnoreCase));
+                var entity = q == null ? null : EntityOf(s, u, q);
+                if (entity == null) return Data(new QrCode { Code = code, QrCodeType = -1 });
+                return Data(new QrCode { Code = q.Code, QrCodeType = q.QrCodeType, EntityId = q.EntityId, EnumBookLetType = q.EnumBookLetType, Entity = entity,
+                    Guid = q.QrCodeType == 9 ? s.OnlineExams.First(e => e.Id == q.EntityId).Guid : q.Guid });
             });
 
             // E72 (?recordCount=): the user's own results.

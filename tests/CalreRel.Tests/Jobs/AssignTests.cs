@@ -70,6 +70,16 @@ namespace CalreRel.Tests.Jobs
             var result = await Do(app, "tap \"Ali Demir\"");
             Assert.Contains("Test : Üslü İfadeler Test 1", result);
             Assert.Contains("label: Doğru\n4. label: 2\n5. label: Yanlış\n6. label: 1\n7. label: Boş\n8. label: 7", result);
+
+            // The teacher scans a sheet for a student who has not solved it: the result is the student's.
+            await Do(app, "back");
+            await Do(app, "tap \"Zeynep Çelik\"");
+            await app.Do("1");   // the scanner's help
+            await app.Do(OptikSheet.Write(Path.Combine(app.DataDir, "blank-sheet.png"), "T|101"));
+            await app.Do("tap 6");   // question 1: A
+            Assert.Matches(@"row: Zeynep Çelik \| \d\d\.\d\d\.\d{4}", await Do(app, "tap 2"));
+            var stored = app.State.AssignmentResults.Single(r => r.Id != 1);
+            Assert.Equal((5, "A"), (stored.StudentId, stored.Answers[1]));
         }
 
         [Fact]
@@ -122,10 +132,20 @@ namespace CalreRel.Tests.Jobs
         public async Task TeacherAddsAnExistingStudentToAClassRoomAndRemovesOne()
         {
             await using var app = await SignedIn(Teacher, "ogretmen1");
+            app.State.TestResults.Add(new Server.TestResult { Id = 1, UserId = 4, TestId = 101, ResultDate = DateTime.Now, Answers = { [10101] = "A", [10102] = "C" }, Correct = 1, Wrong = 1, Empty = 8 });
             await Do(app, "menu");
             await Do(app, "tap \"Sınıflarım\"");
             var detail = await Do(app, "tap \"8-A\"");
             Assert.Contains("row: 101 | Ali Demir", detail);
+
+            // A student's book-test results (E124), filtered by class and lesson (E125, E126), open for the teacher (E58).
+            const string row = "row: LGS Matematik Soru Bankası | Üslü İfadeler | Üslü İfadeler Test 1 | 1 | 1 | 8";
+            Assert.Contains(row, await Do(app, "tap \"Sonuçlar\""));
+            Assert.Contains("Herhangi bir sonuç bulunamadı", await Do(app, "pick \"Ders Seçiniz\" Türkçe"));
+            Assert.Contains(row, await Do(app, "pick \"Ders Seçiniz\" Matematik"));
+            Assert.Contains("label: Doğru\n2. label: 1\n3. label: Yanlış\n4. label: 1", await Do(app, "tap \"Üslü İfadeler Test 1\""));
+            await Do(app, "back");
+            await Do(app, "back");
             Assert.Contains("Mevcut Öğrencilerden Seç", await Do(app, "tap \"\U000f0801\""));
             await Do(app, "1");
             await Do(app, "tap \"Can Öztürk\"");
@@ -145,13 +165,18 @@ namespace CalreRel.Tests.Jobs
         {
             await using var app = await SignedIn(Teacher, "ogretmen1");
             app.State.BatchResults.Add(new Server.BatchResult { Id = 1, ExamId = 301, UserId = 4, ResultDate = DateTime.Now, Answers = { [301101] = "A", [301102] = "B", [301201] = "A" } });
+            app.State.BatchResults.Add(new Server.BatchResult { Id = 2, ExamId = 301, UserId = 5, ResultDate = DateTime.Now, Answers = { [301101] = "A", [301201] = "D", [301202] = "C" } });
             await Do(app, "tap \"Toplu Okutma\"");
             await Do(app, "tap \"LGS Deneme 1\"");
             var results = await Do(app, "2");
-            Assert.Contains("Ali Demir", results);
-            Assert.Contains("row: 0 | Ali Demir | Toplam | 25,000 | 0", results);
+            Assert.Contains("row: 2 | Ali Demir | Toplam | 25,000 | 2", results);
+            Assert.Contains("row: 1 | Zeynep Çelik | Toplam | 37,500 | 1", results);
             var result = await Do(app, "tap \"Ali Demir\"");
             Assert.Contains("row: Matematik | 2 | 0 | 2 | 2", result);
+            Assert.Contains("row: Sıra : 2", await Do(app, "tap \"Puan-Sıralama\""));
+            await Do(app, "tap \"Net Bilgileri\"");
+            await Do(app, "tap Ayrıntılar");
+            Assert.Contains("== 1. Soru ==", await Do(app, "tap 3"));   // its seeded solution (E56)
         }
 
         [Fact]

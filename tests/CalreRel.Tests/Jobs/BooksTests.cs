@@ -116,10 +116,19 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("web: " + app.State.ServerUrl + "/digital/activities/1", screen);
         }
 
+        /// <summary>Codes registered for the student, put on the stand-in by the test (the seed registers none, and the server refuses every new one).</summary>
+        internal static void RegisterCodes(AppOnPhone app) => app.State.UserActivations.AddRange(new[]
+        {
+            new Server.UserActivation { UserACtivationId = 1, UserId = 4, Code = "482913", ActivationCodeType = 10, BookType = 10, EntityId = 1, EntityName = "LGS Matematik Soru Bankası" },
+            new Server.UserActivation { UserACtivationId = 2, UserId = 4, Code = "730155", ActivationCodeType = 30, EntityId = 1, EntityName = "LGS Hazırlık Paketi", ExpireDate = new DateTime(2030, 6, 30) },
+            new Server.UserActivation { UserACtivationId = 3, UserId = 4, Code = "119204", ActivationCodeType = 40, EntityId = 1, EntityName = "LGS Matematik Video Dersleri", ExpireDate = new DateTime(2023, 6, 30) },
+        });
+
         [Fact]
         public async Task ActivationCodesAreListedANewCodeIsRefusedAndAPackageOpens()
         {
             await using var app = await Student();
+            RegisterCodes(app);
 
             var list = await MenuEntry(app, m => m.ShowActivationCodesCommand);
             Assert.Contains("482913 | Süresiz | LGS Matematik Soru Bankası", list);
@@ -183,10 +192,10 @@ namespace CalreRel.Tests.Jobs
             });
             Assert.Contains("Çizimleriniz Kaydedildi", await app.Do("tap Kaydet"));
 
+            Assert.Contains("Kitap favorilerden çıkarıldı.", await app.Do("tap Favori"));   // the seed's favourite
+            Assert.DoesNotContain(app.State.FavoriteBooks, f => f.UserId == 4 && f.BookId == 101);
             Assert.Contains("Kitap favorilere eklendi.", await app.Do("tap Favori"));
             Assert.Contains(app.State.FavoriteBooks, f => f.UserId == 4 && f.BookId == 101);
-            Assert.Contains("Kitap favorilerden çıkarıldı.", await app.Do("tap Favori"));
-            Assert.DoesNotContain(app.State.FavoriteBooks, f => f.UserId == 4 && f.BookId == 101);
 
             // Test mode: the page's first question, its answer and solution.
             var test = await app.Do("tap \"\U000F0756\"");

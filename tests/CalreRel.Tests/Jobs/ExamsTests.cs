@@ -129,6 +129,13 @@ namespace CalreRel.Tests.Jobs
             await app.Do("tap \"LGS Deneme 0\"");
             var key = await app.Do("tap \"Cevap Anahtarı\"");
             Assert.Contains("row: 3 | C | Cevap : | A", key);
+
+            // The exam's solutions are open: a question's seeded solution image (E56); one without gets the app's toast.
+            Assert.Contains("== 3. Soru ==", await app.Do("tap \"3 | C | Cevap : | A\""));
+            Assert.Equal(app.State.ServerUrl + "/content/exams/2/solutions/2003.png",
+                ((CalreRel.Core.ViewModels.Solution.ImageSolutionViewModel)app.Phone.CurrentPage.BindingContext).CurrentSolution.SolutionImageUrl);
+            await app.Do("back");
+            Assert.Contains("Çözüm Yayınlanmamış.", await app.Do("tap \"4 | B | Cevap : | B\""));
         }
 
         [Fact]

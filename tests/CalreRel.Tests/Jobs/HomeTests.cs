@@ -26,7 +26,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task HomeShowsTheServedSectionsAndDeletesAScore()   // J13
+        public async Task HomeShowsTheServedSectionsOpensAScoreAndTheFavouriteAndDeletesAScore()   // J13
         {
             await using var app = await AppOnPhone.Start();
             app.State.UserEvents.Add(new UserEventRec { Id = 9, UserId = 4, Name = "Fen deneyi", StartDate = DateTime.Today.AddHours(23), EndDate = DateTime.Today.AddHours(23).AddMinutes(30) });
@@ -35,15 +35,29 @@ namespace CalreRel.Tests.Jobs
 
             Assert.Contains("button: QR Kod Okut", home);
             Assert.Contains("Deneme sınavı sonuçları açıklandı", home);
-            Assert.Contains("LGS Deneme 2 | LGS:436", home);
+            const string score = "LGS Deneme 0 | LGS Puanı:219,414 (Türkçe:D:3,Y:1,Matematik:D:3,Y:0)";
+            Assert.Contains("row: " + score, home);
             Assert.Contains("row: Fen deneyi", home);
-            Assert.Contains("row: LGS Matematik Soru Bankası", home);
 
-            await app.Do("tap \"Sil\"");   // on the first (newest) result
+            // The score opens its result (E67, the store E72 lists), whose questions open their solutions (E56).
+            Assert.Contains("row: Türkçe | 3 | 1 | 0 | 2,67", await app.Do($"tap \"{score}\""));
+            Assert.Contains("row: 3 | C | Cevap : | A", await app.Do("tap Ayrıntılar"));
+            Assert.Contains("== 3. Soru ==", await app.Do("tap \"3 | C | Cevap : | A\""));
+            Assert.Equal(app.State.ServerUrl + "/content/exams/2/solutions/2003.png",
+                ((CalreRel.Core.ViewModels.Solution.ImageSolutionViewModel)app.Phone.CurrentPage.BindingContext).CurrentSolution.SolutionImageUrl);
+            await app.Do("back");
+            await app.Do("back");
+            await app.Do("back");
+
+            // The favourite smart book opens in the smart-book reader (E121).
+            Assert.Contains("label: Sayfa 1", await app.Do("tap \"Akıllı Kitap LGS Matematik | 8. Sınıf - Matematik\""));
+            await app.Do("tap Kapat");
+
+            await app.Do("tap \"Sil\"");
             var screen = await app.Do("1");
             Assert.Contains("Sınav sonucu silindi.", screen);
-            Assert.DoesNotContain("LGS Deneme 2", screen);
-            Assert.Equal("LGS Deneme 1", Assert.Single(app.State.UserExamResults, r => r.UserId == 4).Name);
+            Assert.DoesNotContain("LGS Deneme 0", screen);
+            Assert.DoesNotContain(app.State.OnlineExamResults, r => r.UserId == 4);
         }
 
         [Fact]
@@ -53,6 +67,7 @@ namespace CalreRel.Tests.Jobs
             await app.SignIn(Ali, AliPassword);
 
             var list = await app.Do("tap \"Tümünü Gör\"");
+            Assert.Contains("header: Duyurular", list);   // grouped by category
             Assert.Contains("Kütüphane saatleri değişti", list);
 
             var detail = await app.Do("tap \"Kütüphane saatleri değişti\"");
@@ -74,6 +89,22 @@ namespace CalreRel.Tests.Jobs
             var news = await app.Do(QrPhoto(app, "CR-HABER-1"));
             Assert.Contains("8. sınıflar deneme sınavının sonuçları yayımlandı.", news);
             Assert.DoesNotContain("button: Kamera", news);
+            await app.Do("back");
+
+            // Each type the scanner routes opens the seeded item its code names.
+            foreach (var (code, shows) in new[]
+            {
+                ("CR-TEST-101", "label: Üslü İfadeler Test 1 Sayfa :6"), ("CR-KITAP-1", "row: Üslü İfadeler | 6"),
+                ("CR-UNITE-3", "row: Üslü İfadeler Test 1 Sayfa :6"), ("CR-ETKINLIK-1", "web: " + app.State.ServerUrl + "/digital/activities/1"),
+                ("CR-SINAV-1", "row: Matematik | 4 Soru"), ("CR-VIDEO-1", "row: EBOB ve EKOK"), ("CR-VIDEO-ICERIK-2", "3. header: Üslü İfadeler"),
+                ("CR-VIDEO-12", "PreviewVideo?id=1&code=vd12"), ("CR-WEB-1", "opened: browser: " + app.State.ServerUrl + "/pages/yayinevi"),
+            })
+            {
+                await app.Do("tap \"QR Kod Okut\"");
+                await app.Do("tap \"Kamera\"");
+                Assert.Contains(shows, await app.Do(QrPhoto(app, code)));
+                if (code != "CR-WEB-1") await app.Do("back");
+            }
         }
 
         [Fact]
@@ -166,7 +197,7 @@ namespace CalreRel.Tests.Jobs
             var screen = await app.Do("2");   // Çevrimdışı Devam Et
 
             Assert.Contains("Deneme sınavı sonuçları açıklandı", screen);
-            Assert.Contains("LGS Deneme 2", screen);
+            Assert.Contains("LGS Deneme 0", screen);
         }
 
         [Fact]

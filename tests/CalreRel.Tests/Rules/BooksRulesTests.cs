@@ -11,16 +11,17 @@ namespace CalreRel.Tests.Rules
         public async Task EveryActivationCodeIsRefusedEvenOneTheServerKnows()
         {
             await using var app = await AppOnPhone.Start();
+            Assert.Empty(app.State.UserActivations);   // no user starts with a registered code
             await app.SignIn("ali.demir@calrerel.test", "ogrenci1");
+            BooksTests.RegisterCodes(app);
             await BooksTests.MenuEntry(app, m => m.ShowActivationCodesCommand);
-            var before = app.State.UserActivations.Count;
 
             foreach (var code in app.State.UserActivations.Select(a => a.Code).ToList())
             {
                 await app.Do("tap \"Kod Ekle\"");
                 Assert.Contains("Aktivasyon kodu geçersiz", await app.Do(code));
             }
-            Assert.Equal(before, app.State.UserActivations.Count);
+            Assert.Equal(3, app.State.UserActivations.Count);
         }
 
         [Fact]

@@ -41,13 +41,13 @@ namespace CalreRel.Tests.Rules
         {
             await using var app = await AppOnPhone.Start();
             await app.SignIn("ali.demir@calrerel.test", "ogrenci1");
-            app.State.UserExamResults.RemoveAll(r => r.Name == "LGS Deneme 2");
+            app.State.OnlineExamResults.RemoveAll(r => r.UserId == 4);
 
-            await app.Do("tap \"Sil\"");   // on LGS Deneme 2, the first result
+            await app.Do("tap \"Sil\"");   // on LGS Deneme 0, the only result
             var screen = await app.Do("1");
 
             Assert.Contains("Sınav sonucu bulunamadı.", screen);
-            Assert.Contains("LGS Deneme 2", screen);   // the list is refetched only after a delete that succeeded
+            Assert.Contains("LGS Deneme 0", screen);   // the list is refetched only after a delete that succeeded
         }
     }
 }

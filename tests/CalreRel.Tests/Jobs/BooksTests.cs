@@ -104,22 +104,24 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("web: " + app.State.ServerUrl + "/digital/activities/1", screen);
         }
 
+        /// <summary>Codes registered for the student, put on the stand-in by the test (the seed registers none, and the server refuses every new one).</summary>
+        internal static void RegisterCodes(AppOnPhone app) => app.State.UserActivations.AddRange(new[]
+        {
+            new Server.UserActivation { UserACtivationId = 1, UserId = 4, Code = "482913", ActivationCodeType = 10, BookType = 10, EntityId = 1, EntityName = "LGS Matematik Soru Bankası" },
+            new Server.UserActivation { UserACtivationId = 2, UserId = 4, Code = "730155", ActivationCodeType = 30, EntityId = 1, EntityName = "LGS Hazırlık Paketi", ExpireDate = new DateTime(2030, 6, 30) },
+            new Server.UserActivation { UserACtivationId = 3, UserId = 4, Code = "119204", ActivationCodeType = 40, EntityId = 1, EntityName = "LGS Matematik Video Dersleri", ExpireDate = new DateTime(2023, 6, 30) },
+        });
+
         [Fact]
         public async Task ActivationCodesAreListedANewCodeIsRefusedAndAPackageOpens()
         {
             await using var app = await Student();
-            // Codes registered for the student, as after purchases (the stand-in registers none itself).
-            app.State.UserActivations.AddRange(new[]
-            {
-                new Server.UserActivation { UserACtivationId = 101, UserId = 4, Code = "640218", ActivationCodeType = 10, BookType = 10, EntityId = 1, EntityName = "LGS Matematik Soru Bankası" },
-                new Server.UserActivation { UserACtivationId = 102, UserId = 4, Code = "905317", ActivationCodeType = 30, EntityId = 1, EntityName = "LGS Hazırlık Paketi", ExpireDate = new DateTime(2030, 6, 30) },
-                new Server.UserActivation { UserACtivationId = 103, UserId = 4, Code = "287640", ActivationCodeType = 40, EntityId = 1, EntityName = "LGS Matematik Video Dersleri", ExpireDate = new DateTime(2023, 6, 30) },
-            });
+            RegisterCodes(app);
             int count = app.State.UserActivations.Count;
 
             var list = await MenuEntry(app, "Etkinlik Kodları");
-            Assert.Contains("640218 | Süresiz | LGS Matematik Soru Bankası", list);
-            Assert.Contains("287640 | 30.06.2023", list);
+            Assert.Contains("482913 | Süresiz | LGS Matematik Soru Bankası", list);
+            Assert.Contains("119204 | 30.06.2023", list);
 
             await app.Do("tap \"Kod Ekle\"");
             Assert.Contains("Aktivasyon kodu geçersiz", await app.Do("111222"));
@@ -127,16 +129,16 @@ namespace CalreRel.Tests.Jobs
 
             // A code's row, and its delete button on the line below.
             int Row(string code) => app.Phone.Items.Single(i => i.Kind == "row" && i.Text.Contains(code)).Number;
-            Assert.Contains("Aktivasyon kodunuzun kullanım süresi dolmuş.", await app.Do($"tap {Row("287640")}"));
+            Assert.Contains("Aktivasyon kodunuzun kullanım süresi dolmuş.", await app.Do($"tap {Row("119204")}"));
 
-            await app.Do($"tap {Row("287640") + 1}");
+            await app.Do($"tap {Row("119204") + 1}");
             var deleted = await app.Do("1");
             Assert.Contains("Aktivasyon kodu silindi.", deleted);
-            Assert.DoesNotContain("287640", deleted);
-            Assert.DoesNotContain(app.State.UserActivations, a => a.Code == "287640");
+            Assert.DoesNotContain("119204", deleted);
+            Assert.DoesNotContain(app.State.UserActivations, a => a.Code == "119204");
 
             // J35: a package code opens the package's contents.
-            var package = await app.Do($"tap {Row("905317")}");
+            var package = await app.Do($"tap {Row("730155")}");
             Assert.Contains("row: LGS Türkçe Konu Anlatımlı 8. Sınıf - Türkçe", package);
             Assert.Contains("tab: Video Dersler", package);
             Assert.Contains("row: Asal Çarpanlara Ayırma | 2", await app.Do("tap \"LGS Matematik Soru Bankası\""));
@@ -176,10 +178,10 @@ namespace CalreRel.Tests.Jobs
             });
             Assert.Contains("Çizimleriniz Kaydedildi", await app.Do("tap Kaydet"));
 
+            Assert.Contains("Kitap favorilerden çıkarıldı.", await app.Do("tap Favori"));   // the seed's favourite
+            Assert.DoesNotContain(app.State.FavoriteBooks, f => f.UserId == 4 && f.BookId == 101);
             Assert.Contains("Kitap favorilere eklendi.", await app.Do("tap Favori"));
             Assert.Contains(app.State.FavoriteBooks, f => f.UserId == 4 && f.BookId == 101);
-            Assert.Contains("Kitap favorilerden çıkarıldı.", await app.Do("tap Favori"));
-            Assert.DoesNotContain(app.State.FavoriteBooks, f => f.UserId == 4 && f.BookId == 101);
 
             // Test mode: the page's first question, its answer and solution.
             var test = await app.Do("tap \"\U000F0756\"");

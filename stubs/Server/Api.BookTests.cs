@@ -212,7 +212,8 @@ namespace CalreRel.Server
             });
 
             // E62: the sheet layout of a scanned QR text: a book test's sheet with its test (EntityType 0 = Test);
-            // "E|<exam guid>" a batch-scan exam sheet (13), "T|<test id>" an assignment test sheet (10); null for an unknown code.
+            // "E|<exam guid>" a batch-scan exam sheet (11 = GeneralTryingExam), "T|<test id>" an assignment test sheet
+            // (0 = ExamResult), laid out as the first book-test sheet; null for an unknown code.
             app.MapGet("/api/opticalForm/GetOpticalForm", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -221,13 +222,28 @@ namespace CalreRel.Server
                 if (f != null && TestById(s, f.TestId) is { } t)
                     return Data(new { EntityType = 0, Template = new { f.SheetBoundsWidth, f.SheetBoundsHeight }, f.AnswerBlocks, TestModel = TestOf(s, t, u) });
                 var p = qr?.Split('|');
-                var sheet = new { SheetBoundsWidth = 200, SheetBoundsHeight = 280 };
+                var first = s.OpticalForms[0];
+                var sheet = new { first.SheetBoundsWidth, first.SheetBoundsHeight };
                 if (p?.Length == 2 && p[0] == "E" && s.BatchExams.FirstOrDefault(e => e.Guid.ToString() == p[1]) is { } exam)
-                    return Data(new { EntityType = 13, ExamGuid = exam.Guid, Template = sheet, AnswerBlocks = Array.Empty<object>() });
+                    return Data(new { EntityType = 11, ExamGuid = exam.Guid, Template = sheet, AnswerBlocks = Blocks(first, exam.Sections.Select(x => x.Answers.Length)) });
                 if (p?.Length == 2 && p[0] == "T" && int.TryParse(p[1], out var id) && TestById(s, id) is { } test)
-                    return Data(new { EntityType = 10, Template = sheet, AnswerBlocks = Array.Empty<object>(), TestModel = TestOf(s, test, u) });
+                    return Data(new { EntityType = 0, Template = sheet, AnswerBlocks = Blocks(first, new[] { test.Questions.Count }), TestModel = TestOf(s, test, u) });
                 return Data(null);
             });
+        }
+
+        /// <summary>One answer block a section (BlockId its index), a row a question, stacked down from where the
+        /// sheet's first block starts, with its row height and options.</summary>
+        static List<Dictionary<string, int>> Blocks(OpticalForm sheet, IEnumerable<int> rows)
+        {
+            var b = sheet.AnswerBlocks[0];
+            int y = b["Y"], rowHeight = b["Height"] / b["Rows"];
+            return rows.Select((n, i) =>
+            {
+                var block = new Dictionary<string, int>(b) { ["BlockId"] = i, ["Y"] = y, ["Rows"] = n, ["Height"] = n * rowHeight };
+                y += n * rowHeight;
+                return block;
+            }).ToList();
         }
     }
 }

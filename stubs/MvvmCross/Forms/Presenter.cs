@@ -194,6 +194,9 @@ namespace MvvmCross.Forms.Presenters
             var shown = app.MainPage == null ? null : Chain(app.MainPage).OfType<MasterDetailPage>().FirstOrDefault();
             if (masterDetail != null && shown != null)
             {
+                // As MvvmCross does, the open modals close before a page that is not modal shows.
+                while (app.MainPage.Navigation.ModalStack.Count > 0)
+                    await app.MainPage.Navigation.PopModalAsync();
                 if (masterDetail.Position == MasterDetailPosition.Master) shown.Master = page;
                 else
                 {

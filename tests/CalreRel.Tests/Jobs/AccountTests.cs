@@ -169,7 +169,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task ProfileIsReSyncedRenamedAndThePasswordChangedWithTheOldOneChecked()
+        public async Task ProfileIsReSyncedRenamedThePasswordChangedWithTheOldOneCheckedAndTheAccountDeleted()
         {
             await using var app = await Start();
             await app.SignIn("ali.demir@calrerel.test", "ogrenci1");
@@ -190,9 +190,9 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("Parolanız başarıyla değiştirildi.", await app.Do("tap \"Kaydet ve Kapat\""));
             await app.Do("tap 2");
             await app.Do("tap \"Hasabımı Kaldır\"");
-            // The app calls E20 without its token: the server cannot tell whose account it is.
-            Assert.Contains("Oturum bilgisi gönderilmediği için hesap belirlenemedi.", await app.Do("1"));
-            Assert.Equal(("Ali Rıza", "yeni123", false), (ali.FirstName, ali.Password, ali.IsDeleted));
+            Assert.Contains("[alert] Hesabınız silinmiştir.", await app.Do("1"));
+            Assert.Equal(("Ali Rıza", "yeni123", true), (ali.FirstName, ali.Password, ali.IsDeleted));
+            Assert.Contains("E-posta adresi veya parola hatalı.", await app.SignIn("ali.demir@calrerel.test", "yeni123"));
         }
 
         [Fact]

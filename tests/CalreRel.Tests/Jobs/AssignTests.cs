@@ -108,14 +108,11 @@ namespace CalreRel.Tests.Jobs
             await Do(app, "tap \"Üslü İfadeler Test 1\"");
             await Do(app, "1");
             await app.Do("1");   // the scanner's help
-            // The app's OmrService reads marks only of test (0) and booklet sheets; the assignment page takes
-            // the sheet as ExamResult (10), so the control page opens unmarked and the student marks it.
-            Assert.Contains("label: 0 Çözülen - Toplam 10 Soru", await app.Do(sheet));
-            await app.Do("tap 6");
+            Assert.Contains("label: 4 Çözülen - Toplam 10 Soru", await app.Do(sheet));
             var detail = await Do(app, "tap 2");
             Assert.Contains("row: Üslü İfadeler Test 1 | Üslü İfadeler | Tamamlandı", detail);
-            Assert.Equal("A", app.State.AssignmentResults.Single(r => r.StudentId == 4).Answers[1]);
-            Assert.Contains("label: Doğru\n4. label: 1\n5. label: Yanlış\n6. label: 0", await Do(app, "tap \"Üslü İfadeler Test 1\""));
+            Assert.Equal("A,B,C,A,,,,,,", string.Join(",", app.State.AssignmentResults.Single(r => r.StudentId == 4).Answers.OrderBy(a => a.Key).Select(a => a.Value)));
+            Assert.Contains("label: Doğru\n4. label: 3\n5. label: Yanlış\n6. label: 1", await Do(app, "tap \"Üslü İfadeler Test 1\""));
         }
 
         [Fact]
@@ -157,7 +154,7 @@ namespace CalreRel.Tests.Jobs
         [Fact]
         public async Task TeacherScansAStudentsBatchSheetChecksItAndSavesTheResult()
         {
-            var sheet = OptikSheet.Write(Path.Combine(Path.GetTempPath(), "calrerel-batch-sheet.png"), "E|0b000000-0000-4000-8000-000000000301", "A", "B");
+            var sheet = OptikSheet.Write(Path.Combine(Path.GetTempPath(), "calrerel-batch-sheet.png"), "E|0b000000-0000-4000-8000-000000000301", "A", "B", "", "", "D");
             await using var app = await SignedIn(Teacher, "ogretmen1");
             await Do(app, "tap \"Toplu Okutma\"");
             await Do(app, "tap \"LGS Deneme 1\"");
@@ -165,16 +162,15 @@ namespace CalreRel.Tests.Jobs
             await Do(app, "tap \"8-A\"");
             await Do(app, "tap \"Ali Demir\"");
             await app.Do("1");   // the scanner's help
-            // The app's OmrService reads marks only of test and booklet sheets (not of GeneralTryingExam, 13),
-            // so the control page opens unmarked and the teacher marks the answers there.
-            Assert.Contains("8 sorudan 0 soru işaretlenmiş olarak okundu.", await app.Do(sheet));
-            Assert.Contains("label: Matematik", await app.Do("tap 6"));
-            await app.Do("tap 7");
-            await app.Do("tap 13");
+            // The sheet's first four rows answer Matematik, the next four Türkçe.
+            Assert.Contains("8 sorudan 3 soru işaretlenmiş olarak okundu.", await app.Do(sheet));
+            Assert.Contains("label: Matematik\n5. label: 2 Çözülen - Toplam 4 Soru", await app.Do("tap 6"));
             await app.Do("tap \"Kaydet ve Devam Et\"");
             await app.Do("tap \"Sonucu Kaydet\"");
-            Assert.Contains("row: Matematik | 2 | 0 | 2 | 2", await app.Do("1"));
-            Assert.Equal("301101:A,301102:B", string.Join(",", app.State.BatchResults.Single(r => r.UserId == 4).Answers.Where(x => !string.IsNullOrEmpty(x.Value)).OrderBy(x => x.Key).Select(x => $"{x.Key}:{x.Value}")));
+            var result = await app.Do("1");
+            Assert.Contains("row: Matematik | 2 | 0 | 2 | 2", result);
+            Assert.Contains("row: Türkçe | 1 | 0 | 3 | 1", result);
+            Assert.Equal("301101:A,301102:B,301201:D", string.Join(",", app.State.BatchResults.Single(r => r.UserId == 4).Answers.Where(x => !string.IsNullOrEmpty(x.Value)).OrderBy(x => x.Key).Select(x => $"{x.Key}:{x.Value}")));
         }
 
         [Fact]

@@ -52,11 +52,10 @@ namespace CalreRel.Tests.Jobs
             await app.Do("tap Sonraki");
             await app.Do("tap C");            // question 2: C (key B)
             await app.Do("tap \"Testi Bitir\"");
-            await app.Do("1");
+            var screen = await app.Do("1");
             var stored = app.State.TestResults.Single();
             Assert.Equal((101, 1, 1, 8), (stored.TestId, stored.Correct, stored.Wrong, stored.Empty));
-            await app.Do("tap Kapat");        // the result page opens under the (modal) solving page
-            Assert.Contains("row: 2 | C | Cevap : | B", await app.Do("1"));
+            Assert.Contains("row: 2 | C | Cevap : | B", screen);   // the solving page has closed
         }
 
         [Fact]

@@ -154,7 +154,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task OfflineTheHomeShowsWhatWasLoadedOnline()   // J43
+        public async Task OfflineTheHomeAndTheBooksShowWhatWasLoadedOnline()   // J43
         {
             await using var app = await AppOnPhone.Start();
             await app.SignIn(Ali, AliPassword);
@@ -167,6 +167,19 @@ namespace CalreRel.Tests.Jobs
 
             Assert.Contains("Deneme sınavı sonuçları açıklandı", screen);
             Assert.Contains("LGS Deneme 2", screen);
+
+            // A book opened online is kept with its tests' questions and read back offline.
+            await app.Do("online");
+            await app.Do("menu");
+            await app.Do("tap \"Kitaplar\"");
+            await app.Do("tap \"LGS Matematik Soru Bankası\"");
+            await app.Do("offline");
+            await app.Do("back");
+            var books = await app.Do("tap \"pull to refresh\"");
+            if (books.Contains("[confirm] Bağlantı Problemi")) books = await app.Do("2");
+            Assert.Contains("row: LGS Matematik Soru Bankası", books);
+            Assert.DoesNotContain("LGS Türkçe", books);
+            Assert.Contains("row: Asal Çarpanlara Ayırma", await app.Do("tap \"LGS Matematik Soru Bankası\""));
         }
 
         [Fact]

@@ -33,6 +33,13 @@ namespace CalreRel.Core.Models.Exam
             CorrectAnswer = correctAnswer;
         }
 
+        /// <summary>
+        /// LiteDB reads a cached question back through this one; JSON keeps the one above.
+        /// </summary>
+        private QuestionModel() : this(5)
+        {
+        }
+
         #endregion Constructor
 
         #region Public Properties
@@ -352,6 +359,7 @@ namespace CalreRel.Core.Models.Exam
 
         public string SelectedAnswer => SelectedOption?.OptionText;
 
+        [BsonIgnore]
         public OptionGroup OptionGroup
         {
             get => _optionGroup;

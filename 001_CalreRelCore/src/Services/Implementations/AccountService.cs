@@ -305,6 +305,7 @@ namespace CalreRel.Core.Services.Implementations
             {
                 var result = await _baseUri
                     .AppendPathSegment("DeleteAccount")
+                    .SetToken()
                     .PostAsync()
                     .ReceiveJson<ResultStatus>();
                 return result;

@@ -1,6 +1,6 @@
 // Stand-in for Com.OneSignal (not served by any registry here): OneSignal.Current and the phone's side.
 // Subscription, tags, external id, consent, outcomes and posted notifications are only kept here
-// (readable through PhoneHooks); nothing is sent anywhere. PhoneHooks delivers a notification to the
+// (readable through PhoneHooks; the phone shows the posted ones); nothing is sent anywhere. PhoneHooks delivers a notification to the
 // handlers the app registered at start-up.
 using System;
 using System.Collections.Generic;

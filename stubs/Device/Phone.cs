@@ -1,7 +1,7 @@
 // The phone program (stubs/Device), not a stand-in: plays Android's part for the app. It launches an
 // activity on the phone's main thread, waits until the app settles after each step, prints the
-// current page as numbered text lines (Screen.cs) with any open dialog, what the app opened and the
-// app's errors, and carries out one command a line (see Help). Tests drive the same class in-process.
+// current page as numbered text lines (Screen.cs) with any open dialog, what the app opened, the pushes
+// it posted and the app's errors, and carries out one command a line (see Help). Tests drive the same class in-process.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -32,7 +32,7 @@ namespace CalreRel.Device
         readonly List<string> _errors = new List<string>();
         readonly Func<Task<Activity>> _launch;
         Action<Exception> _onError;
-        int _openedMark, _urisMark, _errorMark;
+        int _openedMark, _urisMark, _pushMark, _errorMark;
         (string Title, TaskCompletionSource<string> Answer)? _pick;
 
         Phone(Func<Task<Activity>> launch) { _launch = launch; }
@@ -243,6 +243,17 @@ namespace CalreRel.Device
             _ => v.GetRawText(),
         };
 
+        /// <summary>A push the app posted: to which players (this phone's id marked), when, and its title and text.</summary>
+        static string Posted(Dictionary<string, object> push)
+        {
+            string Text(string key) => push.TryGetValue(key, out var v) && v is IDictionary<string, string> t
+                ? (t.TryGetValue("tr", out var tr) ? tr : t.Values.FirstOrDefault()) : null;
+            var to = push.TryGetValue("include_player_ids", out var ids) && ids is IEnumerable<string> list
+                ? string.Join(", ", list.Select(id => id == Push.PlayerId ? id + " (this phone)" : id)) : "everyone";
+            var when = push.TryGetValue("send_after", out var after) ? "after " + after : "now";
+            return string.Join(" | ", new[] { "to " + to, when, Text("headings"), Text("contents") }.Where(x => !string.IsNullOrEmpty(x)));
+        }
+
         Task<string> AskFile(string title)
         {
             var answer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
@@ -256,6 +267,7 @@ namespace CalreRel.Device
             Dialogs.ClearMessages();
             _openedMark = Essentials.OpenedItems.Count;
             _urisMark = Forms.OpenedUris.Count;
+            _pushMark = Push.Posted.Count;
             lock (_errors) _errorMark = _errors.Count;
         }
 
@@ -359,6 +371,7 @@ namespace CalreRel.Device
             if (_pick is { } pick) sb.Append($"\ndialog: [file] {pick.Title}  (type a file path; an empty line cancels)");
             foreach (var opened in Essentials.OpenedItems.Skip(_openedMark)) sb.Append("\nopened: ").Append(opened);
             foreach (var uri in Forms.OpenedUris.Skip(_urisMark)) sb.Append("\nopened: uri: ").Append(uri);
+            foreach (var push in Push.Posted.Skip(_pushMark)) sb.Append("\npush posted: ").Append(Posted(push));
             lock (_errors) foreach (var error in _errors.Skip(_errorMark)) sb.Append("\nerror: ").Append(error);
             return (sb.ToString(), b.Items);
         }

@@ -19,7 +19,14 @@ namespace CalreRel.Server
     public class Assignment { public int Id { get; set; } public string Title { get; set; } public string Description { get; set; } public DateTime StartDate { get; set; } public DateTime EndDate { get; set; } public int TeacherId { get; set; } public List<int> ClassRoomIds { get; set; } = new(); public List<int> TestIds { get; set; } = new(); public string ReportLink { get; set; } }
     public class AssignmentResult { public int Id { get; set; } public int AssignmentId { get; set; } public int TestId { get; set; } public int StudentId { get; set; } public int Duration { get; set; } public DateTime CompleteDate { get; set; } public Dictionary<int, string> Answers { get; set; } = new(); }
     /// <summary>An exam for batch scanning; one section per lesson, question ids Id*1000+section*100+n.</summary>
-    public class BatchExam { public int Id { get; set; } public Guid Guid { get; set; } public string Name { get; set; } public string ClassName { get; set; } public int SchoolId { get; set; } public List<BatchSection> Sections { get; set; } = new(); }
+    public class BatchExam
+    {
+        public int Id { get; set; } public Guid Guid { get; set; } public string Name { get; set; } public string ClassName { get; set; } public int SchoolId { get; set; } public List<BatchSection> Sections { get; set; } = new();
+
+        /// <summary>Every question in exam order: (id, section, number in section, key letter, solution image).</summary>
+        public IEnumerable<(int Id, BatchSection Section, int Number, string Key, string Solution)> Questions() =>
+            Sections.SelectMany(x => x.Answers.Select((k, i) => (Id * 1000 + x.Id * 100 + i + 1, x, i + 1, k.ToString(), x.Solutions.ElementAtOrDefault(i))));
+    }
     /// <summary>A section: its answer key (one letter a question) and each question's solution image ("" none).</summary>
     public class BatchSection { public int Id { get; set; } public string Name { get; set; } public string Answers { get; set; } public List<string> Solutions { get; set; } = new(); }
     public class BatchResult { public int Id { get; set; } public int ExamId { get; set; } public int UserId { get; set; } public DateTime ResultDate { get; set; } public Dictionary<int, string> Answers { get; set; } = new(); }
@@ -277,12 +284,12 @@ namespace CalreRel.Server
                     ScoreTypeResults = new[] { new { ScoreType = "Toplam", Score = Score(s, r), CommonOrder = Rank(s, r, false), CommonParticipantCount = s.BatchResults.Count(x => x.ExamId == e.Id) } },
                     LessonModels = e.Sections.Select(x =>
                     {
-                        var ans = x.Answers.Select((k, i) => (id: e.Id * 1000 + x.Id * 100 + i + 1, k: k.ToString(), solution: x.Solutions.ElementAtOrDefault(i))).ToList();
-                        int ok = ans.Count(a => r.Answers.GetValueOrDefault(a.id) == a.k), blank = ans.Count(a => string.IsNullOrEmpty(r.Answers.GetValueOrDefault(a.id)));
+                        var ans = e.Questions().Where(q => q.Section == x).ToList();
+                        int ok = ans.Count(a => r.Answers.GetValueOrDefault(a.Id) == a.Key), blank = ans.Count(a => string.IsNullOrEmpty(r.Answers.GetValueOrDefault(a.Id)));
                         return new
                         {
                             LessonName = x.Name, CorrectAnswerCount = ok, WrongAnswerCount = ans.Count - ok - blank, NullAnswerCount = blank, NetCount = ok,
-                            UserAnswers = ans.Select((a, i) => new { QuestionId = a.id, QuestionNumber = i + 1, CorrectAnswer = a.k, StudentAnswer = r.Answers.GetValueOrDefault(a.id), HasSolution = !string.IsNullOrEmpty(a.solution) }),
+                            UserAnswers = ans.Select(a => new { QuestionId = a.Id, QuestionNumber = a.Number, CorrectAnswer = a.Key, StudentAnswer = r.Answers.GetValueOrDefault(a.Id), HasSolution = !string.IsNullOrEmpty(a.Solution) }),
                         };
                     }),
                 });
@@ -307,7 +314,7 @@ namespace CalreRel.Server
                 Sections = e.Sections.Select(x => new
                 {
                     x.Id, x.Name, DisplayOrder = x.Id,
-                    Questions = x.Answers.Select((k, i) => new { Id = e.Id * 1000 + x.Id * 100 + i + 1, SectionId = x.Id, SectionName = x.Name, SectionLessonId = x.Id, SectionLessonName = x.Name, QuestionNumber = i + 1, CorrectAnswer = k.ToString(), OptionCount = 4 }),
+                    Questions = e.Questions().Where(q => q.Section == x).Select(q => new { q.Id, SectionId = x.Id, SectionName = x.Name, SectionLessonId = x.Id, SectionLessonName = x.Name, QuestionNumber = q.Number, CorrectAnswer = q.Key, OptionCount = 4 }),
                 }),
             };
 
@@ -321,11 +328,11 @@ namespace CalreRel.Server
 
         /// <summary>A batch-scan exam's question for E56 (its seeded solution).</summary>
         static BookTestQuestion BatchQuestionById(State s, int? id) =>
-            s.BatchExams.SelectMany(e => e.Sections.SelectMany(x => x.Answers.Select((k, i) => new BookTestQuestion
+            s.BatchExams.SelectMany(e => e.Questions().Where(q => q.Id == id).Select(q => new BookTestQuestion
             {
-                QuestionId = e.Id * 1000 + x.Id * 100 + i + 1, QuestionNumber = i + 1, CorrectAnswer = k.ToString(), SolutionImageUrl = x.Solutions.ElementAtOrDefault(i),
-                QuestionImageUrl = $"{s.ServerUrl}/exams/batch/{e.Id}/questions/{e.Id * 1000 + x.Id * 100 + i + 1}.png",
-            }))).FirstOrDefault(q => q.QuestionId == id);
+                QuestionId = q.Id, QuestionNumber = q.Number, CorrectAnswer = q.Key, SolutionImageUrl = q.Solution,
+                QuestionImageUrl = $"{s.ServerUrl}/exams/batch/{e.Id}/questions/{q.Id}.png",
+            })).FirstOrDefault();
 
         /// <summary>A teacher of one of the student's class rooms, or an admin.</summary>
         static bool TeachesStudent(State s, User u, int studentId) =>
@@ -334,8 +341,8 @@ namespace CalreRel.Server
         static double Score(State s, BatchResult r)
         {
             var e = s.BatchExams.First(x => x.Id == r.ExamId);
-            var key = e.Sections.SelectMany(x => x.Answers.Select((k, i) => (id: e.Id * 1000 + x.Id * 100 + i + 1, k: k.ToString()))).ToList();
-            return Math.Round(100.0 * key.Count(a => r.Answers.GetValueOrDefault(a.id) == a.k) / key.Count, 2);
+            var key = e.Questions().ToList();
+            return Math.Round(100.0 * key.Count(a => r.Answers.GetValueOrDefault(a.Id) == a.Key) / key.Count, 2);
         }
 
         static DateTime? Date(JsonNode n) => DateTime.TryParse(n?.ToString(), out var d) ? d : null;

@@ -41,8 +41,7 @@ namespace CalreRel.Server
         static JsonNode EntityOf(State s, User u, QrCode q)
         {
             JsonNode Node(object o) => o == null ? null : JsonSerializer.SerializeToNode(o, Json.Options);
-            var book = s.Books.FirstOrDefault(b => b.BookId == q.EntityId);
-            var videoContents = s.VideoLessons.SelectMany(v => v.VideoLessonContentModels.Select(ct => (v, ct))).ToList();
+            IEnumerable<(VideoLesson v, JsonNode ct)> VideoContents() => s.VideoLessons.SelectMany(v => v.VideoLessonContentModels.Select(ct => (v, ct)));
             switch (q.QrCodeType)
             {
                 case 0:   // Test: the test with its book
@@ -50,9 +49,9 @@ namespace CalreRel.Server
                     var test = Node(TestOf(s, t, u));
                     test["Book"] = Node(s.Books.Where(b => b.BookId == t.BookId).Select(b => Summary(b, false)).FirstOrDefault());
                     return test;
-                case 2: return Node(book == null ? null : Summary(book, false));   // Books
+                case 2: return Node(s.Books.Where(b => b.BookId == q.EntityId).Select(b => Summary(b, false)).FirstOrDefault());   // Books
                 case 3:   // BookCategory: (book, content with its tests); EntityId is the content
-                    book = s.Books.FirstOrDefault(b => b.BookContents.Any(ct => ct.Id == q.EntityId));
+                    var book = s.Books.FirstOrDefault(b => b.BookContents.Any(ct => ct.Id == q.EntityId));
                     var content = book?.BookContents.First(ct => ct.Id == q.EntityId);
                     return Node(book == null ? null : new { Item1 = Summary(book, false), Item2 = new { content.Id, content.Title, content.PageNo, content.IsRoot,
                         Tests = s.BookTests.Where(t => t.BookId == book.BookId && t.ContentId == content.Id).Select(t => TestOf(s, t, u)) } });
@@ -60,8 +59,8 @@ namespace CalreRel.Server
                 case 9: return s.OnlineExams.Any(e => e.Id == q.EntityId) ? Node(q.EntityId) : null;   // Exam: opened by its Guid
                 case 34: return s.News.FirstOrDefault(n => (int?)n["Id"] == q.EntityId)?.DeepClone();   // News
                 case 36: return s.VideoLessons.Any(v => v.Id == q.EntityId) ? Node(q.EntityId) : null;   // VideoLesson
-                case 37: return videoContents.Where(x => (int?)x.ct?["Id"] == q.EntityId).Select(x => Node(x.v.Id)).FirstOrDefault();   // VideoLessonContent: its lesson's id
-                case 38: return videoContents.Where(x => x.ct?["VideoLessonItemModels"]?.AsArray().Any(i => (int?)i?["Id"] == q.EntityId) == true)
+                case 37: return VideoContents().Where(x => (int?)x.ct?["Id"] == q.EntityId).Select(x => Node(x.v.Id)).FirstOrDefault();   // VideoLessonContent: its lesson's id
+                case 38: return VideoContents().Where(x => x.ct?["VideoLessonItemModels"]?.AsArray().Any(i => (int?)i?["Id"] == q.EntityId) == true)
                     .Select(x => Node(x.v.Id)).FirstOrDefault();   // VideoLessonVideo: the lesson holding the video
                 default: return q.Entity?.DeepClone();
             }

@@ -177,7 +177,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task TeacherScansAStudentsBatchSheetChecksItAndSavesTheResult()
+        public async Task TeacherScansAStudentsBatchSheetChecksItSavesTheResultAndScansTheNext()
         {
             var sheet = OptikSheet.Write(Path.Combine(Path.GetTempPath(), "calrerel-batch-sheet.png"), "E|0b000000-0000-4000-8000-000000000301", "A", "B", "", "", "D");
             await using var app = await SignedIn(Teacher, "ogretmen1");
@@ -196,6 +196,16 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("row: Matematik | 2 | 0 | 2 | 2", result);
             Assert.Contains("row: Türkçe | 1 | 0 | 3 | 1", result);
             Assert.Equal("301101:A,301102:B,301201:D", string.Join(",", app.State.BatchResults.Single(r => r.UserId == 4).Answers.Where(x => !string.IsNullOrEmpty(x.Value)).OrderBy(x => x.Key).Select(x => $"{x.Key}:{x.Value}")));
+
+            // The next student of the same exam: her sheet is read, saved and ranked above his.
+            var next = OptikSheet.Write(Path.Combine(Path.GetTempPath(), "calrerel-batch-sheet-2.png"), "E|0b000000-0000-4000-8000-000000000301", "A", "B", "C", "D", "D");
+            await app.Do("tap \"Yeni Optik Okut\"");
+            Assert.Contains("row: Ali Demir | " + DateTime.Now.ToString("dd.MM.yyyy"), await app.Do("tap \"8-A\""));
+            await app.Do("tap \"Zeynep Çelik\"");
+            Assert.Contains("8 sorudan 5 soru işaretlenmiş olarak okundu.", await app.Do(next));
+            await app.Do("tap \"Sonucu Kaydet\"");
+            Assert.Contains("row: Matematik | 4 | 0 | 0 | 4", await app.Do("1"));
+            Assert.Contains("row: Sıra : 1", await app.Do("tap \"Puan-Sıralama\""));
         }
 
         [Fact]

@@ -91,6 +91,21 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
+        public async Task ABooksExamOpensItsPreviewAndIsSolvedToItsResult()
+        {
+            await using var app = await Student();
+            await Books(app);
+            await app.Do("tap \"6. Sınıf Matematik Deneme Seti\"");
+            Assert.Contains("row: Matematik | 4 Soru", await app.Do("tap \"Matematik Deneme 1\""));
+            await app.Do("tap \"Sınava Başla\"");
+            await app.Do("2");                       // solve in the app
+            await app.Do("tap \"Sınava Başla\"");   // starts the timer
+            await app.Do("tap C");
+            await app.Do("tap \"Sınavı Bitir\"");
+            Assert.Contains("row: Matematik | 1 | 0 | 3 | 1", await app.Do("Evet"));
+        }
+
+        [Fact]
         public async Task ABookActivityShowsTheServedActivityPage()
         {
             await using var app = await Student();
@@ -161,7 +176,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task ASmartBookSavesPenStrokesKeepsLastPageAndFavouriteAndShowsAnswers()
+        public async Task ASmartBookSavesPenStrokesKeepsLastPageAndFavouriteShowsAnswersAndOpensOffline()
         {
             await using var app = await Student();
             await MenuEntry(app, "Akıllı Kitaplar");
@@ -196,6 +211,15 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("button: Kayıtlı Çizimleri Sil", again);
 
             Assert.Contains("Kitap indirildi", await app.Do("tap İndir"));
+
+            // Offline the downloaded book opens at its kept page with its strokes.
+            await app.Do("offline");
+            await app.Do("tap Kapat");
+            await MenuEntry(app, "Akıllı Kitaplar");
+            await app.Do("2");   // go on offline
+            var offline = await app.Do("tap \"Akıllı Kitap LGS Matematik\"");
+            Assert.Contains("label: Sayfa 2", offline);
+            Assert.Contains("button: Kayıtlı Çizimleri Sil", offline);
             Assert.Contains("Kitap silindi", await app.Do("tap Sil"));
         }
 

@@ -183,6 +183,7 @@ namespace CalreRel.Core.ViewModels.BatchScan
                             var batchScanExamResultParam = new BatchScanExamResultParam()
                             {
                                 ExamResultId = Convert.ToInt32(apiResult.ExtraData),
+                                ExamId = Exam.Id,
                                 StudentId = BatchOptikParam.StudentId,
                                 StudentName = BatchOptikParam.StudentName
                             };

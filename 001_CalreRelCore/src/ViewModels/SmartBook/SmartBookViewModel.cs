@@ -95,6 +95,8 @@ namespace CalreRel.Core.ViewModels.SmartBook
                 if (Equals(savedStrokesAdded, value))
                     return;
                 savedStrokesAdded = value;
+                if (_selectedPage != null)
+                    UpdateStrokes();
                 // Raising the command properties makes bindings read the getters again, and each
                 // getter builds a new Command.
                 RaisePropertyChanged(() => PrevCommand);
@@ -213,8 +215,8 @@ namespace CalreRel.Core.ViewModels.SmartBook
 
         /// <summary>
         /// Strokes are looked up by page, mode and, only in test mode, the current question id. A
-        /// null result means nothing is saved for that combination. SavedStrokesAdded must already
-        /// be assigned by the view when strokes exist.
+        /// null result means nothing is saved for that combination. Strokes found before the view
+        /// assigns SavedStrokesAdded are handed on by its setter.
         /// </summary>
         private void UpdateStrokes()
         {
@@ -224,7 +226,7 @@ namespace CalreRel.Core.ViewModels.SmartBook
             if (savedStrokes != null)
             {
                 HasSavedStrokes = true;
-                SavedStrokesAdded(savedStrokes);
+                SavedStrokesAdded?.Invoke(savedStrokes);
             }
             else
             {
@@ -283,8 +285,8 @@ namespace CalreRel.Core.ViewModels.SmartBook
         /// <summary>
         /// The order matters. SelectImage runs before OnPageChanged, which receives
         /// Book.CurrentPage rather than the value itself. The page number is saved on every change,
-        /// so reopening the book resumes here. The view must assign OnPageChanged before the first
-        /// page is set.
+        /// so reopening the book resumes here. The first page may be set before the view assigns
+        /// its handlers; the page's strokes are then handed on when SavedStrokesAdded is assigned.
         /// </summary>
         public PageModel SelectedPage
         {
@@ -301,7 +303,7 @@ namespace CalreRel.Core.ViewModels.SmartBook
                 // pages 5 and 9, page 3 gives false and page 7 gives true.
                 PageHasTest = AllQuestions.FirstOrDefault(c => c.Page <= SelectedPage.PageNumber) != null;
                 Preferences.Set(string.Format(LastPage, Book.BookId), value.PageNumber);
-                OnPageChanged(Book.CurrentPage);
+                OnPageChanged?.Invoke(Book.CurrentPage);
                 UpdateStrokes();
                 RaisePropertyChanged(() => PrevCommand);
                 RaisePropertyChanged(() => PreviousPageCommand);

@@ -115,8 +115,8 @@ namespace CalreRel.Core.AppContext
         public static readonly Permission AddBookToSchool = new Permission("MySchool", "Plugins.MySchool.AddBookToSchool");
         
         //TimeTable Axcess Yetkileri
-        public static readonly Permission TimeTableCreate = new Permission("TimeTable","Read");
-        public static readonly Permission TimeTableShow = new Permission("TimeTable","Create");
+        public static readonly Permission TimeTableCreate = new Permission("TimeTable","Create");
+        public static readonly Permission TimeTableShow = new Permission("TimeTable","Read");
         /// <summary>
         /// The menu right for TimeTable sits with its access rights. Its action string is identical
         /// to the other modules' ShowMenu actions, and only the module makes it distinct.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
@@ -169,10 +170,10 @@ namespace CalreRel.Core.AppContext
                         CancelText = "Uygulamadan Çık"
                     }))
                     {
-                        // Retrying calls this method again with default arguments, so
-                        // navigateFirstView and reSync are not repeated after the connection comes
+                        // Retrying calls this method again with the same arguments, so
+                        // navigateFirstView and reSync still apply after the connection comes
                         // back.
-                        await CheckConnection();
+                        await CheckConnection(navigateFirstView, reSync);
                     }
                     else
                     {
@@ -294,7 +295,7 @@ namespace CalreRel.Core.AppContext
             {
                 // send_after is sent as a universal full date/time string; a local sendDate is
                 // converted to UTC first.
-                data["send_after"] = sendDate.Value.ToUniversalTime().ToString("U");
+                data["send_after"] = sendDate.Value.ToUniversalTime().ToString("U", CultureInfo.InvariantCulture);
             }
             await OneSignal.Current.PostNotificationAsync(data);
         }

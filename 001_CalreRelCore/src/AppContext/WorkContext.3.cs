@@ -44,7 +44,7 @@ namespace CalreRel.Core.AppContext
                 }
                 catch (Exception e)
                 {
-                    SignOutAsync(navigateLoginPage: true).RunSynchronously();
+                    _ = SignOutAsync(navigateLoginPage: true);
                     return null;
                 }
             }
@@ -69,7 +69,7 @@ namespace CalreRel.Core.AppContext
             }
             catch (Exception e)
             {
-                SignOutAsync(navigateLoginPage: true).RunSynchronously();
+                _ = SignOutAsync(navigateLoginPage: true);
             }
         }
 
@@ -168,9 +168,9 @@ namespace CalreRel.Core.AppContext
                 {
                     // The sheet is built in steps: admins get an extra continue-offline entry, and
                     // every user gets retry and close.
-                    var option = UserDialogs.Instance.ActionSheet(
+                    var option =
                         new ActionSheetConfig()
-                            .SetTitle(T("common_noconnection")));
+                            .SetTitle(T("common_noconnection"));
                         if (CurrentUser != null)
                         {
                             if (CurrentUser.IsAdmin)
@@ -221,7 +221,7 @@ namespace CalreRel.Core.AppContext
             try
             {
                 if (!CurrentUserIsAuthenticated)
-                    await Task.FromResult(0);
+                    return;
 
                 var accountService = Mvx.IoCProvider.Resolve<IAccountService>();
                 var remoteCurrentUser = await accountService.GetCurrentUser();

@@ -392,7 +392,7 @@ namespace CalreRel.Core.Controls
             else
             {
                 // A short swipe springs the page back instead of turning it.
-                CurrentPage.TranslateTo(-X, -Y, AnimationLength, Easing.SpringOut);
+                CurrentPage.TranslateTo(0, 0, AnimationLength, Easing.SpringOut);
                 CurrentPage.RotateTo(0, AnimationLength, Easing.SpringOut);
             }
 

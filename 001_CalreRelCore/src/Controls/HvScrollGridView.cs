@@ -124,7 +124,7 @@ namespace CalreRel.Core.Controls
             switch(ListOrientation)
             {
                 case StackOrientation.Vertical:
-                    double offsetHeight = _scrollView.Content.Height + Spacing;
+                    double offsetHeight = _scrollView.Content.Height / ItemsSource.Count() + Spacing;
                     await _scrollView.ScrollToAsync(0, offsetHeight * selectedItemIndex, animated);
                     break;
                 case StackOrientation.Horizontal:

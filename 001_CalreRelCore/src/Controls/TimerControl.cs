@@ -112,11 +112,14 @@ namespace CalreRel.Core.Controls
             }
             Children.Add(_startStopIconButton);
             Children.Add(_timerLabel);
+            UpdateView(TimerIsActive);
         }
 
         /// <summary> Updates timer control - changes status of the timer button.</summary>
         public void UpdateView(bool timerIsActive)
         {
+            // Before CreateView has run there is nothing to update; CreateView applies the state.
+            if (_startStopIconButton == null || _timerLabel == null) return;
             if (IsTimeLimited || TimeLimit != TimeSpan.Zero)
             {
                 // _remainLabel exists only when CreateView saw a limit.

@@ -203,6 +203,8 @@ namespace CalreRel.Core.Models.CalculateScore
                     // Convert.ToInt32 throws on non-numeric text or values outside int range, so
                     // the binding must supply digits only.
                     TrueAnswerCount = (Convert.ToInt32(value));
+                    if (TrueAnswerCount == 0)
+                        _trueAnswerCountText = string.Empty;
                 }
 
                 RaisePropertyChanged(() => TrueAnswerCountText);
@@ -237,6 +239,8 @@ namespace CalreRel.Core.Models.CalculateScore
                     _wrongAnswerCountText = value;
                     RaisePropertyChanged(() => WrongAnswerCountText);
                     WrongAnswerCount = (Convert.ToInt32(value));
+                    if (WrongAnswerCount == 0)
+                        _wrongAnswerCountText = "";
 
                 }
 

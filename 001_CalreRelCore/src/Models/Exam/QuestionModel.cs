@@ -202,10 +202,10 @@ namespace CalreRel.Core.Models.Exam
         }
 
         /// <summary>
-        /// Takes only the first character of Title. An empty Title makes Substring throw, and a
+        /// Takes only the first character of Title. An empty or
         /// null Title gives just a leading space before CorrectAnswerStr.
         /// </summary>
-        public string Text => $"{Title?.Substring(0, 1) } {CorrectAnswerStr}";
+        public string Text => $"{(string.IsNullOrEmpty(Title) ? Title : Title.Substring(0, 1)) } {CorrectAnswerStr}";
 
         public string CorrectAnswer
         {

@@ -55,7 +55,7 @@ namespace CalreRel.Core.Models.Exam
             // false.
             Device.StartTimer(TimeSpan.FromSeconds(1), ExamDateCalculator);
             // Uses whatever IsSolved holds at construction. After that, this text is refreshed
-            // only by ExamDateCalculator while the exam is active.
+            // by the IsSolved setter and by ExamDateCalculator while the exam is active.
             StartOrResultText = IsSolved ? T("examdetailviewmodel_button_myresult") : T("examdetailviewmodel_button_startexam");
         }
 
@@ -203,6 +203,7 @@ namespace CalreRel.Core.Models.Exam
                 if (_isSolved == value)
                     return;
                 _isSolved = value;
+                StartOrResultText = _isSolved ? T("examdetailviewmodel_button_myresult") : T("examdetailviewmodel_button_startexam");
                 // IsBlocked depends on this flag, so it is notified first.
                 RaisePropertyChanged(nameof(IsBlocked));
                 RaisePropertyChanged(nameof(IsSolved));

@@ -29,7 +29,8 @@ namespace CalreRel.Core.Models.Exam
             // call.
             Device.StartTimer(TimeSpan.FromSeconds(1),ExamDateCalculator);
             // When this runs, IsSolved still has its default false, so the start text is chosen
-            // here. ExamDateCalculator later overwrites the text only while the window is open.
+            // here. The IsSolved setter refreshes it, and ExamDateCalculator overwrites it while
+            // the window is open.
             StartOrResultText = IsSolved ? T("examdetailviewmodel_button_myresult") : T("examdetailviewmodel_button_startexam");
         }
         public Guid Guid
@@ -188,6 +189,7 @@ namespace CalreRel.Core.Models.Exam
             {
                 if (isSolved == value) return;
                 isSolved = value;
+                StartOrResultText = IsSolved ? T("examdetailviewmodel_button_myresult") : T("examdetailviewmodel_button_startexam");
                 // Every derived flag that reads IsSolved is raised here, because bindings do not
                 // track derived getters on their own.
                 RaisePropertyChanged(nameof(IsBlocked));

@@ -10,7 +10,7 @@ namespace CalreRel.Core.Models.Options
     /// <summary>
     /// One selectable answer of a question. Its background colour follows IsSelected.
     /// </summary>
-    public class Option : ViewModels.BaseViewModel
+    public partial class Option : ViewModels.BaseViewModel
     {
         private string _optionText;
         private bool _isSelected;

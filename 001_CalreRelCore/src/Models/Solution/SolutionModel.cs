@@ -67,7 +67,7 @@ namespace CalreRel.Core.Models.Solution
         /// Short label made of the title's first character and the answer suffix. For example,
         /// Title "Soru" with CorrectAnswer "C" gives "S - C". A null Title gives " - C".
         /// </summary>
-        public string Text => $"{Title?.Substring(0, 1)} {CorrectAnswerStr}";
+        public string Text => $"{(string.IsNullOrEmpty(Title) ? null : Title.Substring(0, 1))} {CorrectAnswerStr}";
 
         string correctAnswer;
         public string CorrectAnswer

@@ -377,7 +377,7 @@ namespace CalreRel.Core.Models.Test
         /// Solved fraction in the range 0..1. For example, 6 solved of 20 gives 0.3. The cast to
         /// double keeps this from becoming integer division.
         /// </summary>
-        public double Progress => (double)SolvedQuestionCount / QuestionCount;
+        public double Progress => QuestionCount == 0 ? 0 : (double)SolvedQuestionCount / QuestionCount;
 
         bool answerIsOpen;
         public bool AnswerIsOpen

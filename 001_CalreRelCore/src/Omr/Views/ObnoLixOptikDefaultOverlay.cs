@@ -18,9 +18,8 @@ namespace CalreRel.Core.Omr.Views
 
         public ObnoLixOptikDefaultOverlay()
         {
-            // The overlay is its own binding context, so the path-based bindings below resolve
-            // against TopText, BottomText and ShowFlashButton.
-            BindingContext = this;
+            // The bindings below use the overlay as their source, so they resolve against
+            // TopText, BottomText and ShowFlashButton.
 
             RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
             // The middle row gets 1.5 of 3.5 star units, about 43% of the height, and the outer
@@ -109,7 +108,7 @@ namespace CalreRel.Core.Omr.Views
                 TextColor = Color.White,
                 AutomationId = nameof(topText)
             };
-            topText.SetBinding(Label.TextProperty, new Binding("TopText"));
+            topText.SetBinding(Label.TextProperty, new Binding("TopText", source: this));
             Children.Add(topText, 1, 0);
 
             botText = new Label
@@ -119,7 +118,7 @@ namespace CalreRel.Core.Omr.Views
                 TextColor = Color.White,
                 AutomationId = nameof(botText)
             };
-            botText.SetBinding(Label.TextProperty, new Binding("BottomText"));
+            botText.SetBinding(Label.TextProperty, new Binding("BottomText", source: this));
             Children.Add(botText, 1, 2);
 
             flash = new Button
@@ -130,7 +129,7 @@ namespace CalreRel.Core.Omr.Views
                 TextColor = Color.White,
                 AutomationId = nameof(flash),
             };
-            flash.SetBinding(IsVisibleProperty, new Binding("ShowFlashButton"));
+            flash.SetBinding(IsVisibleProperty, new Binding("ShowFlashButton", source: this));
             // Forwards clicks with the button itself as sender; this handler runs alongside any
             // FlashCommand assigned to the button.
             flash.Clicked += (sender, e) =>

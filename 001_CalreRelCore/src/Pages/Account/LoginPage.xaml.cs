@@ -3,8 +3,7 @@ using Xamarin.Forms;
 
 namespace CalreRel.Core.Pages.Account
 {
-    public partial class LoginPage :
-        CarouselPage
+    public partial class LoginPage
     {
         public LoginPage()
 		{

@@ -11,7 +11,7 @@ namespace CalreRel.Core.Pages.Assignments
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     [MvxContentPagePresentation(WrapInNavigationPage = true, NoHistory = false)]
-    public class AssignmentDetailPage : MvxContentPage<AssignmentDetailViewModel>
+    public partial class AssignmentDetailPage : MvxContentPage<AssignmentDetailViewModel>
     {
     }
 }

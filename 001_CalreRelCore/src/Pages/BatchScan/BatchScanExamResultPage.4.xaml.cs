@@ -9,7 +9,7 @@ namespace CalreRel.Core.Pages.BatchScan
 	[XamlFilePath("Pages\\BatchScan\\BatchScanExamResultPage.xaml")]
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	[MvxContentPagePresentation(WrapInNavigationPage = true, NoHistory = false)]
-	public class BatchScanExamResultPage : MvxContentPage<BatchScanExamResultViewModel>
+	public partial class BatchScanExamResultPage : MvxContentPage<BatchScanExamResultViewModel>
 	{
 		private sealed class LessonResultCellTemplate
 		{

@@ -10,7 +10,7 @@ namespace CalreRel.Core.Pages.BatchScan
 {
     [MvxContentPagePresentation(WrapInNavigationPage = true, NoHistory = false)]
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public class BatchScanExamResultPage : MvxContentPage<BatchScanExamResultViewModel>
+    public partial class BatchScanExamResultPage : MvxContentPage<BatchScanExamResultViewModel>
     {
         /// <summary>
         /// Each call to the factory builds a fresh cell, so no view is shared between rows.

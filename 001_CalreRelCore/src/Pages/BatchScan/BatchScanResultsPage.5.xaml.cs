@@ -10,7 +10,7 @@ namespace CalreRel.Core.Pages.BatchScan
     /// Binds this page to BatchScanResultsViewModel; XAML is compiled at build time.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public class BatchScanResultsPage : MvxContentPage<BatchScanResultsViewModel>
+    public partial class BatchScanResultsPage : MvxContentPage<BatchScanResultsViewModel>
     {
     }
 }

@@ -11,7 +11,7 @@ namespace CalreRel.Core.Pages.Books
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     [MvxContentPagePresentation(NoHistory = false)]
-    public class BookDetailPage : MvxContentPage<BookDetailViewModel>
+    public partial class BookDetailPage : MvxContentPage<BookDetailViewModel>
     {
     }
 }

@@ -13,7 +13,7 @@ namespace CalreRel.Core.Pages.Books
     [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     [MvxContentPagePresentation(NoHistory = false)]
     [Xamarin.Forms.Xaml.XamlFilePath("Pages\\Books\\BookDetailPage.xaml")]
-    public class BookDetailPage : MvxContentPage<BookDetailViewModel>
+    public partial class BookDetailPage : MvxContentPage<BookDetailViewModel>
     {
     }
 }

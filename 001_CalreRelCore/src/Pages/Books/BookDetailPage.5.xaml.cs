@@ -10,7 +10,7 @@ namespace CalreRel.Core.Pages.Books
     /// </summary>
     [MvxContentPagePresentation(NoHistory = false)]
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public class BookDetailPage : MvxContentPage<BookDetailViewModel>
+    public partial class BookDetailPage : MvxContentPage<BookDetailViewModel>
     {
         void __InitComponentRuntime()
         {

@@ -7,7 +7,7 @@ namespace CalreRel.Core.Pages.Books {
     [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     [global::MvvmCross.Forms.Presenters.Attributes.MvxContentPagePresentationAttribute(NoHistory=false)]
     [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Pages\\Books\\BookDetailPage.xaml")]
-    public class BookDetailPage : global::MvvmCross.Forms.Views.MvxContentPage<CalreRel.Core.ViewModels.Books.BookDetailViewModel> {
+    public partial class BookDetailPage : global::MvvmCross.Forms.Views.MvxContentPage<CalreRel.Core.ViewModels.Books.BookDetailViewModel> {
 
         /// <summary>
         /// Builds the grid cell for one exam entry in code; each cell binds to an item exposing

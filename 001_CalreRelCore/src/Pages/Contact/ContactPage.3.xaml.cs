@@ -11,7 +11,7 @@ using CalreRel.Core.ViewModels.Contact;
 
 namespace CalreRel.Core.Pages.Contact
 {
-    [MvxMasterDetailPagePresentation(MasterDetailPosition.Master, Position = MasterDetailPosition.Master, WrapInNavigationPage = true, NoHistory = false)]
+    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, Position = MasterDetailPosition.Detail, WrapInNavigationPage = true, NoHistory = false)]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContactPage : MvxContentPage<ContactViewModel>
     {

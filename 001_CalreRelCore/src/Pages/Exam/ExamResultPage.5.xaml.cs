@@ -18,7 +18,7 @@ namespace CalreRel.Core.Pages.Exam
     /// <summary>
     /// 模拟考试结果页
     /// </summary>
-    public class ExamResultPage : MvxTabbedPage<ExamResultViewModel>
+    public partial class ExamResultPage : MvxTabbedPage<ExamResultViewModel>
     {
         /// <summary>
         /// 加载相应的DataTemplate

@@ -21,7 +21,7 @@ namespace CalreRel.Core.Pages.Home
         {
             InitializeComponent();
 
-            ListViewSpeakers.ItemsSource = ViewModel.Speakers;
+            ListViewSpeakers.SetBinding(ListView.ItemsSourceProperty, "Speakers");
         }
 
         private static T Resource<T>(string key)

@@ -8,7 +8,7 @@ namespace CalreRel.Core.Pages.Home {
     [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     [MvvmCross.Forms.Presenters.Attributes.MvxMasterDetailPagePresentationAttribute(Position=MvvmCross.Forms.Presenters.Attributes.MasterDetailPosition.Detail, WrapInNavigationPage=true, NoHistory=true, Icon="logo")]
     [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Pages\\Home\\HomePage.xaml")]
-    public class HomePage : MvxContentPage<CalreRel.Core.ViewModels.Home.HomeViewModel> {
+    public partial class HomePage : MvxContentPage<CalreRel.Core.ViewModels.Home.HomeViewModel> {
         
         /// <summary>
         /// Builds one list row as a ViewCell whose bindings resolve against each event item, not

@@ -13,7 +13,7 @@ namespace CalreRel.Core.Pages.OnlineExam
     /// </summary>
     [MvxMasterDetailPagePresentation(Position = MasterDetailPosition.Detail, WrapInNavigationPage = true)]
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public class ExamPreviewPage : MvxContentPage<ExamPreviewViewModel>
+    public partial class ExamPreviewPage : MvxContentPage<ExamPreviewViewModel>
     {
         /// <summary>
         /// Builds the cell for one row, with the exam name bound on the left and the question count

@@ -10,7 +10,7 @@ namespace CalreRel.Core.Pages.OnlineExam
 
 	[MvxModalPresentation(NoHistory = false)]
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public class ExamSolvePage : MvxContentPage<ExamSolveViewModel>
+	public partial class ExamSolvePage : MvxContentPage<ExamSolveViewModel>
 	{
 		/// <summary>
 		/// Each read returns a new template.

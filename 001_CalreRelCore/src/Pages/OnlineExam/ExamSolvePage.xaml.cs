@@ -125,9 +125,9 @@ namespace CalreRel.Core.Pages.OnlineExam
             // Finished strokes are drawn after in-progress ones, so they land on top.
             foreach (var path in completedPaths)
             {
-                // While the eraser is on, every saved stroke is redrawn transparent with Clear,
-                // which also wipes pixels under strokes that were drawn in pencil.
-                paint.Color = IsEraserActive ? SKColors.Transparent : path.Color;
+                // Each saved stroke is redrawn with the colour and blend mode saved with it.
+                paint.Color = path.BlendMode == SKBlendMode.Clear ? SKColors.Transparent : path.Color;
+                paint.BlendMode = path.BlendMode;
                 paint.StrokeWidth = path.StrokeWidth;
                 canvas.DrawPath(path.Path, paint);
             }

@@ -191,7 +191,21 @@ namespace CalreRel.Tests.Jobs
                 canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Moved, new SKPoint(80, 90), true));
                 canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Released, new SKPoint(80, 90), false));
             });
+            // The eraser wipes only where it goes: the pen stroke stays.
+            await app.Do("tap Silgi");
+            Assert.True(await app.Phone.OnMain(() =>
+            {
+                var canvas = Find<SKCanvasView>(app.Phone.CurrentPage);
+                canvas.SendTouch(new SKTouchEventArgs(2, SKTouchAction.Pressed, new SKPoint(200, 300), true));
+                canvas.SendTouch(new SKTouchEventArgs(2, SKTouchAction.Moved, new SKPoint(250, 350), true));
+                canvas.SendTouch(new SKTouchEventArgs(2, SKTouchAction.Released, new SKPoint(250, 350), false));
+                return SKBitmap.FromImage(canvas.LastSnapshot).GetPixel(45, 50).Alpha > 0;
+            }));
             Assert.Contains("Çizimleriniz Kaydedildi", await app.Do("tap Kaydet"));
+            // A stroke taken back is no longer stored once the page is saved again.
+            await app.Do("tap \"Geri Al\"");
+            await app.Do("tap Kaydet");
+            Assert.Single(CalreRel.Core.Helpers.CommonExtensions.GetStrokes(((CalreRel.Core.Pages.SmartBook.SmartBookPage)app.Phone.CurrentPage).ViewModel));
 
             Assert.Contains("Kitap favorilerden çıkarıldı.", await app.Do("tap Favori"));   // the seed's favourite
             Assert.DoesNotContain(app.State.FavoriteBooks, f => f.UserId == 4 && f.BookId == 101);

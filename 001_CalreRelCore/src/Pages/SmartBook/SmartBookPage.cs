@@ -138,14 +138,12 @@ namespace CalreRel.Core.Pages.SmartBook
 				canvas.DrawPath(entry.Value, paint);
 			}
 
-			// Completed strokes are a stack, so enumeration runs newest first. Strokes are painted
-			// in that order, and each one's stored BlendMode is not applied; the paint keeps the
-			// blend mode chosen from the current tool.
-			foreach (Models.Exam.SavedStrokes path in completedPaths)
+			// Completed strokes are a stack, so enumeration runs newest first. They are reversed
+			// so the oldest is painted first, each with its stored colour and BlendMode.
+			foreach (Models.Exam.SavedStrokes path in completedPaths.Reverse())
 			{
-				paint.Color = ToolMode == ToolModes.Eraser
-					? SKColors.Transparent
-					: path.Color;
+				paint.Color = path.Color;
+				paint.BlendMode = path.BlendMode;
 				paint.StrokeWidth = path.StrokeWidth;
 				canvas.DrawPath(path.Path, paint);
 			}
@@ -185,6 +183,11 @@ namespace CalreRel.Core.Pages.SmartBook
 				var paths = completedPaths
 					.Reverse()
 					.Where(c => c.Path != null);
+
+				foreach (var stroke in ViewModel.GetStrokes())
+				{
+					_dbStorokes.Delete(new LiteDB.BsonValue(stroke.Id));
+				}
 
 				foreach (var (i, path) in paths.Select((path, i) => (i, path)))
 				{

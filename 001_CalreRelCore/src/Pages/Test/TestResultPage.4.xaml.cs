@@ -12,7 +12,7 @@ namespace CalreRel.Core.Pages.Test
     [MvxMasterDetailPagePresentation(WrapInNavigationPage = true, Position = MasterDetailPosition.Detail,
         NoHistory = false)]
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public class TestResultPage : MvxContentPage<TestResultViewModel>
+    public partial class TestResultPage : MvxContentPage<TestResultViewModel>
     {
     }
 }

@@ -111,9 +111,10 @@ namespace CalreRel.Core.Pages.Test
             // stroke it crosses.
             foreach (SavedStrokes stroke in completedPaths)
             {
-                // While the eraser is active every saved stroke is drawn transparent with Src
-                // blending, and each stroke's own BlendMode is not applied here.
-                paint.Color = IsEraserActive ? SKColors.Transparent : stroke.Color;
+                // Each saved stroke is drawn with its own stored BlendMode; eraser strokes
+                // (Src blending) are drawn transparent.
+                paint.BlendMode = stroke.BlendMode;
+                paint.Color = stroke.BlendMode == SKBlendMode.Src ? SKColors.Transparent : stroke.Color;
                 paint.StrokeWidth = stroke.StrokeWidth;
                 canvas.DrawPath(stroke.Path, paint);
             }

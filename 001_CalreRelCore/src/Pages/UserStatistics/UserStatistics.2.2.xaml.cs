@@ -14,7 +14,7 @@ namespace CalreRel.Core.Pages.UserStatistics
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     [MvxMasterDetailPagePresentationAttribute(MasterDetailPosition.Detail, Position = MasterDetailPosition.Detail, WrapInNavigationPage = true, NoHistory=false)]
-    public class UserStatistics : MvxContentPage<UserStatisticsViewModel>
+    public partial class UserStatistics : MvxContentPage<UserStatisticsViewModel>
     {
     }
 }

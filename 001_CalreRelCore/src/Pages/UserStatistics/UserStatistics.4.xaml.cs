@@ -12,7 +12,7 @@ namespace CalreRel.Core.Pages.UserStatistics
     [XamlCompilation(XamlCompilationOptions.Compile)]
     [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail,
         WrapInNavigationPage = true, NoHistory = false)]
-    public class UserStatistics : MvxContentPage<UserStatisticsViewModel>
+    public partial class UserStatistics : MvxContentPage<UserStatisticsViewModel>
     {
     }
 }

@@ -9,7 +9,7 @@ namespace CalreRel.Core.Pages.UserStatistics
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     [MvxMasterDetailPagePresentation(Position = MasterDetailPosition.Detail, WrapInNavigationPage = true)]
-    public class UserStatistics : MvxContentPage<UserStatisticsViewModel>
+    public partial class UserStatistics : MvxContentPage<UserStatisticsViewModel>
     {
 
 		/// <summary>

@@ -39,7 +39,7 @@ namespace CalreRel.Core.Services.Implementations
 
                 List<CalculateScoreModel> list = await _baseUri
                      .AppendPathSegment("GetExamsForScoreCalculate", false)
-                     .SetQueryParams(classId, NullValueHandling.Remove)
+                     .SetQueryParams(new { classId }, NullValueHandling.Remove)
                      .SetToken()
                      .GetJsonAsync<List<CalculateScoreModel>>();
 

@@ -39,6 +39,15 @@ namespace CalreRel.Core.Services.Implementations
                     .SetToken()
                     .SetQueryParams(new { qrCode })
                     .GetJsonAsync<QrCodeModel>();
+                if (result == null)
+                {
+                    var cached = _qrCodeModelDb.All().FirstOrDefault(c => c.Code == qrCode);
+                    if (cached == null)
+                    {
+                        UserDialogs.Instance.Alert("Bu QR kod için çevrimdışı veri bulunamadı. Sonuç için internet bağlantısı gerekmektedir.");
+                    }
+                    return cached;
+                }
                 // The code is stored on the result so the offline lookup below can find it by the
                 // scanned string.
                 result.Code = qrCode;

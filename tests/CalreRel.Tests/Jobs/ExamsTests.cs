@@ -42,7 +42,7 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("row: Matematik | 0 | 0 | 4 | 0", report);
             var stored = app.State.OnlineExamResults.Single(r => r.ExamId == 1 && r.UserId == 4);
             Assert.Equal("AB      ", stored.Answers);
-            var end = app.State.OnlineExams.Single(e => e.Id == 1).End.AddHours(1).ToUniversalTime().ToString("U", System.Globalization.CultureInfo.GetCultureInfo("tr-TR"));
+            var end = app.State.OnlineExams.Single(e => e.Id == 1).End.AddHours(1).ToUniversalTime().ToString("U", System.Globalization.CultureInfo.InvariantCulture);
             Assert.Contains($"push posted: to {Com.OneSignal.PhoneHooks.PlayerId} (this phone) | after {end} | LGS Deneme 1 tamamlandı. Hemen giriş yap", report);
         }
 

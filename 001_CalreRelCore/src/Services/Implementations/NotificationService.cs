@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
@@ -63,9 +64,9 @@ namespace CalreRel.Core.Services.Implementations
 
             if (sendDate.HasValue)
             {
-                // ToUniversalTime treats a DateTime of Kind Unspecified as local time. "U"
-                // produces the full date and time in universal time.
-                notification["send_after"] = sendDate.Value.ToUniversalTime().ToString("U");
+                // ToUniversalTime treats a DateTime of Kind Unspecified as local time. "U" with the
+                // invariant culture produces the full date and time in universal time on every device.
+                notification["send_after"] = sendDate.Value.ToUniversalTime().ToString("U", CultureInfo.InvariantCulture);
             }
 
             await Current.PostNotificationAsync(notification);

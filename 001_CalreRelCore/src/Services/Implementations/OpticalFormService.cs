@@ -82,9 +82,9 @@ namespace CalreRel.Core.Services.Implementations
             {
                 if (await this.ConnectionProblem(ex))
                 {
-                    // The retry reuses the same stream, whose position may already be at its end
-                    // after the first upload.
-                    return await this.ReadOptic(qr, sheet);
+                    // The retry sends a fresh copy of the sheet, since the first upload may have
+                    // left the original stream at its end.
+                    return await this.ReadOptic(qr, new System.IO.MemoryStream(sheet.ToArray()));
                 }
                 else
                 {

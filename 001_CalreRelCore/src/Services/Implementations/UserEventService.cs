@@ -139,8 +139,8 @@ namespace CalreRel.Core.Services.Implementations
                     throw new Exception("İnternet bağlantısı yok");
 
                 var response = await _userEventsApiUri.AppendPathSegment("DeleteUserEvent")
-                    .SetToken().SetQueryParam("eventId", eventId).PostAsync(null).ReceiveJson<HttpResponseMessage>();
-                return response;
+                    .SetToken().SetQueryParam("eventId", eventId).PostAsync(null);
+                return response.ResponseMessage;
             }
             catch (Exception ex)
             {

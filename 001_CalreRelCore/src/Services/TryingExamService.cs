@@ -43,7 +43,7 @@ namespace CalreRel.Core.Services
         public async Task<PagedResult<TryingExamCategoryModel>> GetTryingExamCategoriesAsync(AppBookFilter filter)
         {
             var res = await _restClient
-                .MakeApiCall<PagedResult<TryingExamCategoryModel>>(_tryingExamCategories, HttpMethod.Get, null, false, false, "Yükleniyor");
+                .MakeApiCall<PagedResult<TryingExamCategoryModel>>(_tryingExamCategories, HttpMethod.Get, filter, true, false, "Yükleniyor");
 
             return res;
         }

@@ -7,7 +7,7 @@ namespace CalreRel.Core.ViewModels.About
     /// <summary>
     /// Values are read once in the constructor and are not refreshed while this view model lives.
     /// </summary>
-    public class AboutViewModel : BaseViewModel
+    public partial class AboutViewModel : BaseViewModel
     {
         private string _version;
         private string _build;

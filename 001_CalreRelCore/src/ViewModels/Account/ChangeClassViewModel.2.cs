@@ -177,7 +177,7 @@ namespace CalreRel.Core.ViewModels.Account
                     UserGroups.Where(c => c.Selected)
                         .Select(c => Convert.ToInt32(c.Value)).ToArray();
 
-                if (IsTeacher)
+                if (IsTeacher && SelectedMainGroup != null)
                 {
                     // Teachers also send every class id of the chosen main group. Concat keeps
                     // duplicates, so an id both checked and in the main group is sent twice.

@@ -256,7 +256,7 @@ namespace CalreRel.Core.ViewModels.Account
                 _workContext.SaveCurrentUser(result, false);
 
 
-                if (_workContext.CurrentUser.UserGroups.Any())
+                if (_workContext.CurrentUser.UserGroups != null && _workContext.CurrentUser.UserGroups.Any())
                     await _navigationService.Navigate<ViewModels.Main.MainViewModel, bool>(true).ContinueWith(r => Task.CompletedTask);
                 else
                     await _navigationService.Navigate<ChangeClassViewModel>().ContinueWith(r => Task.CompletedTask);

@@ -70,7 +70,14 @@ namespace CalreRel.Core.ViewModels.Account
             }
             else
             {
-                await PasswordRecoveryControl();
+                try
+                {
+                    await PasswordRecoveryControl();
+                }
+                catch (Exception ex)
+                {
+                    UserDialogs.Instance.Alert(ex.Message);
+                }
             }
         });
 

@@ -272,6 +272,12 @@ namespace CalreRel.Core.ViewModels.Account
                     return;
 
                 SetProperty(ref _selectedProvince, value);
+                _selectedDistrict = null;
+                RaisePropertyChanged(() => SelectedDistrict);
+                SchoolPickerEnabled = false;
+                AllSchools = null;
+                Schools = null;
+                IsNotFound = false;
                 // GetDistricts is not awaited; the district picker is enabled at once while
                 // Districts is still loading, and any fault in the call is not observed here.
                 GetDistricts();

@@ -236,17 +236,22 @@ namespace CalreRel.Core.ViewModels.Assignments
                     return;
 
                 SetProperty(ref _selectedBook, value);
-                // GetBookContents is not awaited, so the section picker is enabled before its list
-                // arrives and the setter returns while loading still runs. Any exception from the
-                // load goes unobserved.
-                GetBookContents();
-                BookContentPickerEnabled = true;
+                _selectedBookContent = null;
+                RaisePropertyChanged(() => SelectedBookContent);
+                TestPickerEnabled = false;
+                AllTests = null;
+                Tests = null;
+                BookContentPickerEnabled = false;
+                // GetBookContents runs in an MvxNotifyTask so the setter returns while loading still
+                // runs; the section picker is enabled only once its list arrives.
+                MvxNotifyTask.Create(GetBookContents);
             }
         }
 
         async Task GetBookContents()
         {
             BookContents = await _bookService.GetBookContentsSelectList(SelectedBook.IntValue);
+            BookContentPickerEnabled = true;
         }
 
         public bool BookContentPickerEnabled
@@ -270,10 +275,10 @@ namespace CalreRel.Core.ViewModels.Assignments
                     return;
 
                 SetProperty(ref _selectedBookContent, value);
-                // GetTests is not awaited either, so the test picker is enabled before the tests
-                // are loaded.
-                GetTests();
-                TestPickerEnabled = true;
+                // GetTests runs in an MvxNotifyTask too, and the test picker is enabled only once
+                // the tests are loaded.
+                TestPickerEnabled = false;
+                MvxNotifyTask.Create(GetTests);
             }
         }
 
@@ -295,6 +300,7 @@ namespace CalreRel.Core.ViewModels.Assignments
             // Tests starts as a copy of AllTests and ignores any filter text typed before the
             // load. The filter applies again only when FilterString changes.
             Tests = AllTests.ToList();
+            TestPickerEnabled = true;
         }
 
         public bool TestPickerEnabled

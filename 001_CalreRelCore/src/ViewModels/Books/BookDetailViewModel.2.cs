@@ -102,9 +102,9 @@ namespace CalreRel.Core.ViewModels.Books
             MessagingCenter.Subscribe<TestCompletedMessage>(this, "testcompleted", OnTestCompletedMessage);
         }
 
-        async void OnTestCompletedMessage(TestCompletedMessage testCompleted)
+        void OnTestCompletedMessage(TestCompletedMessage testCompleted)
         {
-            await LoadInitialData();
+            LoadInitialDataTask = MvxNotifyTask.Create(LoadInitialData);
         }
 
         public override Task Initialize()

@@ -41,9 +41,9 @@ namespace CalreRel.Core.ViewModels.Books
             MessagingCenter.Subscribe<TestCompletedMessage>(this, "testcompleted", OnTestCompletedMessage);
         }
 
-        private async void OnTestCompletedMessage(TestCompletedMessage testCompleted)
+        private void OnTestCompletedMessage(TestCompletedMessage testCompleted)
         {
-            await LoadInitialData();
+            LoadInitialDataTask = MvxNotifyTask.Create(LoadInitialData);
         }
 
         public override Task Initialize()

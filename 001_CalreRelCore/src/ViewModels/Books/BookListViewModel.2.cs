@@ -152,8 +152,8 @@ namespace CalreRel.Core.ViewModels.Books
                 }
 
                 SetProperty(ref _filterString, value);
-                // Not awaited, so every keystroke starts its own fetch, and whichever fetch
-                // finishes last sets GroupedBooks.
+                // Not awaited, so every keystroke starts its own fetch, and only the most
+                // recently started fetch sets GroupedBooks.
                 FetchBooks(Filter);
             }
         }
@@ -161,8 +161,11 @@ namespace CalreRel.Core.ViewModels.Books
 
 
         #region Private Functions
+        private int _fetchVersion;
+
         private async Task FetchBooks(AppBookFilter filter = null)
         {
+            var version = System.Threading.Interlocked.Increment(ref _fetchVersion);
             IsRefreshing = true;
             try
             {
@@ -188,6 +191,11 @@ namespace CalreRel.Core.ViewModels.Books
                 // which shows the empty state.
                 await _booksService.GetBooksAsync(filter).ContinueWith(res =>
                 {
+                    if (version != System.Threading.Volatile.Read(ref _fetchVersion))
+                    {
+                        return;
+                    }
+
                     if (res.IsCompleted && res.Result != null && res.Result.Items.Any())
                     {
 
@@ -209,6 +217,11 @@ namespace CalreRel.Core.ViewModels.Books
             }
             catch (Exception)
             {
+                if (version != System.Threading.Volatile.Read(ref _fetchVersion))
+                {
+                    return;
+                }
+
                 GroupedBooks = new ObservableCollection<Grouping<string, BookModel>>();
             }
         }

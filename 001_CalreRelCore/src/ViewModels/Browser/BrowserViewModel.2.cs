@@ -12,7 +12,7 @@ namespace CalreRel.Core.ViewModels.Browser
     /// The Refresh, GoBack and CanGoBack delegates are assigned from outside this class. The
     /// commands that call them need them set first.
     /// </summary>
-    public class BrowserViewModel : BaseViewModel<BrowserModel>
+    public partial class BrowserViewModel : BaseViewModel<BrowserModel>
     {
         private readonly IMvxNavigationService _navigationService;
         private Action _refresh;

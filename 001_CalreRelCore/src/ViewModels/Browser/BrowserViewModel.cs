@@ -78,9 +78,7 @@ namespace CalreRel.Core.ViewModels.Browser
                 if (_goBackIsActive == value)
                     return;
 
-                _goBackIsActive = value;
-
-                SetProperty(ref _goBackIsActive, CanGoBack());
+                SetProperty(ref _goBackIsActive, value);
             }
         }
 

@@ -14,7 +14,7 @@ namespace CalreRel.Core.ViewModels.CalculateScore
     /// Receives a finished exam result on navigation; the string type argument is the result type
     /// this view model can return when it closes.
     /// </summary>
-    public class ScoreResultViewModel : MvxViewModel<UserExamResult, string>
+    public partial class ScoreResultViewModel : MvxViewModel<UserExamResult, string>
     {
         private readonly ICalculateScoreService _calculateScoreService;
         private UserExamResult _userResult;

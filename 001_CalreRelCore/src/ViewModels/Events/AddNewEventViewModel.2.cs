@@ -186,14 +186,14 @@ namespace CalreRel.Core.ViewModels.Events
         {
             // When the view is torn down before Done or Cancel closed it, the awaiting caller gets
             // a cancellation instead of waiting forever.
-            if (CloseCompletionSource != null &&
+            if (viewFinishing && CloseCompletionSource != null &&
                 !CloseCompletionSource.Task.IsCompleted &&
                 !CloseCompletionSource.Task.IsFaulted)
             {
                 CloseCompletionSource?.TrySetCanceled();
             }
 
-            base.ViewDestroy();
+            base.ViewDestroy(viewFinishing);
         }
 
         protected async Task Done()

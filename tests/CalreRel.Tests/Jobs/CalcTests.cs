@@ -71,6 +71,7 @@ namespace CalreRel.Tests.Jobs
             // Add on today's header.
             screen = await app.Do($"tap \"{today}\"");
             Assert.Contains("Yeni Etkinlik", screen);
+            Assert.Contains("Yeni Etkinlik", await app.Do("tap \"Kaydet ve Kapat\""));   // a title the server refuses keeps the form open
             await app.Do("type \"Başlık\" Kitap oku");
             await app.Do($"pick {Line(screen, "time:")} 20:00");
             await app.Do($"pick {Line(screen, "time:") + 1} 21:15");

@@ -59,7 +59,10 @@ namespace CalreRel.Core.ViewModels.Events
                             Debug.WriteLine("ADDED TO CALENDAR");
                     }
                     else
+                    {
                         Debug.WriteLine("ADDo TO CALENDAR FAILED");
+                        return;
+                    }
                 }
                 else
                 {
@@ -72,10 +75,12 @@ namespace CalreRel.Core.ViewModels.Events
                         if (ReminderActive)
                             Debug.WriteLine("ADDED TO CALENDAR");
                     }
+                    else
+                        return;
                 }
 
 
-                // This runs after either branch, whatever the response was, and passes true back
+                // This runs after either branch only when the response was non-zero, and passes true back
                 // to the screen that opened this one. An exception thrown earlier skips it, so the
                 // screen stays open.
                 await _navigationService.Close(this, true); //zur MyEvents oder MyDay seite wieder den RESULT zurück geben

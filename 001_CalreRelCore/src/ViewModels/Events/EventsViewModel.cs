@@ -75,7 +75,7 @@ namespace CalreRel.Core.ViewModels.Events
                 if (_isBusy != value)
                 {
                     _isBusy = value;
-                    RaisePropertyChanged(() => EventsByDay);
+                    RaisePropertyChanged(() => IsBusy);
                 }
             }
         }

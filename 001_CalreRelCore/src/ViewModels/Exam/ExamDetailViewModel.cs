@@ -329,6 +329,11 @@ namespace CalreRel.Core.ViewModels.Exam
             if (Exam.RelatedExamId.HasValue)
             {
                 var exam = await _tryingExamService.GetTryingExam(Exam.RelatedExamId.Value);
+                if (exam == null)
+                {
+                    return;
+                }
+
                 await _navigationService.Navigate<ExamDetailViewModel, TryingExamModel>(exam);
             }
             else

@@ -70,7 +70,7 @@ namespace CalreRel.Core.ViewModels.Exam
         /// Each read of this property creates a new Command.
         /// </summary>
         public ICommand TryingExamSelectedCommand => new 
-            Command<TryingExamModel>(async exam => { await TryingExamSelected(exam); });
+            Command<TryingExamModel>(async exam => { try { await TryingExamSelected(exam); } catch (Exception ex) { Console.WriteLine(ex); } });
 
         public ICommand TryingExamCategorySelectedCommand => 
             new Command<TryingExamCategoryModel>(async tryingExamModel => { await TryingExamCategorySelected(tryingExamModel); });

@@ -63,6 +63,8 @@ namespace CalreRel.Core.ViewModels.Home {
                 await _workContext.CheckUser();
             } catch(Exception e) {
                 Logs.Log(e);
+            } finally {
+                IsRefreshing = false;
             }
         }
 

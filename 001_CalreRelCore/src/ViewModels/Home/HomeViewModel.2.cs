@@ -646,7 +646,7 @@ namespace CalreRel.Core.ViewModels.Home
         public ICommand ShowCommand => new Command(() =>
         {
             UserDialogs.Instance.Alert(
-                $"{_workContext.CurrentUser.Email} {_workContext.CurrentUser.UserTitle} {_workContext.CurrentUser.Password}");
+                $"{_workContext.CurrentUser.Email} {_workContext.CurrentUser.UserTitle}");
         });
 
         #endregion Properties

@@ -425,7 +425,7 @@ namespace CalreRel.Core.ViewModels.Home
         /// <summary>
         /// Shows the current user's stored fields in one alert.
         /// </summary>
-        public ICommand ShowCommand => new Command(() => UserDialogs.Instance.Alert($"{_workContext.CurrentUser.Email} {_workContext.CurrentUser.UserTitle} {_workContext.CurrentUser.Password}"));
+        public ICommand ShowCommand => new Command(() => UserDialogs.Instance.Alert($"{_workContext.CurrentUser.Email} {_workContext.CurrentUser.UserTitle}"));
 
         /// <summary>
         /// Rebuilds every home section from one service call. Each section is shown only when an

@@ -137,7 +137,8 @@ namespace CalreRel.Core.ViewModels.Home
             }
             catch (Exception e)
             {
-                // A failure here is only logged. The screen keeps whatever values it had before.
+                // A failure here is logged and refreshing is cleared. The screen keeps whatever values it had before.
+                IsRefreshing = false;
                 Logs.Log(e);
             }
         }
@@ -275,7 +276,7 @@ namespace CalreRel.Core.ViewModels.Home
 
             // The previous selection is cleared first so that at most one counter is marked
             // selected.
-            if (Counters.Any(x => x.IsSelected))
+            if (Counters != null && Counters.Any(x => x.IsSelected))
             {
                 Counters.First(x => x.IsSelected).IsSelected = false;
             }
@@ -549,7 +550,7 @@ namespace CalreRel.Core.ViewModels.Home
             {
                 return new Command(() =>
                 {
-                    UserDialogs.Instance.Alert(_workContext.CurrentUser.Email + " " + _workContext.CurrentUser.UserTitle + " " + _workContext.CurrentUser.Password);
+                    UserDialogs.Instance.Alert(_workContext.CurrentUser.Email + " " + _workContext.CurrentUser.UserTitle);
                 });
             }
         }

@@ -68,7 +68,7 @@ namespace CalreRel.Core.ViewModels.Main
                 // A user without a title falls back to "FirstName LastName". For example,
                 // FirstName "Ann" with a null LastName gives "Ann " with a trailing space, and
                 // both null give a single space.
-                if (string.IsNullOrEmpty(_workContext.CurrentUser.UserTitle))
+                if (string.IsNullOrEmpty(_workContext?.CurrentUser?.UserTitle))
                 {
                     // The null-conditional operators make a missing name part render as empty
                     // text.

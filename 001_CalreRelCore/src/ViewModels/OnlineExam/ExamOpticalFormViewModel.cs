@@ -229,7 +229,7 @@ public class ExamOpticalFormViewModel : BaseViewModel<OnlineExamModel>
             if (Exam.CanSolvable || _workContext.CurrentUser.IsAdmin)
             {
                 // The timer is paused while the confirm dialog is open so the dialog doesn't use
-                // up exam time. Only the "no" answer starts it again.
+                // up exam time. The "no" answer or a failed save starts it again.
                 Timer.ChangeTimerStatus(TimerStatusEnum.Pause);
                 if (await UserDialogs.Instance.ConfirmAsync(new ConfirmConfig { Message = "Sınavı tamamlamak istediğinize emin misiniz?", OkText = T("common_yes"), CancelText = T("common_no") }))
                 {
@@ -309,8 +309,10 @@ public class ExamOpticalFormViewModel : BaseViewModel<OnlineExamModel>
                         }
                         catch (Exception e)
                         {
-                            // Exceptions are only logged, and the user sees no message.
+                            // Exceptions are logged, the user is told, and the timer runs again.
                             CalreRel.Core.Logs.Log(e);
+                            Timer.ChangeTimerStatus(TimerStatusEnum.Start);
+                            await UserDialogs.Instance.AlertAsync("Sınavınız kaydedilemedi. Lütfen tekrar deneyin.", null, "Tamam");
                         }
                     }
                 }

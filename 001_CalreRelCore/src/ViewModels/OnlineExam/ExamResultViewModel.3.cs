@@ -267,7 +267,7 @@ namespace CalreRel.Core.ViewModels.OnlineExam
 
                         // Score results are grouped by ScoreType, and the first result of each
                         // group is its header. Every type appears once, in first-seen order.
-                        var orderedScores = UserExamResult.ScoreTypeResults
+                        var orderedScores = (UserExamResult.ScoreTypeResults ?? Enumerable.Empty<ScoreTypeResultModel>())
                       .GroupBy(scoretype => scoretype.ScoreType)
                       .Select(scoreTypeGroup => new Grouping<ScoreTypeResultModel, ScoreTypeResultModel>(scoreTypeGroup.FirstOrDefault(), scoreTypeGroup));
 

@@ -257,7 +257,7 @@ namespace CalreRel.Core.ViewModels.OnlineExam
             // Scores are grouped by ScoreType, and the first entry of each group stands as its
             // header; GroupBy never yields an empty group, so the header is never null. Groups
             // keep the order in which each type first appears.
-            IEnumerable<Grouping<ScoreTypeResultModel, ScoreTypeResultModel>> scores = UserExamResult.ScoreTypeResults.GroupBy(scoretype => scoretype.ScoreType).Select(scoreTypeGroup => new Grouping<ScoreTypeResultModel, ScoreTypeResultModel>(scoreTypeGroup.FirstOrDefault(), scoreTypeGroup));
+            IEnumerable<Grouping<ScoreTypeResultModel, ScoreTypeResultModel>> scores = (UserExamResult.ScoreTypeResults ?? Enumerable.Empty<ScoreTypeResultModel>()).GroupBy(scoretype => scoretype.ScoreType).Select(scoreTypeGroup => new Grouping<ScoreTypeResultModel, ScoreTypeResultModel>(scoreTypeGroup.FirstOrDefault(), scoreTypeGroup));
             GroupedScores = new ObservableCollection<Grouping<ScoreTypeResultModel, ScoreTypeResultModel>>(scores);
         }
         public ObservableCollection<Grouping<ScoreTypeResultModel, ScoreTypeResultModel>> GroupedScores

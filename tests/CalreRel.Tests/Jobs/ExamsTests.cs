@@ -35,6 +35,16 @@ namespace CalreRel.Tests.Jobs
             await app.Do("tap A");
             await app.Do("tap Sonraki");
             await app.Do("tap B");
+
+            // A save that fails tells the user and runs the timer again, so the exam can be finished later.
+            var tokens = app.State.AccessTokens.ToList();
+            app.State.AccessTokens.Clear();
+            await app.Do("tap \"Sınavı Bitir\"");
+            Assert.Contains("[alert] Sınavınız kaydedilemedi. Lütfen tekrar deneyin.", await app.Do("Evet"));
+            Assert.True(((CalreRel.Core.ViewModels.OnlineExam.ExamSolveViewModel)app.Phone.CurrentPage.BindingContext).Timer.TimerIsActive);
+            Assert.DoesNotContain(app.State.OnlineExamResults, r => r.ExamId == 1 && r.UserId == 4);
+            foreach (var token in tokens) app.State.AccessTokens[token.Key] = token.Value;
+
             await app.Do("tap \"Sınavı Bitir\"");
             var report = await app.Do("Evet");
 

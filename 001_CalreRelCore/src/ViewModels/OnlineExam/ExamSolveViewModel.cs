@@ -328,6 +328,8 @@ namespace CalreRel.Core.ViewModels.OnlineExam
                         catch (Exception ex)
                         {
                             ex.Log();
+                            await UserDialogs.Instance.AlertAsync("Sınavınız kaydedilemedi. Lütfen tekrar deneyin.", null, "Tamam");
+                            Timer.ChangeTimerStatus(TimerStatusEnum.Start);
                         }
                     }
 

@@ -146,10 +146,10 @@ namespace CalreRel.Core.ViewModels.SchoolManagement
         {
             get => new Command(async () => 
             {
-                // The result is rebuilt from the grouped items rather than taken from
+                // Once loaded, the result is rebuilt from the grouped items rather than taken from
                 // SelectedClassRooms. This way it reflects the taps made on this screen, in group
                 // order.
-                SelectedClassRooms = GroupedClassRooms.SelectMany(c => c.Items.Where(x => x.IsSelected)).ToList();
+                SelectedClassRooms = GroupedClassRooms?.SelectMany(c => c.Items.Where(x => x.IsSelected)).ToList() ?? SelectedClassRooms;
                 await _navigationService.Close(this, SelectedClassRooms);
             });
         }

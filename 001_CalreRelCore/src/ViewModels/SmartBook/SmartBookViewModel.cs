@@ -645,7 +645,7 @@ namespace CalreRel.Core.ViewModels.SmartBook
 
                 if (!string.IsNullOrEmpty(question.SolutionImageUrl) && question.SolutionImageUrl.ToLower().EndsWith(".jpg"))
                     await ImageService.Instance
-                        .InvalidateCacheEntryAsync(question.SolutionImageUrl,
+                        .InvalidateCacheEntryAsync(question.SolutionImageUrlApp,
                         CacheType.Disk, false);
             }
 

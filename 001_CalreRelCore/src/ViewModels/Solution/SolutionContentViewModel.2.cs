@@ -162,6 +162,8 @@ namespace CalreRel.Core.ViewModels.Solution
 
         void Search()
         {
+            if (Contents == null) return;
+
             IsRefreshing = true;
 
             var filterTexts = string.IsNullOrEmpty(FilterString) ? null : FilterString.Split(new[] { ' ' },

@@ -167,7 +167,6 @@ namespace CalreRel.Core.ViewModels.Solution
 
                 _soltuionVideoUrl = value;
                 RaisePropertyChanged(nameof(SoltuionVideoUrl));
-                RaisePropertyChanged(() => "http://videos.example//Media/UserData/bookimages/1011ae82-e917-4c20-a63d-387d8ceca339/blm-1-sayilar/temel-kavramlar/test-1/videos/S1.mp4");
             }
         }
 

@@ -136,6 +136,8 @@ namespace CalreRel.Core.ViewModels.Test
                     if (test.TestResultId.HasValue)
                     {
                         var result = await _testService.GetTestAsync(test.Id);
+                        if (result == null)
+                            return;
 
                         // The test is fetched again, and the current book is attached before the
                         // pair goes to the result screen.

@@ -130,6 +130,8 @@ namespace CalreRel.Core.ViewModels.Test
                         }
                         catch (Exception)
                         {
+                            Test.Timer.ChangeTimerStatus(TimerStatusEnum.Start);
+                            await UserDialogs.Instance.AlertAsync(T("common_alert"), null, "Tamam");
                         }
 
                     }

@@ -357,12 +357,14 @@ namespace CalreRel.Core.ViewModels.Test
                         }
                         catch (Exception)
                         {
-                            // Ignored
+                            // The timer is resumed so that the user can try again.
+                            _timer.ChangeTimerStatus(TimerStatusEnum.Start);
+                            await UserDialogs.Instance.AlertAsync("Sonuç kaydedilemedi", null, "Tamam");
                         }
                     }
 
-                    // After a confirmed finish the timer stays paused whatever the outcome,
-                    // including a failed save or an exception swallowed above.
+                    // After a confirmed finish the timer stays paused, including after a failed
+                    // save, unless an exception above resumed it.
                     return;
                 }
 

@@ -160,18 +160,25 @@ namespace CalreRel.Core.ViewModels.VideoLessons
         private async Task FetchData() {
             IsRefreshing = true;
 
-            await Task.Delay(100);
-            VideoLesson = await _videLessonService.GetVideoLessonContents(VideoLessonId);
-            Contents = VideoLesson.VideoLessonContentModels;
+            try {
+                await Task.Delay(100);
+                VideoLesson = await _videLessonService.GetVideoLessonContents(VideoLessonId);
+                Contents = VideoLesson.VideoLessonContentModels;
 
-            // A section id passed in at navigation narrows the list to that one section, and
-            // Search then filters within that narrowed list rather than the whole course.
-            if (VideoContentId != null)
-                Contents = Contents.Where(c => c.Id == VideoContentId.Value).ToList();
+                // A section id passed in at navigation narrows the list to that one section, and
+                // Search then filters within that narrowed list rather than the whole course.
+                if (VideoContentId != null)
+                    Contents = Contents.Where(c => c.Id == VideoContentId.Value).ToList();
 
-            ToGroupedContents(Contents);
-
-            IsRefreshing = false;
+                ToGroupedContents(Contents);
+            }
+            catch (Exception) {
+                Contents = null;
+                GroupedVideoLessons = new ObservableCollection<Grouping<VideoLessonContentModel, VideoLessonItemModel>>();
+            }
+            finally {
+                IsRefreshing = false;
+            }
         }
 
         /// <summary>

@@ -133,7 +133,7 @@ namespace CalreRel.Core.ViewModels.VideoLessons
         private async Task FetchData()
         {
             // The busy flag is set before the delay and the service call so the view shows it for
-            // the whole load; it is cleared only after the link is built.
+            // the whole load; it is cleared once the link is built or the lookup comes back empty.
             IsRefreshing = true;
 
             await Task.Delay(100);
@@ -141,8 +141,13 @@ namespace CalreRel.Core.ViewModels.VideoLessons
             Video = await _videLessonService.GetVideo(VideoId);
 
             // The link carries the lesson id, the video's code and the current user's Guid as the
-            // key; it needs Video and CurrentUser to be non-null, so a failed or empty lookup
-            // stops here before IsRefreshing is cleared.
+            // key; it needs Video and CurrentUser to be non-null, so an empty lookup clears
+            // IsRefreshing and stops here.
+            if (Video == null || _workContext.CurrentUser == null)
+            {
+                IsRefreshing = false;
+                return;
+            }
             SecretViewLink = string.Format("{0}/VideoLessons/VideoLessonView/PreviewVideo?id={1}&code={2}&key={3}", "https://lessons.example", VideLessonId,
                 Video.Code, _workContext.CurrentUser.Guid);
             IsRefreshing = false;

@@ -48,13 +48,9 @@ namespace CalreRel.Core.Services.Implementations
             _restClient = restClient;
         }
 
-        /// <summary>
-        /// The filter argument is not sent, so the server receives no paging or filter values from
-        /// this call.
-        /// </summary>
         public async Task<Models.Common.PagedResult<TryingExamCategoryModel>> GetTryingExamCategoriesAsync(AppBookFilter filter)
         {
-            return await _restClient.MakeApiCall<Models.Common.PagedResult<TryingExamCategoryModel>>(_tryingExamCategories, HttpMethod.Get, null, false, false);
+            return await _restClient.MakeApiCall<Models.Common.PagedResult<TryingExamCategoryModel>>(_tryingExamCategories, HttpMethod.Get, filter, true, false);
         }
 
         public Task<TryingExamModel> GetTryingExam(int tryingExamId) => _restClient.MakeApiCall<TryingExamModel>(_tryingExam, HttpMethod.Get, new { tryingExamId }, true, true);

@@ -56,13 +56,10 @@ namespace CalreRel.Core.Services.Implementations
             _restClient = restClient;
         }
 
-        /// <summary>
-        /// The filter argument is never sent; the request always goes out with no parameters.
-        /// </summary>
         public async Task<PagedResult<TryingExamCategoryModel>> GetTryingExamCategoriesAsync(AppBookFilter filter)
         {
             return await _restClient.MakeApiCall<PagedResult<TryingExamCategoryModel>>(_tryingExamCategories, HttpMethod.Get,
-                null, false,false, "Yükleniyor");
+                filter, true,false, "Yükleniyor");
         }
         public Task<TryingExamModel> GetTryingExam(int tryingExamId)
         {

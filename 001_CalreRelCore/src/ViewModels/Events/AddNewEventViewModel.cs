@@ -277,10 +277,10 @@ namespace CalreRel.Core.ViewModels.Events
             // A view torn down without a close, for example by back navigation, would leave the
             // caller waiting on its result forever. Cancelling the pending completion source ends
             // that wait.
-            if (CloseCompletionSource != null &&
+            if (viewFinishing && CloseCompletionSource != null &&
                 !CloseCompletionSource.Task.IsCompleted &&
                 !CloseCompletionSource.Task.IsFaulted) CloseCompletionSource?.TrySetCanceled();
-            base.ViewDestroy();
+            base.ViewDestroy(viewFinishing);
         }
     }
 }

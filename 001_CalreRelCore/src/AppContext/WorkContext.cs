@@ -218,7 +218,7 @@ namespace CalreRel.Core.AppContext
             {
                 if (!CurrentUserIsAuthenticated)
                 {
-                    await Task.FromResult(0);
+                    return;
                 }
 
                 var accountService = Mvx.IoCProvider.Resolve<IAccountService>();

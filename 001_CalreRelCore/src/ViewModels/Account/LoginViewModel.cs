@@ -295,7 +295,7 @@ namespace CalreRel.Core.ViewModels.Account
                 {
                     _workContext.SaveCurrentUser(loginResult, false);
 
-                    if (_workContext.CurrentUser.UserGroups.Any())
+                    if (_workContext.CurrentUser.UserGroups?.Any() == true)
                     {
                         await _navigationService.Navigate<Main.MainViewModel, bool>(true).ContinueWith(r => Task.CompletedTask);
 

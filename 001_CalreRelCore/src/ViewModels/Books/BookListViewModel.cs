@@ -180,14 +180,17 @@ namespace CalreRel.Core.ViewModels.Books
 
                 _ = SetProperty(ref _filterString, value);
 
-                // Each keystroke starts a search that is not awaited; overlapping searches may
-                // finish out of order and the last to finish wins.
+                // Each keystroke starts a search that is not awaited; only the most recently
+                // started search sets GroupedBooks.
                 _ = FetchBooks(Filter);
             }
         }
 
+        private int _fetchVersion;
+
         private async Task FetchBooks(AppBookFilter filter = null)
         {
+            var version = System.Threading.Interlocked.Increment(ref _fetchVersion);
             IsRefreshing = true;
 
             // The spinner is shown briefly before the service call begins.
@@ -216,6 +219,11 @@ namespace CalreRel.Core.ViewModels.Books
                 // groups.
                 await _booksService.GetBooksAsync(filter).ContinueWith(res =>
                 {
+                    if (version != System.Threading.Volatile.Read(ref _fetchVersion))
+                    {
+                        return;
+                    }
+
                     if (!res.IsCompleted || res.Result == null || !res.Result.Items.Any())
                     {
                         GroupedBooks = new ObservableCollection<Grouping<string, BookModel>>();
@@ -234,6 +242,11 @@ namespace CalreRel.Core.ViewModels.Books
             }
             catch (Exception)
             {
+                if (version != System.Threading.Volatile.Read(ref _fetchVersion))
+                {
+                    return;
+                }
+
                 GroupedBooks = new ObservableCollection<Grouping<string, BookModel>>();
             }
         }

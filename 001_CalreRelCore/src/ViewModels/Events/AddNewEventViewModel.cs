@@ -59,7 +59,10 @@ namespace CalreRel.Core.ViewModels.Events
                             Debug.WriteLine("ADDED TO CALENDAR");
                     }
                     else
+                    {
                         Debug.WriteLine("ADDo TO CALENDAR FAILED");
+                        return;
+                    }
                 }
                 else
                 {
@@ -72,10 +75,12 @@ namespace CalreRel.Core.ViewModels.Events
                         if (ReminderActive)
                             Debug.WriteLine("ADDED TO CALENDAR");
                     }
+                    else
+                        return;
                 }
 
 
-                // This runs after either branch, whatever the response was, and passes true back
+                // This runs after either branch only when the response was non-zero, and passes true back
                 // to the screen that opened this one. An exception thrown earlier skips it, so the
                 // screen stays open.
                 await _navigationService.Close(this, true); //zur MyEvents oder MyDay seite wieder den RESULT zurück geben
@@ -272,10 +277,10 @@ namespace CalreRel.Core.ViewModels.Events
             // A view torn down without a close, for example by back navigation, would leave the
             // caller waiting on its result forever. Cancelling the pending completion source ends
             // that wait.
-            if (CloseCompletionSource != null &&
+            if (viewFinishing && CloseCompletionSource != null &&
                 !CloseCompletionSource.Task.IsCompleted &&
                 !CloseCompletionSource.Task.IsFaulted) CloseCompletionSource?.TrySetCanceled();
-            base.ViewDestroy();
+            base.ViewDestroy(viewFinishing);
         }
     }
 }

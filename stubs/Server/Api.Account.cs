@@ -8,8 +8,8 @@ namespace CalreRel.Server
 {
     public static partial class Api
     {
-        // E113 (before login, empty bearer): a student registers into a class of a school;
-        // the account signs in with the e-mail E4 hands out for the number and school.
+        // A student registers into a class of a school (before login, empty bearer);
+        // the account signs in with the e-mail StudentLogin hands out for the number and school.
         static void MapStudentRegister(WebApplication app) =>
             app.MapPost("/api/MySchool/SchoolManage/RegisterStudent", async (HttpContext c, State s) =>
             {

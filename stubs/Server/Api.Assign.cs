@@ -1,6 +1,6 @@
 // Stand-in for the publisher's assignment, class-room and batch-scan API (Assignments/Assignment,
 // MySchool/SchoolManage, OnlineExam/BatchScan), a student's book-test results for his teachers
-// (MepStatistics E124-E126), the test pickers, and the exam calls these jobs make
+// (MepStatistics), the test pickers, and the exam calls these jobs make
 // (exam result by id; mapped with a lower priority, Order 1, so that the online-exams area's
 // endpoints win once it serves them; the exam model call serves batch exams in Api.Exams.cs). The test, question, solution and optical-form calls
 // (assignment tests and batch-scan sheets too) are served in Api.BookTests.cs.
@@ -51,7 +51,7 @@ namespace CalreRel.Server
 
         static void MapAssign(WebApplication app)
         {
-            // ---- Assignments (E95..E101) ----
+            // ---- Assignments ----
             const string A = "/api/Assignments/Assignment/";
             IEnumerable<Assignment> Visible(State s, User u) => s.Assignments.Where(a => a.TeacherId == u.Id
                 || s.ClassRooms.Any(c => a.ClassRoomIds.Contains(c.Id) && c.StudentIds.Contains(u.Id)));
@@ -149,7 +149,7 @@ namespace CalreRel.Server
                 });
             });
 
-            // ---- Class rooms (E104..E112) ----
+            // ---- Class rooms ----
             const string M = "/api/MySchool/SchoolManage/";
             object Room(State s, ClassRoom r) => new
             {
@@ -209,7 +209,7 @@ namespace CalreRel.Server
                 return Ok("Öğrenci sınıftan çıkarıldı.");
             });
 
-            // ---- A student's book-test results (E124..E126): for the student, a teacher of his class rooms and admins ----
+            // ---- A student's book-test results: for the student, a teacher of his class rooms and admins ----
             const string S = "/api/MepStatistics/Statistics/";
             object All() => Item(0, "Tümü");   // 0: no filter
             app.MapGet(S + "GetClassSelectList", (State s) => Data(s.Books.GroupBy(b => b.ClassId).OrderBy(g => g.Key).Select(g => Item(g.Key, g.First().ClassName)).Prepend(All())));
@@ -226,7 +226,7 @@ namespace CalreRel.Server
                     .Select(x => ResultOf(s, x.r)));
             });
 
-            // ---- Batch scan (E114..E119) ----
+            // ---- Batch scan ----
             const string B = "/api/OnlineExam/BatchScan/";
             object Student(State s, User u, int examId) { var r = s.BatchResults.FirstOrDefault(x => x.ExamId == examId && x.UserId == u.Id); return new { UserId = u.Id, Name = Name(u), u.StudentNumber, ExamResultId = r?.Id, ResultDate = r?.ResultDate }; }
             app.MapGet(B + "GetAllExams", (HttpContext c, State s) => s.UserOf(c) is { } u ? Data(s.BatchExams.Where(e => e.SchoolId == u.SchoolId).Select(BatchExamModel)) : Results.Unauthorized());
@@ -307,7 +307,7 @@ namespace CalreRel.Server
             });
         }
 
-        /// <summary>A batch-scan exam as the exam model (E115, E68 in Api.Exams.cs).</summary>
+        /// <summary>A batch-scan exam as the exam model (GetAllExams, and GetOnlineExam in Api.Exams.cs).</summary>
         static object BatchExamModel(BatchExam e) => new
             {
                 e.Id, e.Guid, e.Name, e.ClassName, CanSolvable = true, UseOpticalForm = true, IsActive = true,
@@ -326,7 +326,7 @@ namespace CalreRel.Server
             return 1 + s.BatchResults.Count(x => x.ExamId == r.ExamId && Score(s, x) > mine && (!school || s.Users.First(y => y.Id == x.UserId).SchoolId == schoolId));
         }
 
-        /// <summary>A batch-scan exam's question for E56 (its seeded solution).</summary>
+        /// <summary>A batch-scan exam's question for the question-solution call (its seeded solution).</summary>
         static BookTestQuestion BatchQuestionById(State s, int? id) =>
             s.BatchExams.SelectMany(e => e.Questions().Where(q => q.Id == id).Select(q => new BookTestQuestion
             {

@@ -1,7 +1,7 @@
-// Book tests, their solutions and the optical form (jobs J18, J19, J21, and J31/J33's shared calls):
-// E54-E61 tests, results and solutions, E62 the optical-form templates the phone's scanner reads
-// against. The tests belong to the contents of State.Books (E38/E39 in Api.Books.cs); the assignment
-// tests (State.AssignTests) are served by the same calls, E56 also the exams' questions. Results are scored
+// Book tests, their solutions and the optical form (with calls that other jobs share):
+// tests, results and solutions, and the optical-form templates the phone's scanner reads
+// against. The tests belong to the contents of State.Books (see Api.Books.cs); the assignment
+// tests (State.AssignTests) are served by the same calls, getquestionsolution also the exams' questions. Results are scored
 // here from the answer keys. The solution calls need no sign-in while ShowSolutionsEveryone is on.
 using System;
 using System.Collections.Generic;
@@ -88,7 +88,7 @@ namespace CalreRel.Server
             (s.BookTests.SelectMany(t => t.Questions).FirstOrDefault(q => q.QuestionId == id) is { } q) ? q
             : TestById(s, id / 100)?.Questions.FirstOrDefault(x => x.QuestionId == id) ?? ExamQuestionById(s, id);
 
-        /// <summary>The solution calls (E38's solutions list, E54-E56) answer without a sign-in while the served setting offers them to everyone.</summary>
+        /// <summary>The solution calls (the solutions page's book list, and the three mapped below) answer without a sign-in while the served setting offers them to everyone.</summary>
         static bool SolutionsForEveryone(State s) => s.AppSettings["ShowSolutionsEveryone"] is JsonValue v && v.TryGetValue(out bool on) && on;
 
         static bool MayReadSolutions(HttpContext c, State s) => s.UserOf(c) != null || SolutionsForEveryone(s);
@@ -135,7 +135,7 @@ namespace CalreRel.Server
 
         static void MapBookTests(WebApplication app)
         {
-            // E54: the contents of a book with their tests' solution state.
+            // The contents of a book with their tests' solution state.
             app.MapPost("/api/book/GetBookSolutionContents", async (HttpContext c, State s) =>
             {
                 if (!MayReadSolutions(c, s)) return Results.Unauthorized();
@@ -152,7 +152,7 @@ namespace CalreRel.Server
                 }));
             });
 
-            // E55: the solutions of a test's questions (none while they are not published).
+            // The solutions of a test's questions (none while they are not published).
             app.MapPost("/api/book/gettestsolutions", async (HttpContext c, State s) =>
             {
                 if (!MayReadSolutions(c, s)) return Results.Unauthorized();
@@ -163,7 +163,7 @@ namespace CalreRel.Server
                     : new { q.QuestionId, q.QuestionNumber, Title = $"{q.QuestionNumber}. Soru" }));
             });
 
-            // E56: one question's solution (book, assignment and exam questions).
+            // One question's solution (book, assignment and exam questions).
             app.MapPost("/api/book/getquestionsolution", async (HttpContext c, State s) =>
             {
                 if (!MayReadSolutions(c, s)) return Results.Unauthorized();
@@ -172,7 +172,7 @@ namespace CalreRel.Server
                 return q == null ? Results.NotFound() : Data(SolutionOf(q));
             });
 
-            // E57 and E60: a test with its questions and the user's result id, if any.
+            // A test with its questions and the user's result id, if any.
             foreach (var path in new[] { "/api/test/gettest", "/api/test/GetTestSolveModel" })
                 app.MapGet(path, async (HttpContext c, State s) =>
                 {
@@ -182,7 +182,7 @@ namespace CalreRel.Server
                     return t == null ? Results.NotFound() : Data(TestOf(s, t, u));
                 });
 
-            // E59: stores the answers and scores them from the answer key (the app's counts are not trusted).
+            // Stores the answers and scores them from the answer key (the app's counts are not trusted).
             app.MapPost("/api/test/SaveUserTestResult", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -201,7 +201,7 @@ namespace CalreRel.Server
                 return Data(ResultOf(s, r));
             });
 
-            // E58: a stored result, for its owner, a teacher of the owner's class rooms and admins.
+            // A stored result, for its owner, a teacher of the owner's class rooms and admins.
             app.MapGet("/api/test/GetUserTestResult", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -210,7 +210,7 @@ namespace CalreRel.Server
                 return r == null ? Results.NotFound() : Data(ResultOf(s, r));
             });
 
-            // E61: a question's image address, as a JSON string.
+            // A question's image address, as a JSON string.
             app.MapGet("/api/test/GetQuestionImage", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) == null) return Results.Unauthorized();
@@ -219,7 +219,7 @@ namespace CalreRel.Server
                 return q == null ? Results.NotFound() : Data(q.QuestionImageUrl);
             });
 
-            // E62: the sheet layout of a scanned QR text: a book test's sheet with its test (EntityType 0 = Test);
+            // The sheet layout of a scanned QR text: a book test's sheet with its test (EntityType 0 = Test);
             // "E|<exam guid>" a batch-scan exam sheet (11 = GeneralTryingExam), "T|<test id>" an assignment test sheet
             // (0 = ExamResult), laid out as the first book-test sheet; null for an unknown code.
             app.MapGet("/api/opticalForm/GetOpticalForm", async (HttpContext c, State s) =>

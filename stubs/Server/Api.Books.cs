@@ -1,5 +1,5 @@
-// Stand-in for the publisher's book, smart-book, activation-code, package and video-lesson API
-// (E38-E46, E50-E51, E88-E94, E120-E121). Books (one list for the catalogue, reading, tests and
+// Stand-in for the publisher's book, smart-book, activation-code, package and video-lesson API.
+// Books (one list for the catalogue, reading, tests and
 // solutions; their contents' tests are State.BookTests), smart books, packages and video lessons come from
 // the seed; favourites and deletions are kept in memory. Activation codes are a purchase check:
 // RegisterCode refuses every code, and the seed registers none (UserActivations starts empty).
@@ -86,15 +86,14 @@ namespace CalreRel.Server
     {
         static void MapBooks(WebApplication app)
         {
-            // E38 / E120: AppBookFilter as JSON -> PagedResult of the books (smart books on /smartbook).
+            // AppBookFilter as JSON -> PagedResult of the books (smart books on /smartbook).
             app.MapPost("/api/book/getbooks", (HttpContext c, State s) => FindBooks(c, s, false));
             app.MapPost("/api/smartbook/smartbook/getbooks", (HttpContext c, State s) => FindBooks(c, s, true));
 
-            // E39 / E121: one book with its pages, contents (each with its tests), exams (smart books: questions) and the user's favourite mark.
+            // One book with its pages, contents (each with its tests), exams (smart books: questions) and the user's favourite mark.
             app.MapGet("/api/book/getbook", (HttpContext c, State s) => OneBook(c, s, false));
             app.MapGet("/api/smartbook/smartbook/GetSmartBook", (HttpContext c, State s) => OneBook(c, s, true));
 
-            // E41
             app.MapGet("/api/book/getbookactivity", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is null) return Results.Unauthorized();
@@ -103,14 +102,14 @@ namespace CalreRel.Server
                 return a == null ? Results.NotFound(new { Message = "Etkinlik bulunamadı." }) : Data(a);
             });
 
-            // E42..E46: the filter lists (classes and lessons as the books name them).
+            // The filter lists (classes and lessons as the books name them).
             app.MapGet("/api/book/getlessons", (State s) => Data(s.Books.GroupBy(b => b.LessonId).OrderBy(g => g.First().LessonName).Select(g => Item(g.Key, g.First().LessonName))));
             app.MapGet("/api/book/getclasses", (State s) => Data(s.Books.GroupBy(b => b.ClassId).OrderBy(g => g.Key).Select(g => Item(g.Key, g.First().ClassName))));
             app.MapGet("/api/book/getcategories", (State s) => Data(s.BookCategories.Select(x => Item(x.Id, x.Name))));
             app.MapGet("/api/book/geteducationyears", (State s) => Data(s.BookEducationYears.Select(x => Item(x.Id, x.Name))));
             app.MapGet("/api/book/getpublishers", (State s) => Data(s.BookPublishers.Select(x => Item(x.Id, x.Name))));
 
-            // E50: toggles the favourite; ExtraData is the new state.
+            // Toggles the favourite; ExtraData is the new state.
             app.MapGet("/api/book/AddOrRemoveFavoriteBook", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -123,12 +122,11 @@ namespace CalreRel.Server
             });
             app.MapGet("/api/book/IsBookFovorite", async (HttpContext c, State s) =>
                 s.UserOf(c) is not { } u ? Results.Unauthorized() : Data(s.FavoriteBooks.Contains(new FavoriteBook(u.Id, await Req.Int(c, "bookId") ?? 0))));
-            // E51
             app.MapGet("/api/book/GetUserFavoriteBooks", (HttpContext c, State s) =>
                 s.UserOf(c) is not { } u ? Results.Unauthorized()
                     : Data(s.Books.Where(b => s.FavoriteBooks.Contains(new FavoriteBook(u.Id, b.BookId))).Select(b => Summary(b, true))));
 
-            // E88..E90: the user's activation codes; a new code never passes the purchase check.
+            // The user's activation codes; a new code never passes the purchase check.
             app.MapGet("/api/activationcodes/activationcode/GetAll", (HttpContext c, State s) =>
                 s.UserOf(c) is not { } u ? Results.Unauthorized() : Data(s.UserActivations.Where(a => a.UserId == u.Id)));
             app.MapPost("/api/activationcodes/activationcode/RegisterCode", async (HttpContext c, State s) =>
@@ -145,7 +143,6 @@ namespace CalreRel.Server
                     ? Ok("Aktivasyon kodu silindi.") : Error("Aktivasyon kodu bulunamadı.");
             });
 
-            // E91
             app.MapGet("/api/productpackages/packages/PackageDetail", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is null) return Results.Unauthorized();
@@ -154,7 +151,6 @@ namespace CalreRel.Server
                 return p == null ? Results.NotFound(new { Message = "Paket bulunamadı." }) : Data(new { p.Id, p.Books, p.OnlineExams, p.VideoLessons });
             });
 
-            // E92..E94
             app.MapGet("/api/videolessons/videolesson/GetAll", (HttpContext c, State s) =>
                 s.UserOf(c) is null ? Results.Unauthorized()
                     : Data(s.VideoLessons.Select(v => new { v.Id, v.Title, v.Description, v.PublicCoverImageUrl, v.ClassName, v.LessonName })));

@@ -1,5 +1,5 @@
-// Stand-in API of the score calculator (E80, E81), the study calendar (E83..E87 and the home page's
-// events of the day) and the publisher's contact info (E82).
+// Stand-in API of the score calculator, the study calendar (and the home page's
+// events of the day) and the publisher's contact info.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,11 +55,11 @@ namespace CalreRel.Server
                 e.DayOffset = null;
             }
 
-            // E80: every exam type (the app's classId argument reaches no query parameter).
+            // Every exam type (the app's classId argument reaches no query parameter).
             app.MapGet("/api/CalculateScore/GetExamsForScoreCalculate", (HttpContext c, State s) =>
                 s.UserOf(c) is null ? Results.Unauthorized() : Data(s.ScoreCalculations));
 
-            // E81: the score the app worked out, saved under the name the user gave.
+            // The score the app worked out, saved under the name the user gave.
             app.MapPost("/api/CalculateScore/SaveUserScore", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -71,10 +71,9 @@ namespace CalreRel.Server
                 return Ok("Puanınız kaydedildi.");
             });
 
-            // E82
             app.MapGet("/api/contact/GetContactInfo", (State s) => Data(s.ContactInfo));
 
-            // E83: the user's events (and the publisher's) that touch [startDate, endDate].
+            // The user's events (and the publisher's) that touch [startDate, endDate].
             app.MapGet("/api/UserCalendar/GetEventsOfSpecialDate", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -83,7 +82,7 @@ namespace CalreRel.Server
                 return Data(s.EventsOf(u, start, end));
             });
 
-            // E84 / E85: the body is a UserEvent; the answer (read as a string) a bare number, non-zero when saved.
+            // The body is a UserEvent; the answer (read as a string) a bare number, non-zero when saved.
             app.MapPost("/api/UserCalendar/SaveEvent", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -112,7 +111,7 @@ namespace CalreRel.Server
                 return Data(kept.Id);
             });
 
-            // E86: ?eventId=, empty body.
+            // ?eventId=, empty body.
             app.MapPost("/api/UserCalendar/DeleteUserEvent", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -121,7 +120,7 @@ namespace CalreRel.Server
                 return removed == 0 ? Error("Etkinlik bulunamadı.") : Ok("Etkinlik silindi.");
             });
 
-            // E87 and the home page's EventsOfDay item: the user's events of today.
+            // The user's events of today (also the home page's EventsOfDay item).
             app.MapGet("/api/UserCalendar/GetUserLastEvents", (HttpContext c, State s) =>
                 s.UserOf(c) is { } u ? Data(s.EventsOf(u, DateTime.Today, DateTime.Today.AddDays(1).AddTicks(-1))) : Results.Unauthorized());
             if (!HomeItemFillers.Contains(FillCalcHomeItems)) HomeItemFillers.Add(FillCalcHomeItems);

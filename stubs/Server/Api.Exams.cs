@@ -1,4 +1,4 @@
-// Online exams, their results, statistics and exam reports (E64..E73, E127..E130) of the API stand-in.
+// Online exams, their results, statistics and exam reports of the API stand-in.
 // Exam dates in the seed are days relative to the server's start (StartDays/EndDays), so an exam stays
 // open, closed or upcoming whenever it runs. Question ids are Exam.Id * 1000 + the question's place in
 // the exam (1..N); a result keeps the answers as one string in that order (' ' = empty).
@@ -27,7 +27,7 @@ namespace CalreRel.Server
         public bool IsActivationCodeRequired { get; set; }
         public string DownloadUrl { get; set; }
         public string CoverUrl { get; set; }
-        /// <summary>Finishing leads to the report (E128, numeric RedirectUrl) instead of the result (E67, Guid).</summary>
+        /// <summary>Finishing leads to the report (numeric RedirectUrl) instead of the result (Guid).</summary>
         public bool ReportRedirect { get; set; }
         public bool SolutionsAccessible { get; set; }
         public int? RelatedExamId { get; set; }
@@ -106,12 +106,12 @@ namespace CalreRel.Server
             foreach (var r in app.Services.GetService(typeof(State)) is State st ? st.OnlineExamResults : new())
                 if (r.Date == default) r.Date = DateTime.Now.AddDays(-r.DaysAgo);
 
-            // E64: the exams of the user's classes (admins: all).
+            // The exams of the user's classes (admins: all).
             app.MapGet("/api/OnlineExam/OnlineExamMobile/GetAllOnlineExams", (HttpContext c, State s) =>
                 s.UserOf(c) is not { } u ? Results.Unauthorized()
                 : Data(s.OnlineExams.Where(e => u.IsAdmin || u.GroupIds.Contains(e.ClassId)).Select(e => ExamOf(s, u, e, false))));
 
-            // E65 (?guid=&bookLetType=): the exam with sections and questions; the key only once it has ended.
+            // ?guid=&bookLetType=: the exam with sections and questions; the key only once it has ended.
             app.MapPost("/api/OnlineExam/OnlineExamMobile/GetOnlineExam", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -121,10 +121,10 @@ namespace CalreRel.Server
                 return e == null ? Results.NotFound() : Data(ExamOf(s, u, e, true));
             });
 
-            // E69: activation codes are a purchase check: the stand-in refuses every code.
+            // Activation codes are a purchase check: the stand-in refuses every code.
             app.MapPost("/api/OnlineExam/OnlineExamMobile/CheckActivationCode", () => Error("Aktivasyon kodu geçersiz."));
 
-            // E66: FinishExamModel; stored once per user and exam, scored from the answer key.
+            // FinishExamModel; stored once per user and exam, scored from the answer key.
             app.MapPost("/api/OnlineExam/OnlineExamMobile/FinishExam", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -144,7 +144,7 @@ namespace CalreRel.Server
                 });
             });
 
-            // E67 (?guid=): a result as ExamResultModel.
+            // ?guid=: a result as ExamResultModel.
             app.MapPost("/api/OnlineExam/OnlineExamMobile/GetExamResult", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -169,7 +169,7 @@ namespace CalreRel.Server
                 });
             });
 
-            // E70 (?guid=): the user's own result is removed.
+            // ?guid=: the user's own result is removed.
             app.MapPost("/api/OnlineExam/OnlineExamMobile/DeleteExamResult", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -180,7 +180,7 @@ namespace CalreRel.Server
                 return Ok("Sınav sonucu silindi.");
             });
 
-            // E73: the user's results, score charts per category and score type, net charts per category and lesson.
+            // The user's results, score charts per category and score type, net charts per category and lesson.
             app.MapGet("/api/UserResult/GetUserStatistics", (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -202,7 +202,7 @@ namespace CalreRel.Server
                 });
             });
 
-            // E127: per category: score and lesson-net line charts over the user's exams, and the results.
+            // Per category: score and lesson-net line charts over the user's exams, and the results.
             app.MapGet("/api/MepStatistics/Statistics/GetUserReports", (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -226,7 +226,7 @@ namespace CalreRel.Server
                 });
             });
 
-            // E128 (?resultId=&examId=&isExternal=): one result as UserResultModel.
+            // ?resultId=&examId=&isExternal=: one result as UserResultModel.
             app.MapGet("/api/MepStatistics/Statistics/GetUserResult", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -248,7 +248,7 @@ namespace CalreRel.Server
                 });
             });
 
-            // E129 (?examCategoryId=&lessonId=): the user's answers of a lesson over a category, by gain.
+            // ?examCategoryId=&lessonId=: the user's answers of a lesson over a category, by gain.
             app.MapGet("/api/MepStatistics/Statistics/GetLessonReport", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -271,7 +271,7 @@ namespace CalreRel.Server
                 });
             });
 
-            // E130: the exams a school report can be taken for.
+            // The exams a school report can be taken for.
             app.MapGet("/api/MepStatistics/Statistics/GetExamSelectList", (HttpContext c, State s) =>
                 s.UserOf(c) is null ? Results.Unauthorized()
                 : Data(s.OnlineExams.OrderBy(e => e.DisplayOrder).Select(e => new { TryingExamId = e.Id, Title = e.Name, e.CategoryName, IsExternal = false })));
@@ -304,7 +304,7 @@ namespace CalreRel.Server
                 StudentAnswer = Answer(r.Answers, x.i), HasSolution = e.SolutionsAccessible && !string.IsNullOrEmpty(x.q.Solution),
             }).ToList();
 
-        /// <summary>An exam question for E56 and E61: its solution once the exam's solutions are open; batch-scan exams' questions in Api.Assign.cs.</summary>
+        /// <summary>An exam question for the question-solution and question-image calls: its solution once the exam's solutions are open; batch-scan exams' questions in Api.Assign.cs.</summary>
         static BookTestQuestion ExamQuestionById(State s, int? id)
         {
             var (e, q) = s.OnlineExams.SelectMany(e => e.Questions().Select(q => (e, q))).FirstOrDefault(x => x.q.Id == id);
@@ -322,8 +322,8 @@ namespace CalreRel.Server
             NullAnswerCount = l.Empty, NetCount = l.Net, ResultDate = r.Date, TryingExamResultId = r.Id,
         };
 
-        /// <summary>The user's result as UserExamResult (E73, the home page's last scores). No TryingExamId: that marks a
-        /// practice-exam result; an online exam's result opens by its Guid (E67) and is deleted by it (E70).</summary>
+        /// <summary>The user's result as UserExamResult (GetUserStatistics, the home page's last scores). No TryingExamId: that marks a
+        /// practice-exam result; an online exam's result opens by its Guid and is deleted by it.</summary>
         public static object UserExamResultOf(State s, OnlineExam e, OnlineExamResult r)
         {
             var (lessons, scores) = Score(s, e, r.Answers);

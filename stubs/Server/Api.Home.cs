@@ -1,7 +1,7 @@
-// Stand-in for the publisher's API, home area: news (E27), notifications (E28..E32), messages
-// (E33..E37), QR codes (E26), and what the home page reads beside its items: favourite books (E51)
-// and last exam results (E72, from the online-exam results of Api.Exams.cs, which E67 and E70 open
-// and delete); the user's events (E87) are in Api.Calc.cs. Part of the server stand-in (Program.cs).
+// Stand-in for the publisher's API, home area: news, notifications, messages,
+// QR codes, and what the home page reads beside its items: favourite books
+// and last exam results (from the online-exam results of Api.Exams.cs, which GetExamResult and DeleteExamResult open
+// and delete); the user's events are in Api.Calc.cs. Part of the server stand-in (Program.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,7 +29,7 @@ namespace CalreRel.Server
         public List<ConversationMessage> ConversationMessages { get; set; } = new();
         public List<QrCode> QrCodes { get; set; } = new();
 
-        /// <summary>The user's last online-exam results (State.OnlineExamResults, the store E67 opens them from), newest first, as UserExamResult.</summary>
+        /// <summary>The user's last online-exam results (State.OnlineExamResults, the store GetExamResult opens them from), newest first, as UserExamResult.</summary>
         public IEnumerable<object> LastResultsOf(User u, int count) =>
             OnlineExamResults.Where(r => r.UserId == u.Id).OrderByDescending(r => r.Date).Take(count)
                 .Select(r => Api.UserExamResultOf(this, OnlineExams.First(e => e.Id == r.ExamId), r));
@@ -84,10 +84,9 @@ namespace CalreRel.Server
         {
             if (!HomeItemFillers.Contains(FillHomeItems)) HomeItemFillers.Add(FillHomeItems);
 
-            // E27
             app.MapGet("/api/news/getallnews", (HttpContext c, State s) => s.UserOf(c) is null ? Results.Unauthorized() : Data(s.News));
 
-            // E28..E32 (the user's own notifications).
+            // The user's own notifications.
             const string n = "/api/notifications/notification/";
             app.MapGet(n + "GetAllByUser", async (HttpContext c, State s) =>
             {
@@ -123,7 +122,7 @@ namespace CalreRel.Server
                 return Ok("Tüm bildirimler silindi.");
             });
 
-            // E33..E37 (conversations the user is in).
+            // Conversations the user is in.
             const string m = "/api/messaging/message/";
             Conversation ConversationOf(State s, User u, int? id) => s.Conversations.FirstOrDefault(x => x.Id == id && x.UserIds.Contains(u.Id));
             app.MapGet(m + "GetAllByUser", async (HttpContext c, State s) =>
@@ -170,7 +169,7 @@ namespace CalreRel.Server
                 return Results.Ok();
             });
 
-            // E26: a code nothing is bound to (or whose item is gone) comes back with a type the app does not route (-1).
+            // A code nothing is bound to (or whose item is gone) comes back with a type the app does not route (-1).
             app.MapGet("/api/QrCode/QrCode/GetQrCodeModel", async (HttpContext c, State s) =>
             {
                 if (s.UserOf(c) is not { } u) return Results.Unauthorized();
@@ -182,7 +181,7 @@ namespace CalreRel.Server
                     Guid = q.QrCodeType == 9 ? s.OnlineExams.First(e => e.Id == q.EntityId).Guid : q.Guid });
             });
 
-            // E72 (?recordCount=): the user's own results.
+            // ?recordCount=: the user's own results.
             app.MapGet("/api/UserResult/GetUserTryingExamResults", async (HttpContext c, State s) =>
                 s.UserOf(c) is not { } u ? Results.Unauthorized() : Data(s.LastResultsOf(u, await Req.Int(c, "recordCount") ?? int.MaxValue)));
         }

@@ -1,4 +1,4 @@
-// Stand-in for the publisher's API: social sign-in (E6; see Program.cs for the layout).
+// Stand-in for the publisher's API: social sign-in (see Program.cs for the layout).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,16 +10,16 @@ namespace CalreRel.Server
 {
     public partial class State
     {
-        /// <summary>E-mails that E6 has just vouched for: the next E1 with socialaccount=true signs them in once.</summary>
+        /// <summary>E-mails that SocialLogin has just vouched for: the next password grant with socialaccount=true signs them in once.</summary>
         [JsonIgnore] public HashSet<string> SocialSignIns { get; } = new(StringComparer.OrdinalIgnoreCase);
     }
 
     public static partial class Api
     {
-        // E6 (no token): SocialUser {Id, Name, FirstName, LastName, Email, ProfilePicture, ProviderSytemName,
+        // No token: SocialUser {Id, Name, FirstName, LastName, Email, ProfilePicture, ProviderSytemName,
         // AccessToken, ProjectRole} from Google, Facebook or Apple. A new e-mail becomes a user with the
         // chosen role and no password; a known one is found. ExtraData is the LoginModel {Email} that the
-        // app signs in with (E1 with socialaccount=true).
+        // app signs in with (the password grant with socialaccount=true).
         static void MapSocialLogin(WebApplication app) =>
             app.MapPost("/api/Account/SocialLogin", async (HttpContext c, State s) =>
             {

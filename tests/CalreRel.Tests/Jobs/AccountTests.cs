@@ -272,8 +272,9 @@ namespace CalreRel.Tests.Jobs
             var ali = app.State.UserByEmail("ali.demir@calrerel.test");
             app.State.AccessTokens.Clear();   // the server has let the access token go
             ali.FirstName = "Alican";
-            // E3 fails, E2 gives a new token; the home page's pull-to-refresh, started beside the
-            // check with the old token, asks about the connection: "Tekrar Kontrol Et".
+            // The current-user call fails, the refresh grant gives a new token; the home page's
+            // pull-to-refresh, started beside the check with the old token, asks about the
+            // connection: "Tekrar Kontrol Et".
             Assert.Contains("[confirm] Bağlantı Problemi", await Relaunch(app));
             Assert.Contains("== Ana Sayfa ==", await app.Do("1"));
             await app.Do("menu");

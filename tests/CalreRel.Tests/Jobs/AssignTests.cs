@@ -135,7 +135,7 @@ namespace CalreRel.Tests.Jobs
             var detail = await Do(app, "tap \"8-A\"");
             Assert.Contains("row: 101 | Ali Demir", detail);
 
-            // A student's book-test results (E124), filtered by class and lesson (E125, E126), open for the teacher (E58).
+            // A student's book-test results, filtered by class and lesson, open for the teacher.
             const string row = "row: LGS Matematik Soru Bankası | Üslü İfadeler | Üslü İfadeler Test 1 | 1 | 1 | 8";
             Assert.Contains(row, await Do(app, "tap \"Sonuçlar\""));
             Assert.Contains("Herhangi bir sonuç bulunamadı", await Do(app, "pick \"Ders Seçiniz\" Türkçe"));
@@ -173,7 +173,7 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("row: Sıra : 2", await Do(app, "tap \"Puan-Sıralama\""));
             await Do(app, "tap \"Net Bilgileri\"");
             await Do(app, "tap Ayrıntılar");
-            Assert.Contains("== 1. Soru ==", await Do(app, "tap 3"));   // its seeded solution (E56)
+            Assert.Contains("== 1. Soru ==", await Do(app, "tap 3"));   // its seeded solution
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task J18_AnswersABookTestOnTheOpticalFormAndSeesTheServerScoredResult()
+        public async Task AnswersABookTestOnTheOpticalFormAndSeesTheServerScoredResult()
         {
             await using var app = await Student();
             await app.Do("menu");
@@ -38,7 +38,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task J18_SolvesABookTestInTheAppOnceTheTimerRuns()
+        public async Task SolvesABookTestInTheAppOnceTheTimerRuns()
         {
             await using var app = await Student();
             await app.Do("menu");
@@ -59,7 +59,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task J19_BookSolutionsOpenTheVideoOnTheBrowserAndToastWhenThereIsNone()
+        public async Task BookSolutionsOpenTheVideoOnTheBrowserAndToastWhenThereIsNone()
         {
             await using var app = await Student();
             await app.Do("menu");
@@ -73,7 +73,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task J21_MobileOpticalFormReadsTheSheetIntoTheTestAndFinishes()
+        public async Task MobileOpticalFormReadsTheSheetIntoTheTestAndFinishes()
         {
             var sheet = OptikSheet.Write(Path.Combine(Path.GetTempPath(), "calrerel-optik-sheet.png"), "CALREREL-OPTIK-TEST-101",
                 "A", "B", "C", "A", "E", "", "B", "C", "D", "AB");
@@ -89,7 +89,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task J21_ASheetWhoseCodeTheServerDoesNotKnowGetsTheAppsAlert()
+        public async Task ASheetWhoseCodeTheServerDoesNotKnowGetsTheAppsAlert()
         {
             var sheet = OptikSheet.Write(Path.Combine(Path.GetTempPath(), "calrerel-optik-unknown.png"), "UNKNOWN-SHEET", "A");
             await using var app = await Student();

@@ -41,7 +41,7 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("header: 6. Sınıf", list);
             Assert.Contains("row: 6. Sınıf Fen Bilimleri Soru Bankası", list);
 
-            // The filter page (E42-E46): a class and "with solutions" narrow the list; reset brings all back.
+            // The filter page: a class and "with solutions" narrow the list; reset brings all back.
             await app.Do("tap Filtrele");
             Assert.Contains("choices: 1) 6. Sınıf  2) 8. Sınıf", await app.Do("pick \"Sınıf Seçiniz\""));
             await app.Do("pick \"Sınıf Seçiniz\" 1");
@@ -64,7 +64,7 @@ namespace CalreRel.Tests.Jobs
 
             Assert.Contains("opened: share: LGS Matematik Soru Bankası: " + app.State.ServerUrl + "/shop/lgs-matematik-soru-bankasi", await app.Do("tap 1"));
 
-            // J39: the shop opens in the in-app browser, which shares its address.
+            // The shop opens in the in-app browser, which shares its address.
             var shop = await app.Do("tap \"Kitabı Satın Al\"");
             Assert.Contains("web: " + app.State.ServerUrl + "/shop/lgs-matematik-soru-bankasi", shop);
             Assert.Contains("opened: share:", await app.Do("tap 4"));
@@ -152,7 +152,7 @@ namespace CalreRel.Tests.Jobs
             Assert.DoesNotContain("119204", deleted);
             Assert.DoesNotContain(app.State.UserActivations, a => a.Code == "119204");
 
-            // J35: a package code opens the package's contents.
+            // A package code opens the package's contents.
             var package = await app.Do($"tap {Row("730155")}");
             Assert.Contains("row: LGS Türkçe Konu Anlatımlı 8. Sınıf - Türkçe", package);
             Assert.Contains("tab: Video Dersler", package);

@@ -25,7 +25,7 @@ namespace CalreRel.Tests.Jobs
             int.Parse(screen.Split('\n').First(l => l.Contains(text)).Trim().Split('.')[0]);
 
         [Fact]
-        public async Task J26_ScoreIsCalculatedFromTheServedCoefficientsAndSavedUnderAName()
+        public async Task ScoreIsCalculatedFromTheServedCoefficientsAndSavedUnderAName()
         {
             await using var app = await OpenFromMenu("Puan Hesapla");
             var screen = await app.Do("tap \"LGS Deneme\"");
@@ -59,7 +59,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task J27_TheWeekShowsTheServedEventsAndAddsEditsCompletesAndDeletesThem()
+        public async Task TheWeekShowsTheServedEventsAndAddsEditsCompletesAndDeletesThem()
         {
             await using var app = await OpenFromMenu("Etkinlikler");
             var tr = new CultureInfo("tr-TR");
@@ -109,7 +109,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task J28_ContactShowsTheServedInfoWithTheMapPinAndCallsAndMails()
+        public async Task ContactShowsTheServedInfoWithTheMapPinAndCallsAndMails()
         {
             await using var app = await OpenFromMenu("İletişim");
             var screen = await app.Do("show");

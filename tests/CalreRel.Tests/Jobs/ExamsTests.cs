@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CalreRel.Tests.Jobs
 {
-    /// <summary>Online exams (J20, J46), the exam file (J44), statistics (J23), exam reports (J24), school reports (J25).</summary>
+    /// <summary>Online exams, the exam file, statistics, exam reports, school reports.</summary>
     public class ExamsTests
     {
         /// <summary>Signs in and answers any connection prompt of calls other areas serve.</summary>
@@ -142,7 +142,7 @@ namespace CalreRel.Tests.Jobs
             var key = await app.Do("tap \"Cevap Anahtarı\"");
             Assert.Contains("row: 3 | C | Cevap : | A", key);
 
-            // The exam's solutions are open: a question's seeded solution image (E56); one without gets the app's toast.
+            // The exam's solutions are open: a question's seeded solution image; one without gets the app's toast.
             Assert.Contains("== 3. Soru ==", await app.Do("tap \"3 | C | Cevap : | A\""));
             Assert.Equal(app.State.ServerUrl + "/content/exams/2/solutions/2003.png",
                 ((CalreRel.Core.ViewModels.Solution.ImageSolutionViewModel)app.Phone.CurrentPage.BindingContext).CurrentSolution.SolutionImageUrl);

@@ -26,7 +26,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task HomeShowsTheServedSectionsOpensAScoreAndTheFavouriteAndDeletesAScore()   // J13
+        public async Task HomeShowsTheServedSectionsOpensAScoreAndTheFavouriteAndDeletesAScore()
         {
             await using var app = await AppOnPhone.Start();
             app.State.UserEvents.Add(new UserEventRec { Id = 9, UserId = 4, Name = "Fen deneyi", StartDate = DateTime.Today.AddHours(23), EndDate = DateTime.Today.AddHours(23).AddMinutes(30) });
@@ -43,7 +43,7 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("row: " + score, home);
             Assert.Contains("row: Fen deneyi", home);
 
-            // The score opens its result (E67, the store E72 lists), whose questions open their solutions (E56).
+            // The score opens its result, whose questions open their solutions.
             Assert.Contains("row: Türkçe | 3 | 1 | 0 | 2,67", await app.Do($"tap \"{score}\""));
             Assert.Contains("row: 3 | C | Cevap : | A", await app.Do("tap Ayrıntılar"));
             Assert.Contains("== 3. Soru ==", await app.Do("tap \"3 | C | Cevap : | A\""));
@@ -53,7 +53,7 @@ namespace CalreRel.Tests.Jobs
             await app.Do("back");
             await app.Do("back");
 
-            // The favourite smart book opens in the smart-book reader (E121).
+            // The favourite smart book opens in the smart-book reader.
             Assert.Contains("label: Sayfa 1", await app.Do("tap \"Akıllı Kitap LGS Matematik | 8. Sınıf - Matematik\""));
             await app.Do("tap Kapat");
 
@@ -65,7 +65,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task NewsListOpensTheDetail()   // J14
+        public async Task NewsListOpensTheDetail()
         {
             await using var app = await AppOnPhone.Start();
             await app.SignIn(Ali, AliPassword);
@@ -79,7 +79,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task QrPhotoOpensTheCodesContentAndAnUnknownCodeIsRefused()   // J22
+        public async Task QrPhotoOpensTheCodesContentAndAnUnknownCodeIsRefused()
         {
             await using var app = await AppOnPhone.Start();
             await app.SignIn(Ali, AliPassword);
@@ -112,7 +112,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task NotificationsAreReadDeletedAndCleared()   // J29, reached by a push without payload (J40)
+        public async Task NotificationsAreReadDeletedAndCleared()   // reached by a push without payload
         {
             await using var app = await AppOnPhone.Start();
             await app.SignIn(Ali, AliPassword);
@@ -136,7 +136,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task MessagesAreSentWithAFileAndAConversationIsLeft()   // J30, reached by a push (J40)
+        public async Task MessagesAreSentWithAFileAndAConversationIsLeft()   // reached by a push
         {
             await using var app = await AppOnPhone.Start();
             await app.SignIn(Ali, AliPassword);
@@ -164,7 +164,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task PushOpensTheScreenOfItsKeyAndShowsItsBody()   // J40
+        public async Task PushOpensTheScreenOfItsKeyAndShowsItsBody()
         {
             await using var app = await AppOnPhone.Start();
             await app.SignIn(Ali, AliPassword);
@@ -180,7 +180,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task SettingsFromTheServerHideTheQrButtonOnRefresh()   // J41
+        public async Task SettingsFromTheServerHideTheQrButtonOnRefresh()
         {
             await using var app = await AppOnPhone.Start();
             Assert.Contains("button: QR Kod Okut", await app.SignIn(Ali, AliPassword));
@@ -193,7 +193,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task OfflineTheHomeAndTheBooksShowWhatWasLoadedOnline()   // J43
+        public async Task OfflineTheHomeAndTheBooksShowWhatWasLoadedOnline()
         {
             await using var app = await AppOnPhone.Start();
             await app.SignIn(Ali, AliPassword);
@@ -222,7 +222,7 @@ namespace CalreRel.Tests.Jobs
         }
 
         [Fact]
-        public async Task ErrorsAreLoggedOnlineAndDroppedOffline()   // J45
+        public async Task ErrorsAreLoggedOnlineAndDroppedOffline()
         {
             await using var app = await AppOnPhone.Start();
             await app.SignIn(Ali, AliPassword);

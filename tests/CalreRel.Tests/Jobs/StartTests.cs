@@ -16,7 +16,7 @@ namespace CalreRel.Tests.Jobs
             Assert.Contains("button: Kurum, Öğretmen, Veli Girişi", screen);
             Assert.Contains("button: Öğrenci Girişi", screen);
             // The seed has ShowSolutionsEveryone set, so the solutions shortcut is offered, and the
-            // server serves the books with solutions and their solutions to a signed-out user (J19).
+            // server serves the books with solutions and their solutions to a signed-out user.
             Assert.Contains("button: Çözümler", screen);
             var books = await app.Do("tap Çözümler");
             Assert.Contains("row: LGS Matematik Soru Bankası", books);

@@ -29,7 +29,8 @@ namespace CalreRel.Core.Services.Implementations
 
         /// <summary>
         /// Returns the server's result for a scanned code, or the cached result for the same code
-        /// when the request fails. Returns null, after an alert, when neither is available.
+        /// when the request fails or brings no result. Returns null, after an alert, when neither is
+        /// available.
         /// </summary>
         public async Task<QrCodeModel> GetQrCodeResult(string qrCode)
         {
@@ -39,19 +40,13 @@ namespace CalreRel.Core.Services.Implementations
                     .SetToken()
                     .SetQueryParams(new { qrCode })
                     .GetJsonAsync<QrCodeModel>();
-                if (result == null)
+                if (result != null)
                 {
-                    var cached = _qrCodeModelDb.All().FirstOrDefault(c => c.Code == qrCode);
-                    if (cached == null)
-                    {
-                        UserDialogs.Instance.Alert("Bu QR kod için çevrimdışı veri bulunamadı. Sonuç için internet bağlantısı gerekmektedir.");
-                    }
-                    return cached;
+                    // The code is stored on the result so the offline lookup below can find it by
+                    // the scanned string.
+                    result.Code = qrCode;
+                    return _qrCodeModelDb.Upsert(result);
                 }
-                // The code is stored on the result so the offline lookup below can find it by the
-                // scanned string.
-                result.Code = qrCode;
-                return _qrCodeModelDb.Upsert(result);
             }
             catch (FlurlHttpException exception)
             {
@@ -61,19 +56,19 @@ namespace CalreRel.Core.Services.Implementations
                 {
                     return await GetQrCodeResult(qrCode);
                 }
-
-                // The cache is searched by exact string match on Code, so a code that differs only
-                // in case or whitespace is not found.
-                var result = _qrCodeModelDb.All().FirstOrDefault(c => c.Code == qrCode);
-                if (result != null)
-                {
-                    return result;
-                }
-
-                UserDialogs.Instance.Alert("Bu QR kod için çevrimdışı veri bulunamadı. Sonuç için internet bağlantısı gerekmektedir.");
-
-                return null;
             }
+
+            // A failed request or an empty answer falls back to the cache. It is searched by exact
+            // string match on Code, so a code that differs only in case or whitespace is not found.
+            var cached = _qrCodeModelDb.All().FirstOrDefault(c => c.Code == qrCode);
+            if (cached != null)
+            {
+                return cached;
+            }
+
+            UserDialogs.Instance.Alert("Bu QR kod için çevrimdışı veri bulunamadı. Sonuç için internet bağlantısı gerekmektedir.");
+
+            return null;
         }
 
         /// <summary>

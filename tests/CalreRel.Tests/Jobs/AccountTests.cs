@@ -108,6 +108,26 @@ namespace CalreRel.Tests.Jobs
             await app.Do("pick \"İlçeyi\" Çankaya");
             Assert.Contains("label: Atatürk Ortaokulu", await app.Do("tap \"Atatürk Ortaokulu\""));
             Assert.Contains("== Ana Sayfa ==", await app.Do("tap \"Giriş Yap\""));
+
+            // Offline, the stored student is found by the whole number, then the password is checked.
+            await app.Do("menu");
+            await app.Do("tap \"Çıkış Yap\"");
+            await app.Do("1");
+            await app.Do("offline");
+            await app.Do("tap \"Öğrenci Girişi\"");
+            await app.Do("tap \"Öğrenci Numarası ile\"");
+            await app.Do("type \"Öğrenci Numarası\" 1");
+            await app.Do("type \"Şifre\" ogrenci1");
+            await app.Do("tap \"Okul Seç\"");
+            await app.Do("pick \"İli\" Ankara");
+            await app.Do("pick \"İlçeyi\" Çankaya");
+            await app.Do("tap \"Atatürk Ortaokulu\"");
+            await app.Do("tap \"Giriş Yap\"");
+            Assert.Contains("Bu hesap için çevrimdışı giriş bilgisi bulunamadı.", await app.Do("2"));
+            await app.Do("type \"Öğrenci Numarası\" 101");
+            await app.Do("tap \"Giriş Yap\"");
+            await app.Do("2");
+            Assert.Contains("== Ana Sayfa ==", await app.Do("2"));
         }
 
         [Fact]

@@ -130,13 +130,15 @@ namespace CalreRel.Core.Services.Implementations
                 var connection = await ConnectionProblem(ex);
                 if (connection) return await StudentLogin(studentNumber, schoolId);
 
-                var offlineLogin = _loginResultDb.All().FirstOrDefault(c => c.current_user.Contains(studentNumber));
+                // The stored user with this very student number; its e-mail is handed on as the
+                // server hands it, and DoLoginAsync then checks the password offline.
+                var offlineLogin = _loginResultDb.All().FirstOrDefault(c => c.current_user != null && JsonConvert.DeserializeObject<LoginModel>(c.current_user).StudentNumber == studentNumber);
                 if (offlineLogin == null)
                 {
                     return new ResultStatus().AddError("Bu hesap için çevrimdışı giriş bilgisi bulunamadı. Giriş yapabilmek için internet bağlantısı gerekmektedir.");
                 }
 
-                return new ResultStatus().AddSuccess("", extraData: offlineLogin.current_user);
+                return new ResultStatus().AddSuccess("", extraData: new { Email = offlineLogin.user_mail });
             }
 
         }
@@ -150,6 +152,7 @@ namespace CalreRel.Core.Services.Implementations
                 var result = await (Constants.BaseUrl + "/login")
                     .PostUrlEncodedAsync(new
                     {
+                        grant_type = "refresh_token",
                         refresh_token = workContext?.CurrentUser?.RefreshToken
                     })
                     .ReceiveJson<LoginResult>();

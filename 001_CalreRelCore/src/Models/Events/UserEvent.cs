@@ -245,12 +245,11 @@ namespace CalreRel.Core.Models.Events
         async Task CompleteEvent()
         {
             // The flag is set before the service call so UpdateUserEvent receives the completed
-            // state. It is set for server events too, and the change is raised to bindings either
-            // way.
-            IsCompleted = true;
+            // state. Server events are not changed, and a refused update puts the flag back.
             var service = Mvx.IoCProvider.Resolve<IUserEventService>();
             if (IsApiEvent== false)
             {
+                IsCompleted = true;
                 var isUpdated = await service.UpdateUserEvent(this);
 
                 // A zero result means nothing was updated, and then no message is sent.
@@ -258,6 +257,8 @@ namespace CalreRel.Core.Models.Events
                 {
                     MessagingCenter.Send(new NewItemAddedMessage(this, true), "itemadded");
                 }
+                else
+                    IsCompleted = false;
 
             }
             else

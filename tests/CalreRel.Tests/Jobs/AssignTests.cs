@@ -217,6 +217,8 @@ namespace CalreRel.Tests.Jobs
             await Do(app, "tap \"LGS Deneme 1\"");
             await Do(app, "1");
             Assert.Contains("Ali Demir", await Do(app, "tap \"8-A\""));
+            await app.Do("type \"Öğrenci Ara\"");   // an empty search shows the same list and ends the refresh
+            Assert.False(((CalreRel.Core.ViewModels.BatchScan.BatchScanUsersViewModel)app.Phone.CurrentPage.BindingContext).IsRefreshing);
             await Do(app, "tap \"Ali Demir\"");
             await app.Do("1");   // the scanner's help
             Assert.Contains("Okutulan optik form deneme olmalı", await app.Do(sheet));

@@ -136,12 +136,13 @@ namespace CalreRel.Core.ViewModels.BatchScan
             }
             set
             {
+                // Any list set, even the one already shown, ends the refresh indicator, so Search
+                // need not clear it itself.
+                IsRefreshing = false;
                 if (Equals(_students, value))
                     return;
 
                 SetProperty(ref _students, value);
-                // Any new list ends the refresh indicator, so Search need not clear it itself.
-                IsRefreshing = false;
             }
         }
 

@@ -291,12 +291,13 @@ namespace CalreRel.Core.ViewModels.Exam
                         // The score uses the lesson's TrueQuestionCount, not a count of questions
                         // marked IsTrue, and starts from the score type's BaseScore.
                         userScoreModel.Score += (lesson.TrueQuestionCount - examWrongAnswerCount) * coefficient;
-                        userScoreModel.Score += Exam.RelatedExamResultModel?.RelatedExamScores?.FirstOrDefault(c => c.ScoreTypeId == item.ScoreTypeId)?.Score ?? 0;
                         // NetCount is correct minus penalized wrong answers, e.g. 10 correct, 3
                         // wrong, FactorConstant 4 gives 10 - 0.75 = 9.25. GetLessonStatistics
                         // reads this value, so GetUserScores has to run first.
                         lesson.NetCount = section.Questions.Count(c => c.LessonId == lesson.LessonId && c.IsTrue) - examWrongAnswerCount;
                     }
+                // The related exam's score of this type is added once, not once a lesson.
+                userScoreModel.Score += Exam.RelatedExamResultModel?.RelatedExamScores?.FirstOrDefault(c => c.ScoreTypeId == item.ScoreTypeId)?.Score ?? 0;
 
                 userScores.Add(userScoreModel);
             }

@@ -90,6 +90,13 @@ namespace CalreRel.Tests.Jobs
         {
             await using var app = await SignedIn("ali.demir@calrerel.test", "ogrenci1");
             await OpenExam(app, "LGS Deneme 1");
+
+            // A refresh that gets no exam (the server refuses the token) ends, so the next one loads it again.
+            var tokens = app.State.AccessTokens.ToList();
+            app.State.AccessTokens.Clear();
+            Assert.DoesNotContain("row: Türkçe | 4 Soru", await app.Do("tap \"pull to refresh\""));
+            foreach (var token in tokens) app.State.AccessTokens[token.Key] = token.Value;
+            Assert.Contains("row: Türkçe | 4 Soru", await app.Do("tap \"pull to refresh\""));
             await app.Do("tap \"Pdf Olarak İndir\"");
             var screen = await app.Do("Evet");
 

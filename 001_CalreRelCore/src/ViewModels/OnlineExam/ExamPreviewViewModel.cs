@@ -134,12 +134,12 @@ namespace CalreRel.Core.ViewModels.OnlineExam
                 await _tryingExamService.GetOnlineExamAsync(ExamId,BookLetType)
                     .ContinueWith((res) =>
                 {
-                    // A null result or an unfinished task leaves Exam unchanged and shows an empty
-                    // list. IsRefreshing is not cleared on this path, so a pull-to-refresh spinner
-                    // stays on.
+                    // A null result or an unfinished task leaves Exam unchanged, shows an empty
+                    // list and stops the pull-to-refresh spinner.
                     if (!res.IsCompleted || res.Result == null)
                     {
                         GroupedSections = new ObservableCollection<Grouping<ExamSection, SectionLesson>>();
+                        IsRefreshing = false;
                         return;
                     }
                     Exam = res.Result;
@@ -514,7 +514,11 @@ namespace CalreRel.Core.ViewModels.OnlineExam
                             finally
                             {
                                 ShowProgressBar = false;
-                                var result = await UserDialogs.Instance.ConfirmAsync(new ConfirmConfig
+                                // A failed or cancelled download has no path: the user is told so
+                                // and nothing is offered to open.
+                                if (string.IsNullOrEmpty(path))
+                                    await UserDialogs.Instance.AlertAsync(T("common_alert"), null, "Tamam");
+                                var result = !string.IsNullOrEmpty(path) && await UserDialogs.Instance.ConfirmAsync(new ConfirmConfig
                                 {
                                     Message = $"Sınav pdfi 'Örnek Kitaplar/{Exam.Name}' adresine kaydedildi. Pdfi açmak ister misiniz? " ,
                                     OkText = T("common_yes"),

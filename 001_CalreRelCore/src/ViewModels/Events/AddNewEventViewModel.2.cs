@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Input;
+using Acr.UserDialogs;
 using Xamarin.Forms;
 using MvvmCross.Navigation;
 using System.Threading.Tasks;
@@ -223,7 +224,7 @@ namespace CalreRel.Core.ViewModels.Events
             if (!_isUpdate)
             {
                // A zero result from either service call is treated as nothing saved: no message is
-               // sent, yet the screen still closes reporting true.
+               // sent and the screen stays open.
                int insertResult =  Convert.ToInt32(await _userEventService.SaveEventToApi(userevent));
                 if (insertResult != 0)
                 {
@@ -231,6 +232,8 @@ namespace CalreRel.Core.ViewModels.Events
                     // same message as inserts.
                     MessagingCenter.Send(new NewItemAddedMessage(this, true, false), "itemadded");
                 }
+                else
+                    return;
                        
             }
             else
@@ -241,12 +244,14 @@ namespace CalreRel.Core.ViewModels.Events
                     MessagingCenter.Send(new NewItemAddedMessage(this, true, false), "itemadded");
 
                 }
+                else
+                    return;
             }
                 await _navigationService.Close(this, true);
             }
             catch(Exception ex)
             {
-
+                await UserDialogs.Instance.AlertAsync(T("common_alert"), null, "Tamam");
             }
         }
 

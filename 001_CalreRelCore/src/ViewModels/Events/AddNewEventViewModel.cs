@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Acr.UserDialogs;
 using System.Windows.Input;
 using CalreRel.Core.Resources;
 using CalreRel.Core.AppContext;
@@ -81,12 +82,13 @@ namespace CalreRel.Core.ViewModels.Events
 
 
                 // This runs after either branch only when the response was non-zero, and passes true back
-                // to the screen that opened this one. An exception thrown earlier skips it, so the
-                // screen stays open.
+                // to the screen that opened this one. An exception thrown earlier skips it: the
+                // screen stays open and the user is told the save failed.
                 await _navigationService.Close(this, true); //zur MyEvents oder MyDay seite wieder den RESULT zurück geben
             }
             catch (Exception)
             {
+                await UserDialogs.Instance.AlertAsync(T("common_alert"), null, "Tamam");
             }
         }
         private int _eventId;

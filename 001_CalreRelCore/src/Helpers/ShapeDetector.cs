@@ -32,7 +32,7 @@ namespace CalreRel.Core.Helpers
             var widht = coef * 267.0;
             var height = coef * 297.0;
 
-            var baseUrl = @"http://192.168.0.51:3001/api/test/ReadSheetTemplate";
+            var baseUrl = Constants.BaseUrl + "/test/ReadSheetTemplate";
 
             // A null QR code string is sent as an empty parameter.
             var urlToUpload = $"{baseUrl}?qrCodeString={Uri.EscapeDataString(qrCodeString ?? string.Empty)}&width={widht}&height={height}&coef={coef}&screenwidth={pageWidth}&screenheight={pageHeight}";
